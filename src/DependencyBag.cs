@@ -32,7 +32,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 		{
 			// Injection runs in the constructor, so the providers are set as soon as an instance
 			// exists, before any caller reads them.
-			ComponentModel.Singleton.InjectDependencies(this, this.GetType());
+			Core.ComponentModel.ComponentModel.Singleton.InjectDependencies(this, this.GetType());
 		}
 		
 		/// <summary>

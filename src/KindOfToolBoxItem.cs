@@ -32,6 +32,18 @@ namespace PELTELOR.ElreVia.SFCEditor
         /// <summary>
         /// Branch Box
         /// </summary>
-        Branch
+        Branch,
+        /// <summary>
+        /// Nested Box
+        /// </summary>
+        Nested,
+        /// <summary>
+        /// Jump to return Box
+        /// </summary>
+        JumpToReturn,
+        /// <summary>
+        /// Step with transition Box
+        /// </summary>
+        StepTransition
     }
 }

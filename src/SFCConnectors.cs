@@ -293,7 +293,7 @@ namespace PELTELOR.ElreVia.SFCEditor
         /// </summary>
         /// <param name="objectToDrop">Objekt was abgelegt (gedroppt) wird.</param>
         /// <param name="p">Zielpunkt.</param>
-        public SFCCell.Pos GetDropPosition(object objectToDrop, System.Drawing.Point p)
+        public Pos GetDropPosition(object objectToDrop, System.Drawing.Point p)
         {
             // The checks run in order ActionBlockBefore, ActionBlockAfter, then
             // ActionAssociationBefore. The first two test the same upper band, so the first match

@@ -8,7 +8,7 @@ namespace PELTELOR.ElreVia.SFCEditor
         /// <summary>
         /// All initial steps will be reseted.
         /// </summary>
-        Reset,
+        Clear,
         /// <summary>
         /// The first element will be initialized as initial step if no initial step exists.
         /// </summary>

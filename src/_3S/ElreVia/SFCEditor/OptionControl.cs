@@ -1,15 +1,15 @@
 using System;
 using System.Windows.Forms;
-using _3S.ElreVia.SFCObject;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.SFCObject;
+using PELTELOR.ElreVia.Utilities;
 
-namespace _3S.ElreVia.SFCEditor
+namespace PELTELOR.ElreVia.SFCEditor
 {
 	/// <summary>
 	/// UserControl for the editor's layout and view options.
 	/// </summary>
-	[_3S.ElreVia.Core.OnlineHelp.AssociatedOnlineHelpTopicAttribute("elrevia.chm::/_cds_dlg_options_as_editor.htm")]
-	[_3S.ElreVia.Core.OnlineHelp.AssociatedOnlineHelpTopicAttribute("core.SFCEditor.Options.chm::/core_sfceditor_options_home.htm")]
+	[PELTELOR.ElreVia.Core.OnlineHelp.AssociatedOnlineHelpTopicAttribute("elrevia.chm::/_cds_dlg_options_as_editor.htm")]
+	[PELTELOR.ElreVia.Core.OnlineHelp.AssociatedOnlineHelpTopicAttribute("core.SFCEditor.Options.chm::/core_sfceditor_options_home.htm")]
 	public partial class OptionControl : UserControl
 	{
 		public OptionControl()
@@ -28,7 +28,7 @@ namespace _3S.ElreVia.SFCEditor
 			_comboBoxDefaultInsertionMethod.SelectedIndex = OptionsHelper.StepActionsDefaultInsertionMethod;
 			_cbShowEmbeddedObjects.Checked		= OptionsHelper.ShowEmbeddedObjects;
 			_cbShowEmbeddedObjectsInProjectCompare.Checked = OptionsHelper.ShowEmbeddedObjectsInProjectCompare;
-			_cbShowEmbeddedObjectsInProjectCompare.Visible = Core.ObjectManager.HiddenObjectAdornerHelper.ExistsItfIHiddenObjectAdorner2();
+			_cbShowEmbeddedObjectsInProjectCompare.Visible = HiddenObjectAdornerHelper.ExistsItfIHiddenObjectAdorner2();
 			// init Properties TreeTableView
 			try
 			{
@@ -152,7 +152,7 @@ namespace _3S.ElreVia.SFCEditor
 	/// Tree model listing each SFC element class with its visible attributes, grouped under their
 	/// categories, to choose whether value and name are shown.
 	/// </summary>
-	public class ShowPropertiesTreeModel : _3S.ElreVia.Controls.Controls.AbstractTreeTableModel
+	public class ShowPropertiesTreeModel : PELTELOR.ElreVia.Controls.Controls.AbstractTreeTableModel
 	{
 		public ShowPropertiesTreeModel()
 		{
@@ -172,14 +172,14 @@ namespace _3S.ElreVia.SFCEditor
 		public const int COLIDX_SHOWNAME	= 2;
 
 
-		public void RaiseChanged(_3S.ElreVia.Controls.Controls.ITreeTableNode node)
+		public void RaiseChanged(PELTELOR.ElreVia.Controls.Controls.ITreeTableNode node)
 		{
 			if (node == null)
 				throw new ArgumentNullException("node");
 
 			// Root nodes have no Parent, so their index comes from the sentinel.
 			int idx = (node.Parent != null) ? node.Parent.GetIndex(node) : base.UnderlyingModel.Sentinel.GetIndex(node);
-			base.RaiseChanged(new _3S.ElreVia.Controls.Controls.TreeTableModelEventArgs(node, idx, node));
+			base.RaiseChanged(new PELTELOR.ElreVia.Controls.Controls.TreeTableModelEventArgs(node, idx, node));
 		}
 
 
@@ -187,10 +187,10 @@ namespace _3S.ElreVia.SFCEditor
 		{
 			if (base.UnderlyingModel.Sentinel.ChildCount > 0)
 			{
-				_3S.ElreVia.Controls.Controls.ITreeTableNode root = base.UnderlyingModel.Sentinel.GetChild(0);
+				PELTELOR.ElreVia.Controls.Controls.ITreeTableNode root = base.UnderlyingModel.Sentinel.GetChild(0);
 				int idx = (root.Parent != null) ? root.Parent.GetIndex(root) : base.UnderlyingModel.Sentinel.GetIndex(root);
 				// Only the first root node is reported as the changed structure.
-				RaiseStructureChanged(new _3S.ElreVia.Controls.Controls.TreeTableModelEventArgs(null, idx, root));
+				RaiseStructureChanged(new PELTELOR.ElreVia.Controls.Controls.TreeTableModelEventArgs(null, idx, root));
 			}
 		}
 

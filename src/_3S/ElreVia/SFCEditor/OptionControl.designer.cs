@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.SFCEditor
+namespace PELTELOR.ElreVia.SFCEditor
 {
   partial class OptionControl
   {
@@ -55,7 +55,7 @@ namespace _3S.ElreVia.SFCEditor
       this._onlineGroupBox = new System.Windows.Forms.GroupBox();
       this._stepTimeCheckBox = new System.Windows.Forms.CheckBox();
       this._propertiesGroupBox = new System.Windows.Forms.GroupBox();
-      this._showPropertiesTreeTableView = new _3S.ElreVia.Controls.Controls.TreeTableView();
+      this._showPropertiesTreeTableView = new PELTELOR.ElreVia.Controls.Controls.TreeTableView();
       this._fontDialog = new System.Windows.Forms.FontDialog();
       this._layoutTabPage.SuspendLayout();
       this._groupBoxEmbedded.SuspendLayout();
@@ -374,7 +374,7 @@ namespace _3S.ElreVia.SFCEditor
     private System.Windows.Forms.TabPage _layoutTabPage;
     private System.Windows.Forms.TabPage _viewTabPage;
     private System.Windows.Forms.GroupBox _propertiesGroupBox;
-    private _3S.ElreVia.Controls.Controls.TreeTableView _showPropertiesTreeTableView;
+    private PELTELOR.ElreVia.Controls.Controls.TreeTableView _showPropertiesTreeTableView;
     private System.Windows.Forms.GroupBox _elementsGroupBox;
     private System.Windows.Forms.Label _propertyWidthLabel;
     private System.Windows.Forms.NumericUpDown _propertyWidthNumeric;

@@ -7,25 +7,25 @@ using System.Windows.Forms;
 
 using GControlId = System.Int32;
 
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Engine;
-using _3S.ElreVia.Core.Views;
-using _3S.ElreVia.Core.Actions;
-using _3S.ElreVia.Core.Notification;
-using _3S.ElreVia.Controls;
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.PropertyView;
-using _3S.ElreVia.ToolBox;
-using _3S.ElreVia.SFCObject;
-using _3S.ElreVia.SFCEditor;
-using _3S.ElreVia.ProjectCompare;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Engine;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.Core.Actions;
+using PELTELOR.ElreVia.Core.Notification;
+using PELTELOR.ElreVia.Controls;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.PropertyView;
+using PELTELOR.ElreVia.ToolBox;
+using PELTELOR.ElreVia.SFCObject;
+using PELTELOR.ElreVia.SFCEditor;
+using PELTELOR.ElreVia.ProjectCompare;
 
 #endregion
 
 
-namespace _3S.ElreVia.SFCEditor
+namespace PELTELOR.ElreVia.SFCEditor
 {
     /// <summary>
     /// Id is the macro id when zooming in and the parent segment id when zooming out.
@@ -232,7 +232,7 @@ namespace _3S.ElreVia.SFCEditor
             }
             // The top-level flag is true only while the root segment is shown. The layout is
             // always read-only.
-            SFCComparisingCellLayouter l = new SFCComparisingCellLayouter(_nProjectHandle, _objectGuid, _adapter, new _3S.ElreVia.OnlineUI.OnlineState(),
+            SFCComparisingCellLayouter l = new SFCComparisingCellLayouter(_nProjectHandle, _objectGuid, _adapter, new PELTELOR.ElreVia.OnlineUI.OnlineState(),
                 (segment == this.RootSegment), bActive, true, _sfcDiff, _bLeft, maxHeights);
 
             if (this.CurrentSegment != null)
@@ -732,7 +732,7 @@ namespace _3S.ElreVia.SFCEditor
         private void InitializeComponent()
         {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(SFCViewer));
-            this._gfxEdControl = new _3S.ElreVia.Controls.Controls.GfxEdControl();
+            this._gfxEdControl = new PELTELOR.ElreVia.Controls.Controls.GfxEdControl();
             this.SuspendLayout();
             // 
             // _gfxEdControl
@@ -748,7 +748,7 @@ namespace _3S.ElreVia.SFCEditor
             this._gfxEdControl.DanglingCellsArea = null;
             this._gfxEdControl.FocusedCell = null;
             this._gfxEdControl.MinimumCanvasSize = new System.Drawing.Size(0, 0);
-            this._gfxEdControl.MouseTool = _3S.ElreVia.Controls.Controls.MouseTool.Edit;
+            this._gfxEdControl.MouseTool = PELTELOR.ElreVia.Controls.Controls.MouseTool.Edit;
             this._gfxEdControl.Name = "_gfxEdControl";
             this._gfxEdControl.NeighborCellHandler = null;
             this._gfxEdControl.ZoomButtonVisible = true;

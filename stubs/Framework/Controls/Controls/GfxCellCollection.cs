@@ -1,0 +1,148 @@
+// Stand-in for the absent host framework: the child list of a graphical editor control or cell.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace PELTELOR.ElreVia.Controls.Controls
+{
+	/// <summary>
+	/// The ordered cells of a <see cref="GfxEdControl"/> (top-level cells) or of a <see cref="GfxCell"/>
+	/// (child cells). Adding a cell removes it from its former list first. The order is the paint
+	/// order: later cells are painted above earlier ones.
+	/// </summary>
+	public class GfxCellCollection : IEnumerable<GfxCell>
+	{
+		private readonly GfxEdControl _control;
+		private readonly GfxCell _owner;
+		private readonly List<GfxCell> _list = new List<GfxCell>();
+
+		internal GfxCellCollection(GfxEdControl control, GfxCell owner)
+		{
+			_control = control;
+			_owner = owner;
+		}
+
+		private GfxEdControl Control
+		{
+			get { return _owner != null ? _owner.Control : _control; }
+		}
+
+		/// <summary>
+		/// Number of cells.
+		/// </summary>
+		public int Count
+		{
+			get { return _list.Count; }
+		}
+
+		/// <summary>
+		/// The cell at the given index.
+		/// </summary>
+		public GfxCell this[int nIndex]
+		{
+			get { return _list[nIndex]; }
+		}
+
+		/// <summary>
+		/// Appends a cell (with its children).
+		/// </summary>
+		public void Add(GfxCell cell)
+		{
+			Insert(_list.Count, cell);
+		}
+
+		private void Insert(int nIndex, GfxCell cell)
+		{
+			if (cell == null)
+			{
+				throw new ArgumentNullException("cell");
+			}
+			for (GfxCell c = _owner; c != null; c = c.Parent)
+			{
+				if (c == cell)
+				{
+					throw new ArgumentException("A cell cannot be added below itself.", "cell");
+				}
+			}
+			GfxCellCollection former = cell.Parent != null ? cell.Parent.Cells : (cell.Control != null ? cell.Control.Cells : null);
+			if (former != null && former._list.Contains(cell))
+			{
+				if (former == this && _list.IndexOf(cell) < nIndex)
+				{
+					nIndex--;
+				}
+				former.Remove(cell);
+			}
+			_list.Insert(nIndex, cell);
+			GfxEdControl control = Control;
+			cell.SetOwner(control, _owner);
+			if (control != null)
+			{
+				control.OnCellAdded(cell);
+			}
+		}
+
+		/// <summary>
+		/// Removes a cell (with its children); does nothing if it is not in this list.
+		/// </summary>
+		public void Remove(GfxCell cell)
+		{
+			int nIndex = _list.IndexOf(cell);
+			if (nIndex >= 0)
+			{
+				RemoveAt(nIndex);
+			}
+		}
+
+		/// <summary>
+		/// Removes the cell at the given index (with its children).
+		/// </summary>
+		public void RemoveAt(int nIndex)
+		{
+			GfxCell cell = _list[nIndex];
+			GfxEdControl control = Control;
+			if (control != null)
+			{
+				control.OnCellRemoving(cell);
+			}
+			_list.RemoveAt(nIndex);
+			cell.SetOwner(null, null);
+			if (control != null)
+			{
+				control.OnCellRemoved(cell);
+			}
+		}
+
+		/// <summary>
+		/// Removes all cells.
+		/// </summary>
+		public void Clear()
+		{
+			for (int i = _list.Count - 1; i >= 0; i--)
+			{
+				RemoveAt(i);
+			}
+		}
+
+		/// <summary>
+		/// Index of the cell in this list, or -1.
+		/// </summary>
+		public int IndexOf(GfxCell cell)
+		{
+			return _list.IndexOf(cell);
+		}
+
+		/// <summary>
+		/// Enumerates the cells in paint order.
+		/// </summary>
+		public IEnumerator<GfxCell> GetEnumerator()
+		{
+			return _list.GetEnumerator();
+		}
+
+		IEnumerator IEnumerable.GetEnumerator()
+		{
+			return _list.GetEnumerator();
+		}
+	}
+}

@@ -1,0 +1,48 @@
+// Stand-in for the absent host framework: the framework's string builder.
+using System.Text;
+
+namespace PELTELOR.ElreVia.Utilities
+{
+	/// <summary>
+	/// Builds a string piece by piece.
+	/// </summary>
+	public class LStringBuilder
+	{
+		private StringBuilder _sb = new StringBuilder();
+
+		/// <summary>
+		/// Appends the text of a value.
+		/// </summary>
+		public LStringBuilder Append(object value)
+		{
+			_sb.Append(value);
+			return this;
+		}
+
+		/// <summary>
+		/// Appends a formatted text.
+		/// </summary>
+		public LStringBuilder AppendFormat(string stFormat, params object[] args)
+		{
+			_sb.AppendFormat(stFormat, args);
+			return this;
+		}
+
+		/// <summary>
+		/// The length of the text so far.
+		/// </summary>
+		public int Length
+		{
+			get { return _sb.Length; }
+			set { _sb.Length = value; }
+		}
+
+		/// <summary>
+		/// The text built.
+		/// </summary>
+		public override string ToString()
+		{
+			return _sb.ToString();
+		}
+	}
+}

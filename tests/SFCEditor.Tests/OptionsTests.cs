@@ -1,0 +1,120 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Core.Options;
+using PELTELOR.ElreVia.Frame;
+using Xunit;
+
+namespace PELTELOR.ElreVia.SFCEditor.Tests
+{
+	/// <summary>
+	/// J13: the options page, reached as the frame's Tools > Options dialog reaches it.
+	/// </summary>
+	public class OptionsTests
+	{
+		private static IOptionKey StoredKey()
+		{
+			// A new storage reads the option file, as the frame does after a restart.
+			return new OptionStorage.OptionStorage().GetRootKey(OptionRoot.Engine).CreateSubKey(OptionsHelper.SUB_KEY);
+		}
+
+		private static OptionControl Page(OptionsDialog dialog)
+		{
+			return (OptionControl)dialog.PageControls.Single(c => c is OptionControl);
+		}
+
+		private static TreeTableViewNode FindRow(TreeTableViewNode[] rows, Func<AbstractShowPropertyNode, bool> match, TreeTableView view)
+		{
+			foreach (TreeTableViewNode row in rows)
+			{
+				if (match((AbstractShowPropertyNode)view.GetModelNode(row)))
+					return row;
+				TreeTableViewNode found = FindRow(row.Nodes.ToArray(), match, view);
+				if (found != null)
+					return found;
+			}
+			return null;
+		}
+
+		private static void Toggle(TreeTableViewNode row, int nColumn)
+		{
+			// As the view does on a click: the column's editor makes the new value, the node takes it.
+			bool bComplete = false;
+			Control editControl = MyCheckBoxTreeTableViewEditor.CheckBox.BeginEdit(row, nColumn, '\0', ref bComplete);
+			row.View.GetModelNode(row).SetValue(nColumn, MyCheckBoxTreeTableViewEditor.CheckBox.AcceptEdit(row, editControl));
+		}
+
+		[Fact]
+		public void SavedValuesAreShownAgainAndKeptAcrossARestart()
+		{
+			FrameHost host = TestEnvironment.Start();
+			Guid guidStepName = Common.GUID_ATTRIBUTE_NAME;
+			using (OptionsDialog dialog = new OptionsDialog(host.CreateOptionEditors()))
+			{
+				OptionControl page = Page(dialog);
+				TestEnvironment.Find<NumericUpDown>(page, "_stepWidthNumeric").Value = 9;
+				TestEnvironment.Find<NumericUpDown>(page, "_stepHeightNumeric").Value = 3;
+				TestEnvironment.Find<NumericUpDown>(page, "_qualifierWidthNumeric").Value = 4;
+				TestEnvironment.Find<CheckBox>(page, "_stepTimeCheckBox").Checked = false;
+				TestEnvironment.Find<ComboBox>(page, "_comboBoxDefaultInsertionMethod").SelectedIndex = 1;
+				TreeTableView view = TestEnvironment.Find<TreeTableView>(page, "_showPropertiesTreeTableView");
+				TreeTableViewNode stepName = FindRow(view.Nodes.ToArray(), n => n is AttributeNode && n.Class == "Step" && (string)((MyIconLabelTreeTableViewCellData)n.GetValue(0)).Label == "Name", view);
+				Toggle(stepName, ShowPropertiesTreeModel.COLIDX_SHOWVALUE);
+				Toggle(stepName, ShowPropertiesTreeModel.COLIDX_SHOWNAME);
+				Assert.True(dialog.Accept());
+			}
+			TextOptionsHelper.Font = "Courier New";
+			TextOptionsHelper.FontSize = 11.5f;
+
+			Assert.Equal(9, OptionsHelper.StepWidth);
+			Assert.Equal(3, OptionsHelper.StepHeight);
+			Assert.Equal(4, OptionsHelper.QualifierWidth);
+			Assert.False(OptionsHelper.ShowOnlineStepTime);
+			Assert.Equal(1, OptionsHelper.StepActionsDefaultInsertionMethod);
+			Assert.True(OptionsHelper.GetShowPropertyValue("Step", guidStepName));
+			Assert.True(OptionsHelper.GetShowPropertyName("Step", guidStepName));
+
+			using (OptionsDialog dialog = new OptionsDialog(host.CreateOptionEditors()))
+			{
+				OptionControl page = Page(dialog);
+				Assert.Equal(9, TestEnvironment.Find<NumericUpDown>(page, "_stepWidthNumeric").Value);
+				Assert.Equal(1, TestEnvironment.Find<ComboBox>(page, "_comboBoxDefaultInsertionMethod").SelectedIndex);
+				Assert.False(TestEnvironment.Find<CheckBox>(page, "_stepTimeCheckBox").Checked);
+			}
+
+			IOptionKey stored = StoredKey();
+			Assert.Equal(9, stored["StepWidth"]);
+			Assert.Equal(false, stored["Show.Online.StepTime"]);
+			Assert.Equal("Courier New", stored["Font"]);
+			Assert.Equal(11.5f, stored["FontSize"]);
+		}
+
+		[Fact]
+		public void TreeChangesWaitForOkAndNameNeedsValue()
+		{
+			FrameHost host = TestEnvironment.Start();
+			Guid guidComment = Common.GUID_ATTRIBUTE_COMMENT;
+			using (OptionsDialog dialog = new OptionsDialog(host.CreateOptionEditors()))
+			{
+				TreeTableView view = TestEnvironment.Find<TreeTableView>(Page(dialog), "_showPropertiesTreeTableView");
+				TreeTableViewNode comment = FindRow(view.Nodes.ToArray(), n => n is AttributeNode && n.Class == "Transition" && (string)((MyIconLabelTreeTableViewCellData)n.GetValue(0)).Label == "Comment", view);
+				bool bComplete = false;
+				Assert.Null(MyCheckBoxTreeTableViewEditor.CheckBox.BeginEdit(comment, ShowPropertiesTreeModel.COLIDX_SHOWNAME, '\0', ref bComplete));
+				Toggle(comment, ShowPropertiesTreeModel.COLIDX_SHOWVALUE);
+				Assert.False(OptionsHelper.GetShowPropertyValue("Transition", guidComment));
+			}
+			Assert.False(OptionsHelper.GetShowPropertyValue("Transition", guidComment));
+		}
+
+		[Fact]
+		public void InsertionMethodIsCappedAtTheLargestMethod()
+		{
+			TestEnvironment.Start();
+			int nOld = OptionsHelper.StepActionsDefaultInsertionMethod;
+			OptionsHelper.StepActionsDefaultInsertionMethod = 7;
+			Assert.Equal((int)StepActionsInsertionMethod.InCallDefaultQualifier, OptionsHelper.StepActionsDefaultInsertionMethod);
+			OptionsHelper.StepActionsDefaultInsertionMethod = nOld;
+		}
+	}
+}
