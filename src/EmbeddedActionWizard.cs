@@ -92,7 +92,7 @@ namespace PELTELOR.ElreVia.SFCEditor
             if (_languageComboBox.SelectedItem == null)
             {
                 // the user has not selected a language yet
-                stMessage = SFCEditor.APEnvironment.Engine.ResourceManager.GetString(typeof(SFCEditor.Strings), "NoLanguageSelected");
+                stMessage = APEnvironment.Engine.ResourceManager.GetString(typeof(Strings), "NoLanguageSelected");
                 failedControl = _languageComboBox;
                 return false;
             }

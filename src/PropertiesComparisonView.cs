@@ -193,20 +193,18 @@ namespace PELTELOR.ElreVia.SFCEditor
 			{
 				if (diffItem.DiffState != DiffState.Unchanged)
 				{
-					// Both sides must be attributes, even for added or deleted rows, because both
-					// values are read below. In release builds the asserts are gone and a
-					// non-attribute fails with a NullReferenceException.
-					Debug.Assert(diffItem.LeftItem is ISFCAttribute);
-					Debug.Assert(diffItem.RightItem is ISFCAttribute);
+					// An added or deleted row holds an attribute on one side only; the other
+					// side's value is shown empty.
+					Debug.Assert(diffItem.LeftItem is ISFCAttribute || diffItem.RightItem is ISFCAttribute);
 
 					ISFCAttribute attrLeft = diffItem.LeftItem as ISFCAttribute;
 					ISFCAttribute attrRight = diffItem.RightItem as ISFCAttribute;
 
-					// The row title always comes from the left object's description of the left
+					// The row title always comes from the left object's description of the
 					// attribute's id.
 					AttributeDiffNode node = new AttributeDiffNode(diffItem,
-						sfcImplObjLeft.GetAttributeDescription(attrLeft.AttributeId).Title,
-						attrLeft.Value.Value, attrRight.Value.Value);
+						sfcImplObjLeft.GetAttributeDescription((attrLeft ?? attrRight).AttributeId).Title,
+						(attrLeft != null) ? attrLeft.Value.Value : string.Empty, (attrRight != null) ? attrRight.Value.Value : string.Empty);
 
 					UnderlyingModel.AddRootNode(node);
 				}

@@ -148,13 +148,13 @@ namespace PELTELOR.ElreVia.SFCEditor
 				{
 					// Alternative Up goes to the enclosing element; with none, it falls back to
 					// the predecessor like plain Up.
-					ISFCElement parent = SFCCell.FindParent(Item);
+					ISFCElement parent = FindParent(Item);
 					if (parent != null)
 						return Adapter.GetCell(parent.Id, 0);
 					else
 					{
 						bool bAlternative2 = false;
-						ISFCElement predecessor = SFCCell.FindPredecessor(Item, out bAlternative2);
+						ISFCElement predecessor = FindPredecessor(Item, out bAlternative2);
 						if (predecessor != null)
 							return Adapter.GetCell(predecessor.Id, bAlternative2 ? 1 : 0);
 					}
@@ -162,7 +162,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 				else
 				{
 					bool bAlternative2 = false;
-					ISFCElement predecessor = SFCCell.FindPredecessor(Item, out bAlternative2);
+					ISFCElement predecessor = FindPredecessor(Item, out bAlternative2);
 					if (predecessor != null)
 						return Adapter.GetCell(predecessor.Id, bAlternative2 ? 1 : 0);
 				}
@@ -497,7 +497,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 
 		public bool Contains(Pos position, Point p, out Rectangle r)
 		{
-			ISFCElement element = Item;
+			ISFCElement element = Item as ISFCElement;
 			r = new Rectangle();
 			Rectangle rect = AbsoluteBounds;
 			int x, y;

@@ -831,7 +831,7 @@ namespace PELTELOR.ElreVia.SFCEditor
                     // The flag is reset so that a value from the alternative path does not change
                     // which sub-cell the successor lookup picks.
                     bFirstCell = false;
-                    ISFCElement successor = FindSuccessor(item, out bFirstCell);
+                    ISFCElement successor = item != null ? FindSuccessor(item, out bFirstCell) : null;
                     if (successor != null)
                         return Adapter.GetCell(successor.Id, bFirstCell ? 0 : 1);
                     break;

@@ -408,11 +408,11 @@ namespace PELTELOR.ElreVia.SFCEditor
                 {
                     // Once a difference is found going backwards, the search continues back to the
                     // start of its contiguous run, and that start is selected. For example, with
-                    // states known at 3..5 and Unknown at 2, going back from 8 selects 3. This
-                    // inner walk does not apply IgnoreItem.
+                    // states known at 3..5 and Unknown at 2, going back from 8 selects 3. An
+                    // ignored item ends the run as well.
                     while (i >= 0)
                     {
-                        if (_sfcDiff.GetDiffState(i) == DiffState.Unknown)
+                        if (_sfcDiff.GetDiffState(i) == DiffState.Unknown || IgnoreItem(i))
                         {
                             break;
                         }
@@ -628,7 +628,14 @@ namespace PELTELOR.ElreVia.SFCEditor
             {
                 _leftSFCViewer.ZoomMacro(e.Id, e.Out);
             }
+            // Redraw rebuilds the cells; the macro selected on the way out is selected again.
+            int nSelected = e.Out ? (sender as SFCViewer).SelectedElement : -1;
             this.Redraw();
+            if (nSelected != -1)
+            {
+                _leftSFCViewer.SelectedElement = nSelected;
+                _rightSFCViewer.SelectedElement = nSelected;
+            }
         }
 
 
@@ -651,6 +658,11 @@ namespace PELTELOR.ElreVia.SFCEditor
             }
             set 
             { 
+                _leftSFCViewer.SelectedElement = value;
+                _rightSFCViewer.SelectedElement = value;
+                // The selection may have shown another macro level, which is only measured; it is
+                // aligned and marked anew, and that rebuilds the cells, so the selection is made again.
+                this.Redraw();
                 _leftSFCViewer.SelectedElement = value;
                 _rightSFCViewer.SelectedElement = value;
             }
@@ -742,7 +754,7 @@ namespace PELTELOR.ElreVia.SFCEditor
         /// <param name="bRecursive">do not set parents and subelements</param>
         private void SetAcceptState(int nVirtualElement, AcceptState acceptState, bool bRecursive)
         {
-            // The right viewer holds the virtual right object; parents of added elements are
+            // The right viewer holds the virtual right object; parents of deleted elements are
             // looked up there.
             var rightViewerObj = _rightSFCViewer.SFCImplementationObject;
             this._sfcDiff.SetAcceptState(nVirtualElement, acceptState);
@@ -762,12 +774,12 @@ namespace PELTELOR.ElreVia.SFCEditor
 
                 DiffState evState = item.DiffState;
 
-                // Accepting an added element does two things: it accepts its children (unless
-                // bRecursive is set), and it walks up to the enclosing element and accepts that
-                // too if it is itself Added. The recursive call passes bRecursive = true, so
+                // Accepting a deleted element (one only the right side holds) does two things: it
+                // accepts its children (unless bRecursive is set), and it walks up to the enclosing
+                // element and accepts that too if it is itself Deleted. The recursive call passes bRecursive = true, so
                 // ancestors are accepted without their other children. The walk ends at a segment
                 // whose parent is IDVOID, the top level.
-                if ((evState == DiffState.Added) && (acceptState == AcceptState.Accept))
+                if ((evState == DiffState.Deleted) && (acceptState == AcceptState.Accept))
                 {
                     if (!bRecursive)
                     {
@@ -797,12 +809,12 @@ namespace PELTELOR.ElreVia.SFCEditor
 
                     int nParentDiffIndex = this._sfcDiff.GetRightDiffIndex(parent.Id, true);
                     Debug.Assert(nParentDiffIndex != -1);
-                    if (this._sfcDiff.GetDiffItem(nParentDiffIndex).DiffState == DiffState.Added)
+                    if (this._sfcDiff.GetDiffItem(nParentDiffIndex).DiffState == DiffState.Deleted)
                     {
                         SetAcceptState(nParentDiffIndex, AcceptState.Accept, true);
                     }
                 }
-                else if ((evState == DiffState.Deleted) && (acceptState == AcceptState.Accept))
+                else if ((evState == DiffState.Added) && (acceptState == AcceptState.Accept))
                 {
                     if (!bRecursive)
                     {
@@ -832,7 +844,7 @@ namespace PELTELOR.ElreVia.SFCEditor
             if (sfcElement is ISFCStep)
             {
                 ISFCStep sfcStep = sfcElement as ISFCStep;
-                if (diffState == DiffState.Deleted)
+                if (diffState == DiffState.Added)
                 {
                     iRefIndex = this._sfcDiff.GetLeftDiffIndex(sfcStep.Id, true);
                 }
@@ -842,6 +854,7 @@ namespace PELTELOR.ElreVia.SFCEditor
                 }
                 Debug.Assert(iRefIndex != -1);
                 this.SetAcceptState(iRefIndex, AcceptState.Accept);
+                iLastIndex = iRefIndex;
                 for (int i = 0; i < sfcStep.ActionCount; i++)
                 {
                     iLastIndex = this.ApplyAcceptForSubelements(sfcStep.GetActionAssociation(i), diffState);
@@ -850,7 +863,7 @@ namespace PELTELOR.ElreVia.SFCEditor
             else if (sfcElement is ISFCMacro)
             {
                 ISFCMacro sfcMacro = sfcElement as ISFCMacro;
-                if (diffState == DiffState.Deleted)
+                if (diffState == DiffState.Added)
                 {
                     iRefIndex = this._sfcDiff.GetLeftDiffIndex(sfcMacro.Id, true);
                 }
@@ -874,7 +887,7 @@ namespace PELTELOR.ElreVia.SFCEditor
             else if (sfcElement is ISFCBranch)
             {
                 ISFCBranch sfcBranch = sfcElement as ISFCBranch;
-                if (diffState == DiffState.Deleted)
+                if (diffState == DiffState.Added)
                 {
                     iRefIndex = this._sfcDiff.GetLeftDiffIndex(sfcBranch.Id, true);
                 }
@@ -884,12 +897,18 @@ namespace PELTELOR.ElreVia.SFCEditor
                 }
                 Debug.Assert(iRefIndex != -1);
                 this.SetAcceptState(iRefIndex, AcceptState.Accept);
+                iLastIndex = iRefIndex;
                 for (int i = 0; i < sfcBranch.Count; i++)
                 {
-                    iLastIndex = this.ApplyAcceptForSubelements(sfcBranch.GetSegment(i), diffState);
+                    // Each segment's elements lie between its start and end tag rows, which are
+                    // accepted with them; an empty segment records no inner index.
+                    this.SetAcceptState(++iLastIndex, AcceptState.Accept);
+                    int iSegmentLastIndex = this.ApplyAcceptForSubelements(sfcBranch.GetSegment(i), diffState);
+                    iLastIndex = (iSegmentLastIndex == 0) ? iLastIndex : iSegmentLastIndex;
+                    this.SetAcceptState(++iLastIndex, AcceptState.Accept);
                 }
-                // The element after the last segment's last index closes the branch and is
-                // accepted with it.
+                // The element after the last segment's end tag closes the branch and is accepted
+                // with it.
                 this.SetAcceptState(++iLastIndex, AcceptState.Accept);
             }
             else if (sfcElement is ISFCSegment)
@@ -902,7 +921,7 @@ namespace PELTELOR.ElreVia.SFCEditor
             }
             else // transition or paralle connection
             {
-                if (diffState == DiffState.Deleted)
+                if (diffState == DiffState.Added)
                 {
                     iRefIndex = this._sfcDiff.GetLeftDiffIndex(sfcElement.Id, true);
                 }
@@ -1140,6 +1159,12 @@ namespace PELTELOR.ElreVia.SFCEditor
                 if (dfState != DiffState.Unknown)
                 {
                     IDiffItem evElem = _sfcDiff.DiffItems[i];
+                    // End and segment tags have no cell of their own to select.
+                    if (evElem.LeftItem is SFCTag && ((SFCTag)evElem.LeftItem).TagType != SFCTagType.MacroStart
+                        && ((SFCTag)evElem.LeftItem).TagType != SFCTagType.BranchStart)
+                    {
+                        return true;
+                    }
                     if (dfState == DiffState.Changed &&
                         evElem.LeftItem is SFCTag)
                     {

@@ -127,14 +127,14 @@ namespace PELTELOR.ElreVia.SFCEditor
 				{
 					if (bAlternative)
 					{
-						ISFCElement parent = SFCCell.FindParent(Item);
+						ISFCElement parent = FindParent(Item);
 						if (parent != null)
 							return Adapter.GetCell(parent.Id, 0);
 					}
 					else
 					{
 						bool bAlternative2 = false;
-						ISFCElement predecessor = SFCCell.FindPredecessor(Item, out bAlternative2);
+						ISFCElement predecessor = FindPredecessor(Item, out bAlternative2);
 						if (predecessor != null)
 							return Adapter.GetCell(predecessor.Id, bAlternative2 ? 1 : 0);
 					}
@@ -143,12 +143,12 @@ namespace PELTELOR.ElreVia.SFCEditor
 				{
 					if (bAlternative)
 					{
-						ISFCElement parent = SFCCell.FindParent(Item);
+						ISFCElement parent = FindParent(Item);
 						if (parent != null)
 						{
 							// Alternative Down leaves the enclosing element and moves to its
 							// successor; plain Down moves to the name cell.
-							ISFCElement Succ = SFCCell.FindSuccessor((ISFCItem)parent);
+							ISFCElement Succ = FindSuccessor((ISFCItem)parent);
 							if (Succ != null)
 								return Adapter.GetCell(Succ.Id, 0);
 						}
@@ -420,7 +420,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 
 		public bool Contains(Pos position, Point p, out Rectangle r)
 		{
-			ISFCElement element = Item;
+			ISFCElement element = Item as ISFCElement;
 			r = new Rectangle();
 			Rectangle rect = AbsoluteBounds;
 			int x, y;

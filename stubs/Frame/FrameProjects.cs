@@ -5,11 +5,13 @@ using System.IO;
 using PELTELOR.ElreVia.ActionObject;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Options;
 using PELTELOR.ElreVia.ImplementationObject;
 using PELTELOR.ElreVia.POUObject;
 using PELTELOR.ElreVia.SFCObject;
 using PELTELOR.ElreVia.TransitionObject;
 using PELTELOR.ElreVia.VarDeclObject;
+using CM = PELTELOR.ElreVia.Core.ComponentModel.ComponentModel;
 
 namespace PELTELOR.ElreVia.Frame
 {
@@ -57,7 +59,7 @@ namespace PELTELOR.ElreVia.Frame
 	/// A project open in the frame: its handle in the object manager, its file and the objects
 	/// selected in its tree.
 	/// </summary>
-	public class FrameProject : IProject
+	public class FrameProject : IProject2
 	{
 		private int _nHandle;
 
@@ -96,6 +98,14 @@ namespace PELTELOR.ElreVia.Frame
 		/// The objects selected in the project tree.
 		/// </summary>
 		public ISVNode[] SelectedSVNodes { get; set; }
+
+		/// <summary>
+		/// The key of the options kept with the project.
+		/// </summary>
+		public IOptionKey GetProjectOptionsRootKey()
+		{
+			return CM.Singleton.GetSharedInstance<IOptionStorage>(null).GetRootKey(OptionRoot.Project);
+		}
 
 		/// <summary>
 		/// Makes the project a new project starts with: an SFC POU with a few variables and the

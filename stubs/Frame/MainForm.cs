@@ -27,6 +27,7 @@ namespace PELTELOR.ElreVia.Frame
 		private SplitContainer _splitRight = new SplitContainer();
 		private TabControl _editorTabs = new TabControl();
 		private NavigatorView _navigator;
+		private FrameEditors _editors;
 
 		/// <summary>
 		/// Builds the window for the host and opens the project file, or a new project where it is null.
@@ -39,6 +40,8 @@ namespace PELTELOR.ElreVia.Frame
 
 			_navigator = new NavigatorView(_projects, _host.ObjectManager, _host.HiddenObjectAdorners, _host.Commands);
 			_navigator.Dock = DockStyle.Fill;
+			_navigator.OpenObject += delegate(object sender, ObjectEventArgs e) { _editors.Open(e.ProjectHandle, e.ObjectGuid); };
+			_editors = new FrameEditors(_host, _editorTabs);
 			_splitMain.Dock = DockStyle.Fill;
 			_splitMain.Panel1.Controls.Add(_navigator);
 			_splitCenter.Dock = DockStyle.Fill;
@@ -56,6 +59,7 @@ namespace PELTELOR.ElreVia.Frame
 
 			_host.Engine.Frame = this;
 			_host.Engine.Projects = _projects;
+			_host.Engine.EditorManager = _editors;
 			CM.Singleton.FrameForm = this;
 			OpenProject(stProjectFile);
 			Load += delegate
@@ -72,6 +76,14 @@ namespace PELTELOR.ElreVia.Frame
 		public NavigatorView Navigator
 		{
 			get { return _navigator; }
+		}
+
+		/// <summary>
+		/// The open editors.
+		/// </summary>
+		public FrameEditors Editors
+		{
+			get { return _editors; }
 		}
 
 		/// <summary>
@@ -162,7 +174,7 @@ namespace PELTELOR.ElreVia.Frame
 				om.FinishLoadProject(nHandle);
 			foreach (IProject old in _projects.Projects)
 			{
-				CloseEditors(old.Handle);
+				_editors.CloseAll(old.Handle);
 				_projects.Remove((FrameProject)old);
 				om.CloseProject(old.Handle);
 			}
@@ -201,6 +213,7 @@ namespace PELTELOR.ElreVia.Frame
 					stPath = dialog.FileName;
 				}
 			}
+			_editors.SaveAll();
 			_host.ObjectManager.SaveProject(project.Handle, stPath);
 			project.FilePath = stPath;
 			_navigator.Refill();
@@ -211,10 +224,6 @@ namespace PELTELOR.ElreVia.Frame
 		{
 			FrameProject project = _projects.PrimaryProject as FrameProject;
 			Text = (project == null ? string.Empty : project.Id + " - ") + "SFC Editor";
-		}
-
-		private void CloseEditors(int nProjectHandle)
-		{
 		}
 
 		#endregion
@@ -239,11 +248,7 @@ namespace PELTELOR.ElreVia.Frame
 		{
 			List<IView> views = new List<IView>();
 			views.Add(_navigator);
-			foreach (TabPage page in _editorTabs.TabPages)
-			{
-				if (page.Tag is IView)
-					views.Add((IView)page.Tag);
-			}
+			views.AddRange(_editors.Views);
 			return views.ToArray();
 		}
 

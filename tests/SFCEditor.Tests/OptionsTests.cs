@@ -49,7 +49,7 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 		public void SavedValuesAreShownAgainAndKeptAcrossARestart()
 		{
 			FrameHost host = TestEnvironment.Start();
-			Guid guidStepName = Common.GUID_ATTRIBUTE_NAME;
+			Guid guidStepComment = Common.GUID_ATTRIBUTE_COMMENT;
 			using (OptionsDialog dialog = new OptionsDialog(host.CreateOptionEditors()))
 			{
 				OptionControl page = Page(dialog);
@@ -59,9 +59,9 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 				TestEnvironment.Find<CheckBox>(page, "_stepTimeCheckBox").Checked = false;
 				TestEnvironment.Find<ComboBox>(page, "_comboBoxDefaultInsertionMethod").SelectedIndex = 1;
 				TreeTableView view = TestEnvironment.Find<TreeTableView>(page, "_showPropertiesTreeTableView");
-				TreeTableViewNode stepName = FindRow(view.Nodes.ToArray(), n => n is AttributeNode && n.Class == "Step" && (string)((MyIconLabelTreeTableViewCellData)n.GetValue(0)).Label == "Name", view);
-				Toggle(stepName, ShowPropertiesTreeModel.COLIDX_SHOWVALUE);
-				Toggle(stepName, ShowPropertiesTreeModel.COLIDX_SHOWNAME);
+				TreeTableViewNode stepComment = FindRow(view.Nodes.ToArray(), n => n is AttributeNode && n.Class == "Step" && (string)((MyIconLabelTreeTableViewCellData)n.GetValue(0)).Label == "Comment", view);
+				Toggle(stepComment, ShowPropertiesTreeModel.COLIDX_SHOWVALUE);
+				Toggle(stepComment, ShowPropertiesTreeModel.COLIDX_SHOWNAME);
 				Assert.True(dialog.Accept());
 			}
 			TextOptionsHelper.Font = "Courier New";
@@ -72,8 +72,8 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 			Assert.Equal(4, OptionsHelper.QualifierWidth);
 			Assert.False(OptionsHelper.ShowOnlineStepTime);
 			Assert.Equal(1, OptionsHelper.StepActionsDefaultInsertionMethod);
-			Assert.True(OptionsHelper.GetShowPropertyValue("Step", guidStepName));
-			Assert.True(OptionsHelper.GetShowPropertyName("Step", guidStepName));
+			Assert.True(OptionsHelper.GetShowPropertyValue("Step", guidStepComment));
+			Assert.True(OptionsHelper.GetShowPropertyName("Step", guidStepComment));
 
 			using (OptionsDialog dialog = new OptionsDialog(host.CreateOptionEditors()))
 			{
@@ -94,17 +94,17 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 		public void TreeChangesWaitForOkAndNameNeedsValue()
 		{
 			FrameHost host = TestEnvironment.Start();
-			Guid guidComment = Common.GUID_ATTRIBUTE_COMMENT;
+			Guid guidMinTime = Common.GUID_ATTRIBUTE_MINTIME;
 			using (OptionsDialog dialog = new OptionsDialog(host.CreateOptionEditors()))
 			{
 				TreeTableView view = TestEnvironment.Find<TreeTableView>(Page(dialog), "_showPropertiesTreeTableView");
-				TreeTableViewNode comment = FindRow(view.Nodes.ToArray(), n => n is AttributeNode && n.Class == "Transition" && (string)((MyIconLabelTreeTableViewCellData)n.GetValue(0)).Label == "Comment", view);
+				TreeTableViewNode minTime = FindRow(view.Nodes.ToArray(), n => n is AttributeNode && n.Class == "Step" && (string)((MyIconLabelTreeTableViewCellData)n.GetValue(0)).Label == "Minimal time", view);
 				bool bComplete = false;
-				Assert.Null(MyCheckBoxTreeTableViewEditor.CheckBox.BeginEdit(comment, ShowPropertiesTreeModel.COLIDX_SHOWNAME, '\0', ref bComplete));
-				Toggle(comment, ShowPropertiesTreeModel.COLIDX_SHOWVALUE);
-				Assert.False(OptionsHelper.GetShowPropertyValue("Transition", guidComment));
+				Assert.Null(MyCheckBoxTreeTableViewEditor.CheckBox.BeginEdit(minTime, ShowPropertiesTreeModel.COLIDX_SHOWNAME, '\0', ref bComplete));
+				Toggle(minTime, ShowPropertiesTreeModel.COLIDX_SHOWVALUE);
+				Assert.False(OptionsHelper.GetShowPropertyValue("Step", guidMinTime));
 			}
-			Assert.False(OptionsHelper.GetShowPropertyValue("Transition", guidComment));
+			Assert.False(OptionsHelper.GetShowPropertyValue("Step", guidMinTime));
 		}
 
 		[Fact]

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Options;
 using PELTELOR.ElreVia.Core.Resources;
 using PELTELOR.ElreVia.Core.Views;
 
@@ -93,9 +94,25 @@ namespace PELTELOR.ElreVia.Core
 		int Handle { get; }
 
 		/// <summary>
+		/// The project's name.
+		/// </summary>
+		string Id { get; }
+
+		/// <summary>
 		/// The objects selected in the project tree.
 		/// </summary>
 		ISVNode[] SelectedSVNodes { get; }
+	}
+
+	/// <summary>
+	/// A project that keeps options of its own.
+	/// </summary>
+	public interface IProject2 : IProject
+	{
+		/// <summary>
+		/// The key of the project's options.
+		/// </summary>
+		IOptionKey GetProjectOptionsRootKey();
 	}
 
 	/// <summary>
@@ -162,6 +179,11 @@ namespace PELTELOR.ElreVia.Core
 	/// </summary>
 	public interface IMessageServiceWithKeys2 : IMessageServiceWithKeys
 	{
+		/// <summary>
+		/// Asks the user with the caller's control shown below the message, whose parts the caller
+		/// reads afterwards, and gives the answer; the key names the question.
+		/// </summary>
+		PromptResult Prompt(string stMessage, PromptChoice choice, PromptResult defaultResult, string stKey, ICustomControlProvider customControl);
 	}
 
 	/// <summary>

@@ -91,6 +91,12 @@ namespace PELTELOR.ElreVia.OptionStorage
 			return key;
 		}
 
+		public IOptionKey OpenSubKey(string stName)
+		{
+			OptionKey key;
+			return _subKeys.TryGetValue(stName, out key) ? key : null;
+		}
+
 		public void DeleteSubKey(string stName)
 		{
 			if (_subKeys.Remove(stName))

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.InputAssistant;
 using PELTELOR.ElreVia.Utilities;
 
 namespace PELTELOR.ElreVia.SFCObject
@@ -9,7 +10,7 @@ namespace PELTELOR.ElreVia.SFCObject
 	/// <summary>
 	/// Base of the chart elements: id, attributes, and the chart it belongs to (not stored, not cloned).
 	/// </summary>
-	public abstract class SFCElement : SFCItem, ISFCElement
+	public abstract class SFCElement : SFCItem, ISFCElement2
 	{
 		[DefaultSerialization("Attributes"), DefaultDuplication(DuplicationMethod.Deep)]
 		private LList<SFCAttribute> _attributes = new LList<SFCAttribute>();
@@ -89,6 +90,18 @@ namespace PELTELOR.ElreVia.SFCObject
 		/// Calls the visitor's method for this element.
 		/// </summary>
 		public abstract void Accept(ISFCElementVisitor visitor);
+
+		/// <summary>
+		/// The input assistant categories that fit an attribute of this element (the element itself stands for its
+		/// name), or null where none fit.
+		/// </summary>
+		public IInputAssistantCategory[] GetInputAssistantCategories(ISFCItem item)
+		{
+			ISFCAttribute attribute = item as ISFCAttribute;
+			if (attribute == null && (item == null || item.Id != Id))
+				return null;
+			return SFCInputAssistantCategories.Get(this, attribute != null ? attribute.AttributeId : SFCAttributeCatalog.NAME);
+		}
 
 		/// <summary>
 		/// A deep copy with the same ids, outside any chart and without event handlers.

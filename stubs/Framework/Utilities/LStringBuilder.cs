@@ -20,6 +20,15 @@ namespace PELTELOR.ElreVia.Utilities
 		}
 
 		/// <summary>
+		/// Appends a character.
+		/// </summary>
+		public LStringBuilder Append(char c)
+		{
+			_sb.Append(c);
+			return this;
+		}
+
+		/// <summary>
 		/// Appends a formatted text.
 		/// </summary>
 		public LStringBuilder AppendFormat(string stFormat, params object[] args)
@@ -35,6 +44,24 @@ namespace PELTELOR.ElreVia.Utilities
 		{
 			get { return _sb.Length; }
 			set { _sb.Length = value; }
+		}
+
+		/// <summary>
+		/// The character at the index.
+		/// </summary>
+		public char this[int nIndex]
+		{
+			get { return _sb[nIndex]; }
+			set { _sb[nIndex] = value; }
+		}
+
+		/// <summary>
+		/// Inserts a text at the index.
+		/// </summary>
+		public LStringBuilder Insert(int nIndex, string st)
+		{
+			_sb.Insert(nIndex, st);
+			return this;
 		}
 
 		/// <summary>

@@ -93,6 +93,15 @@ namespace PELTELOR.ElreVia.SFCEditor
             this._headerPanel.Dock = DockStyle.Fill;
             this.Controls.Clear();
             this.Controls.Add(this._headerPanel);
+            // A double click on the macro path bar, or Backspace, steps out of a macro.
+            foreach (Control control in this._headerPanel.Controls)
+            {
+                if (control != this._gfxEdControl)
+                {
+                    control.DoubleClick += delegate { this.ZoomMacro(true); };
+                }
+            }
+            this._gfxEdControl.KeyDown += delegate(object sender, KeyEventArgs e) { if (e.KeyData == Keys.Back) this.ZoomMacro(true); };
 
             _adapter = new SFCGfxAdapter(_gfxEdControl, false);
 
@@ -540,7 +549,7 @@ namespace PELTELOR.ElreVia.SFCEditor
             }
             set
             {
-                // -1 clears the selection. Other values are mapped through this side's virtual
+                // -1 clears the selection. Other values are mapped through the row's virtual
                 // element to a real element id, and nothing happens if that mapping fails.
                 if (value == -1)
                 {
@@ -550,9 +559,11 @@ namespace PELTELOR.ElreVia.SFCEditor
                 {
                     ISFCElement sfcElem = null;
                     long id = -1;
+                    // A tag stands for its macro or branch; where this side has no element, the
+                    // other side's element is shown as a placeholder.
                     if (_bLeft)
                     {
-                        sfcElem = _sfcDiff.GetVirtualLeftSFCElement(value);
+                        sfcElem = Untag(_sfcDiff.GetVirtualLeftSFCElement(value)) ?? Untag(_sfcDiff.GetVirtualRightSFCElement(value));
                         if (sfcElem != null)
                         {
                             id = _sfcDiff.GetLeftElementId(sfcElem.Id);
@@ -560,7 +571,7 @@ namespace PELTELOR.ElreVia.SFCEditor
                     }
                     else
                     {
-                        sfcElem = _sfcDiff.GetVirtualRightSFCElement(value);
+                        sfcElem = Untag(_sfcDiff.GetVirtualRightSFCElement(value)) ?? Untag(_sfcDiff.GetVirtualLeftSFCElement(value));
                         if (sfcElem != null)
                         {
                             id = _sfcDiff.GetRightElementId(sfcElem.Id);
@@ -572,6 +583,11 @@ namespace PELTELOR.ElreVia.SFCEditor
                     }
                 }
             }
+        }
+
+        private static ISFCElement Untag(ISFCElement sfcElem)
+        {
+            return (sfcElem is SFCTag) ? (sfcElem as SFCTag).Element : sfcElem;
         }
 
         /// <summary>

@@ -20,6 +20,15 @@ namespace PELTELOR.ElreVia.Core.Components
 		}
 
 		/// <summary>
+		/// The attribute on the class of the object, or null where it has none.
+		/// </summary>
+		public static TypeGuidAttribute FromObject(object obj)
+		{
+			object[] attrs = obj.GetType().GetCustomAttributes(typeof(TypeGuidAttribute), false);
+			return attrs.Length > 0 ? (TypeGuidAttribute)attrs[0] : null;
+		}
+
+		/// <summary>
 		/// The type guid.
 		/// </summary>
 		public Guid Guid

@@ -514,7 +514,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 		{
 			if (nProjectHandle < 0)
 				yield break;
-			Stack<Guid> pending = new Stack<Guid>(ObjectMgr.GetRootObjectGuids(nProjectHandle).Reverse());
+			Stack<Guid> pending = new Stack<Guid>(Enumerable.Reverse(ObjectMgr.GetRootObjectGuids(nProjectHandle)));
 			while (pending.Count > 0)
 			{
 				IMetaObjectStub stub = ObjectMgr.GetMetaObjectStub(nProjectHandle, pending.Pop());
@@ -522,7 +522,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 					continue;
 				if (typeof(IPOUObject).IsAssignableFrom(stub.ObjectType))
 					yield return GetSignature(nProjectHandle, stub.ObjectGuid);
-				foreach (Guid guid in stub.SubObjectGuids.Reverse())
+				foreach (Guid guid in Enumerable.Reverse(stub.SubObjectGuids))
 					pending.Push(guid);
 			}
 		}

@@ -46,6 +46,11 @@ namespace PELTELOR.ElreVia.Core.Options
 		IOptionKey CreateSubKey(string stName);
 
 		/// <summary>
+		/// The sub-key of the name, or null where there is none.
+		/// </summary>
+		IOptionKey OpenSubKey(string stName);
+
+		/// <summary>
 		/// Removes a sub-key with all it holds.
 		/// </summary>
 		void DeleteSubKey(string stName);

@@ -2,6 +2,8 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.ToolBox;
 
 namespace PELTELOR.ElreVia.Core.Views
 {
@@ -25,27 +27,56 @@ namespace PELTELOR.ElreVia.Core.Views
 		/// The editor the view shows.
 		/// </summary>
 		IEditor Editor { get; }
+
+		/// <summary>
+		/// True where the Edit menu command can run now in the part of the view that has the focus.
+		/// </summary>
+		bool CanExecuteEditCommand(EditCommand command);
+
+		/// <summary>
+		/// Runs an Edit menu command in the part of the view that has the focus.
+		/// </summary>
+		void ExecuteEditCommand(EditCommand command);
+
+		/// <summary>
+		/// The items the view offers in the toolbox while it is in front.
+		/// </summary>
+		IToolBoxItem[] ToolBoxItems { get; }
 	}
 
 	/// <summary>
-	/// An editor of an object.
+	/// The commands of the Edit menu that the host hands to the editor view in front.
 	/// </summary>
-	public interface IEditor
+	public enum EditCommand
 	{
 		/// <summary>
-		/// The project's handle.
+		/// Takes the last change back.
 		/// </summary>
-		int ProjectHandle { get; }
-
+		Undo,
 		/// <summary>
-		/// The edited object's guid.
+		/// Makes the last change taken back again.
 		/// </summary>
-		Guid ObjectGuid { get; }
-
+		Redo,
 		/// <summary>
-		/// Stores what the editor holds in its object.
+		/// Moves the selection to the clipboard.
 		/// </summary>
-		void Save(bool bCommit);
+		Cut,
+		/// <summary>
+		/// Copies the selection to the clipboard.
+		/// </summary>
+		Copy,
+		/// <summary>
+		/// Inserts the clipboard's content.
+		/// </summary>
+		Paste,
+		/// <summary>
+		/// Deletes the selection.
+		/// </summary>
+		Delete,
+		/// <summary>
+		/// Selects everything.
+		/// </summary>
+		SelectAll
 	}
 
 	/// <summary>
