@@ -63,6 +63,7 @@ namespace PELTELOR.ElreVia.Frame
 			page.Controls.Add(view.Control);
 			_tabs.TabPages.Add(page);
 			view.Editor.SetObject(nProjectHandle, objectGuid);
+			MainForm.SwitchOnlineState(view.Control);
 			_tabs.SelectedTab = page;
 			view.Control.Focus();
 			return view;

@@ -62,6 +62,8 @@ namespace PELTELOR.ElreVia.Frame
 		{
 			FrameProject project = (FrameProject)_projects.PrimaryProject;
 			IObjectManager objectManager = _host.ObjectManager;
+			// The open editors store what they hold, so that it is what is compared.
+			_editors.SaveAll();
 			int nRightHandle = objectManager.LoadProject(stPath);
 			try
 			{
@@ -195,6 +197,15 @@ namespace PELTELOR.ElreVia.Frame
 		}
 
 		/// <summary>
+		/// Stops following the idle time.
+		/// </summary>
+		protected override void Dispose(bool disposing)
+		{
+			Application.Idle -= OnIdle;
+			base.Dispose(disposing);
+		}
+
+		/// <summary>
 		/// Computes the diff and selects its first difference.
 		/// </summary>
 		protected override void OnShown(EventArgs e)
@@ -209,7 +220,6 @@ namespace PELTELOR.ElreVia.Frame
 		/// </summary>
 		protected override void OnFormClosed(FormClosedEventArgs e)
 		{
-			Application.Idle -= OnIdle;
 			if (!_bFinished)
 			{
 				_bFinished = true;

@@ -49,8 +49,15 @@ namespace PELTELOR.ElreVia.Frame
 			_splitRight.Dock = DockStyle.Fill;
 			_editorTabs.Dock = DockStyle.Fill;
 			_splitRight.Panel1.Controls.Add(_editorTabs);
+			SplitContainer splitPanes = new SplitContainer();
+			splitPanes.Dock = DockStyle.Fill;
+			splitPanes.Orientation = Orientation.Horizontal;
+			splitPanes.Panel1.Controls.Add(CreateToolboxPane());
+			splitPanes.Panel2.Controls.Add(CreatePropertiesPane());
+			_splitRight.Panel2.Controls.Add(splitPanes);
 			_splitCenter.Panel1.Controls.Add(_splitRight);
 			_splitMain.Panel2.Controls.Add(_splitCenter);
+			_splitCenter.Panel2.Controls.Add(CreateMessagesPane());
 			Controls.Add(_splitMain);
 
 			BuildMenus();
@@ -100,9 +107,12 @@ namespace PELTELOR.ElreVia.Frame
 			file.DropDownItems.Add(new ToolStripMenuItem("&Open...", null, delegate { OpenProjectFile(); }, Keys.Control | Keys.O));
 			file.DropDownItems.Add(new ToolStripMenuItem("&Save", null, delegate { SaveProject(false); }, Keys.Control | Keys.S));
 			file.DropDownItems.Add(new ToolStripMenuItem("Save &As...", null, delegate { SaveProject(true); }));
+			file.DropDownItems.Add(CreatePrintPreviewItem());
 			file.DropDownItems.Add(new ToolStripSeparator());
 			file.DropDownItems.Add(new ToolStripMenuItem("E&xit", null, delegate { Close(); }));
 			_menu.Items.Add(file);
+			AddEditMenu();
+			AddInputAssistantMenuItem();
 
 			foreach (ICommandCategory category in _host.CommandCategories)
 			{
@@ -120,6 +130,8 @@ namespace PELTELOR.ElreVia.Frame
 				_menu.Items.Add(menu);
 			}
 
+			_menu.Items.Add(BuildProjectMenu());
+			AddOnlineMenus();
 			ToolStripMenuItem tools = new ToolStripMenuItem("&Tools");
 			tools.DropDownItems.Add(new ToolStripMenuItem("&Options...", null, delegate { ShowOptions(); }));
 			_menu.Items.Add(tools);

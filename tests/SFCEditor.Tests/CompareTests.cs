@@ -94,7 +94,6 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 				using (CompareDialog dialog = new CompareDialog(viewer, "SFC_PRG"))
 				{
 					dialog.Show();
-					dialog.Activate();
 					Application.DoEvents();
 					// Left only: S1, bDone, the branch's four elements, the macro (counted once) and
 					// its two elements; one change: the condition.
@@ -109,23 +108,7 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 					// Accepting the new branch and the new macro takes them out, with all they hold.
 					foreach (int nRow in new[] { 4, 14 })
 					{
-						System.Console.WriteLine("virt=" + (left.SFCImplementationObject == null ? "null" : Text(left.SFCImplementationObject.Root)) + " cur=" + (left.CurrentSegment == null ? "null" : Text(left.CurrentSegment)));
-						System.Console.WriteLine("before sel=" + left.SelectedElement + " cells=" + ((PELTELOR.ElreVia.Controls.Controls.GfxEdControl)left.Controls.Find("_gfxEdControl", true)[0]).Cells.Count);
-						left.SelectedElement = 2;
-						System.Console.WriteLine("after 2: " + left.SelectedElement);
-						ISFCElement br = left.SFCImplementationObject.Root.GetElement(4);
-						System.Console.WriteLine("br id " + br.Id + " cell " + left.GetCell(br.Id) + " diff " + sfcViewer.GetType());
-						left.Select(br.Id, -1);
-						System.Console.WriteLine("after select: " + left.SelectedElement);
 						left.SelectedElement = nRow;
-						var gg = (PELTELOR.ElreVia.Controls.Controls.GfxEdControl)left.Controls.Find("_gfxEdControl", true)[0];
-						System.Console.WriteLine("focused=" + gg.FocusedCell + " tag=" + (gg.FocusedCell == null ? null : gg.FocusedCell.Tag));
-						Control c = dialog.ActiveControl; string st = ""; while (c != null) { st += " > " + c.GetType().Name + "(" + c.Focused + ")"; c = (c is ContainerControl) ? ((ContainerControl)c).ActiveControl : null; }
-						Control g = left.Controls.Find("_gfxEdControl", true)[0];
-						System.Console.WriteLine("chain" + st + " gfx=" + g.GetType().Name + " canfocus=" + g.CanFocus + " focus()=" + g.Focus() + " visible=" + g.Visible + " handle=" + g.IsHandleCreated + " sel=" + left.SelectedElement + " leftvis=" + left.Visible + " size=" + left.Size);
-						System.Console.WriteLine("focus " + left.ContainsFocus + " " + right.ContainsFocus + " " + dialog.ContainsFocus + " " + Form.ActiveForm);
-						Application.DoEvents();
-						System.Console.WriteLine("focus " + left.ContainsFocus + " " + right.ContainsFocus + " " + dialog.ContainsFocus);
 						Assert.True(viewer.CanAcceptSingle);
 						viewer.AcceptSingle();
 					}

@@ -1,4 +1,5 @@
 // Stand-in for the absent host framework: helpers for the user interface.
+using System.Linq;
 using System.Windows.Forms;
 
 namespace PELTELOR.ElreVia.Utilities
@@ -14,7 +15,8 @@ namespace PELTELOR.ElreVia.Utilities
 		/// </summary>
 		public static T GetFirstFocusedUiElement<T>() where T : class
 		{
-			Control control = Form.ActiveForm;
+			// Without a window manager (as under Xvfb) no form is active; the form holding the focus stands in.
+			Control control = Form.ActiveForm ?? Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.ContainsFocus);
 			ContainerControl container = control as ContainerControl;
 			while (container != null && container.ActiveControl != null)
 			{

@@ -579,7 +579,7 @@ namespace PELTELOR.ElreVia.SFCEditor
                     }
                     if (id != -1)
                     {
-                        Select(id, -1);
+                        Select(PositionHelper.CombinePosition(id, 0), -1);
                     }
                 }
             }

@@ -426,9 +426,13 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 	public enum TypeClass
 	{
 		/// <summary>
-		/// BOOL, the integers, reals, bit strings, TIME and the dates.
+		/// BOOL, the integers, reals and bit strings.
 		/// </summary>
 		Elementary,
+		/// <summary>
+		/// TIME, LTIME, the dates and the times of day.
+		/// </summary>
+		Time,
 		/// <summary>
 		/// STRING and WSTRING.
 		/// </summary>

@@ -14,7 +14,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 		private static readonly HashSet<string> s_elementary = new HashSet<string>
 		{
 			"BOOL", "BIT", "BYTE", "WORD", "DWORD", "LWORD", "SINT", "USINT", "INT", "UINT", "DINT", "UDINT", "LINT", "ULINT",
-			"REAL", "LREAL", "TIME", "LTIME", "DATE", "LDATE", "TIME_OF_DAY", "TOD", "LTOD", "DATE_AND_TIME", "DT", "LDT"
+			"REAL", "LREAL"
+		};
+
+		private static readonly HashSet<string> s_time = new HashSet<string>
+		{
+			"TIME", "LTIME", "DATE", "LDATE", "TIME_OF_DAY", "TOD", "LTOD", "DATE_AND_TIME", "DT", "LDT"
 		};
 
 		/// <summary>
@@ -25,7 +30,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 		/// <summary>
 		/// TIME.
 		/// </summary>
-		public static readonly CompiledType Time = new CompiledType("TIME", TypeClass.Elementary);
+		public static readonly CompiledType Time = new CompiledType("TIME", TypeClass.Time);
 
 		private string _stName;
 		private TypeClass _class;
@@ -65,6 +70,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 			string stWord = new string(stName.TakeWhile(c => char.IsLetterOrDigit(c) || c == '_').ToArray());
 			if (s_elementary.Contains(stName))
 				return new CompiledType(stName, TypeClass.Elementary);
+			if (s_time.Contains(stName))
+				return new CompiledType(stName, TypeClass.Time);
 			if (stWord == "STRING" || stWord == "WSTRING")
 				return new CompiledType(stName, TypeClass.String);
 			if (stWord == "ARRAY")
@@ -350,10 +357,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 			switch (stPrefix)
 			{
 				case "T": return CompiledType.Time;
-				case "LT": return new CompiledType("LTIME", TypeClass.Elementary);
-				case "D": return new CompiledType("DATE", TypeClass.Elementary);
-				case "TOD": return new CompiledType("TIME_OF_DAY", TypeClass.Elementary);
-				case "DT": return new CompiledType("DATE_AND_TIME", TypeClass.Elementary);
+				case "LT": return new CompiledType("LTIME", TypeClass.Time);
+				case "D": return new CompiledType("DATE", TypeClass.Time);
+				case "TOD": return new CompiledType("TIME_OF_DAY", TypeClass.Time);
+				case "DT": return new CompiledType("DATE_AND_TIME", TypeClass.Time);
 			}
 			CompiledType type = CompiledType.FromDeclaration(stPrefix, null);
 			return type.Class == TypeClass.Userdef ? null : type;
