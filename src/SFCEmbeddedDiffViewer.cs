@@ -776,9 +776,9 @@ namespace PELTELOR.ElreVia.SFCEditor
 
                 // Accepting a deleted element (one only the right side holds) does two things: it
                 // accepts its children (unless bRecursive is set), and it walks up to the enclosing
-                // element and accepts that too if it is itself Deleted. The recursive call passes bRecursive = true, so
-                // ancestors are accepted without their other children. The walk ends at a segment
-                // whose parent is IDVOID, the top level.
+                // element and accepts that too if it is itself Deleted. The recursive call passes
+                // bRecursive = true, so ancestors are accepted without their other children. The
+                // walk ends at a segment whose parent is IDVOID, the top level.
                 if ((evState == DiffState.Deleted) && (acceptState == AcceptState.Accept))
                 {
                     if (!bRecursive)

@@ -33,6 +33,7 @@ namespace PELTELOR.ElreVia.POUEditor
 
 		private SplitContainer _splitContainer;
 		private TextBox _textDeclaration;
+		private bool _bSplitSet;
 		private bool _bShowingDeclaration;
 
 		#endregion
@@ -72,13 +73,17 @@ namespace PELTELOR.ElreVia.POUEditor
 		}
 
 		/// <summary>
-		/// Gives the declaration a quarter of the first height shown (at most 140 pixels); it
+		/// Gives the declaration a quarter of the first full height shown (at most 140 pixels); it
 		/// keeps that height when the view is resized.
 		/// </summary>
-		protected override void OnLoad(EventArgs e)
+		protected override void OnSizeChanged(EventArgs e)
 		{
-			base.OnLoad(e);
-			_splitContainer.SplitterDistance = Math.Max(_splitContainer.Panel1MinSize, Math.Min(140, Height / 4));
+			base.OnSizeChanged(e);
+			if (!_bSplitSet && Height >= 200)
+			{
+				_bSplitSet = true;
+				_splitContainer.SplitterDistance = Math.Min(140, Height / 4);
+			}
 		}
 
 		#endregion

@@ -19,6 +19,7 @@ namespace PELTELOR.ElreVia.Core.ComponentModel
 
 		private List<Assembly> _assemblies = new List<Assembly>();
 		private Dictionary<Type, object> _sharedInstances = new Dictionary<Type, object>();
+		private Dictionary<Type, Type[]> _componentTypes = new Dictionary<Type, Type[]>();
 		private IWinFormWrapper _frameForm;
 
 		private ComponentModel()
@@ -43,6 +44,7 @@ namespace PELTELOR.ElreVia.Core.ComponentModel
 			{
 				if (!_assemblies.Contains(assembly))
 					_assemblies.Add(assembly);
+				_componentTypes.Clear();
 			}
 		}
 
@@ -65,6 +67,9 @@ namespace PELTELOR.ElreVia.Core.ComponentModel
 			Assembly[] assemblies;
 			lock (_assemblies)
 			{
+				Type[] known;
+				if (_componentTypes.TryGetValue(itf, out known))
+					return known;
 				assemblies = _assemblies.ToArray();
 			}
 			foreach (Assembly assembly in assemblies)
@@ -85,6 +90,10 @@ namespace PELTELOR.ElreVia.Core.ComponentModel
 						&& type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
 						result.Add(type);
 				}
+			}
+			lock (_assemblies)
+			{
+				_componentTypes[itf] = result.ToArray();
 			}
 			return result.ToArray();
 		}
