@@ -100,6 +100,18 @@ namespace PELTELOR.ElreVia.Frame
 		}
 
 		/// <summary>
+		/// Stores and opens anew the object of every open editor.
+		/// </summary>
+		public void Reload()
+		{
+			foreach (IEditorView view in Views)
+			{
+				view.Editor.Save(true);
+				view.Editor.SetObject(view.Editor.ProjectHandle, view.Editor.ObjectGuid);
+			}
+		}
+
+		/// <summary>
 		/// The editors open on an object.
 		/// </summary>
 		public IEditor[] GetEditors(int nProjectHandle, Guid objectGuid)

@@ -241,13 +241,15 @@ namespace PELTELOR.ElreVia.Frame
 		#endregion
 
 		/// <summary>
-		/// Shows the options dialog with every option page found.
+		/// Shows the options dialog with every option page found; after OK the open editors show
+		/// their objects anew, drawn with the new options.
 		/// </summary>
 		public void ShowOptions()
 		{
 			using (OptionsDialog dialog = new OptionsDialog(_host.CreateOptionEditors()))
 			{
-				dialog.ShowDialog(this);
+				if (dialog.ShowDialog(this) == DialogResult.OK)
+					_editors.Reload();
 			}
 		}
 
