@@ -19,7 +19,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 	/// </summary>
 	public partial class SFCEditor
 	{
-		#region clipboard (J6)
+		#region clipboard
 
 		/// <summary>
 		/// True if chart elements are selected.
@@ -145,7 +145,8 @@ namespace PELTELOR.ElreVia.SFCEditor
 			ClipboardSelection selection = ReadClipboardSelection();
 			ISFCContainer parent;
 			int nIndex;
-			if (implementation == null || selection == null || !FindPastePosition(implementation, selection, bAfter, out parent, out nIndex))
+			if (implementation == null || selection == null
+				|| !FindPastePosition(implementation, selection.Elements.All(e => e is ISFCActionAssociation), bAfter, out parent, out nIndex))
 			{
 				return;
 			}
@@ -213,11 +214,6 @@ namespace PELTELOR.ElreVia.SFCEditor
 			return null;
 		}
 
-		private bool FindPastePosition(ISFCImplementationObject implementation, ClipboardSelection selection, bool bAfter, out ISFCContainer parent, out int nIndex)
-		{
-			return FindPastePosition(implementation, selection.Elements.All(e => e is ISFCActionAssociation), bAfter, out parent, out nIndex);
-		}
-
 		/// <summary>
 		/// The container and index where pasted elements go: action associations into the focused
 		/// step (after or before the focused action), other elements into the segment of the
@@ -283,7 +279,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 
 		#endregion
 
-		#region entry and exit actions (J9)
+		#region entry and exit actions
 
 		/// <summary>
 		/// True if one step without an entry (exit) action is selected and the chart can be
@@ -389,7 +385,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 
 		#endregion
 
-		#region deep duplication (J10)
+		#region deep duplication
 
 		/// <summary>
 		/// Sets (bDeep) or removes deep duplication of the action and transition objects that the

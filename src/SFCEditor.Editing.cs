@@ -630,29 +630,28 @@ namespace PELTELOR.ElreVia.SFCEditor
 
 		/// <summary>
 		/// Inserts the elements of the toolbox item where a cell offers a place for it at the canvas
-		/// point, named by default; false where no cell does.
+		/// point, named by default; nothing where no cell does.
 		/// </summary>
-		internal bool DropToolBoxItem(object item, Point ptCanvas)
+		private void DropToolBoxItem(AbstractSFCToolBoxItem toolBoxItem, Point ptCanvas)
 		{
-			AbstractSFCToolBoxItem toolBoxItem = item as AbstractSFCToolBoxItem;
 			Pos pos = Pos.None;
-			SFCCell cell = toolBoxItem != null && !IsOnline() ? FindDropCell(toolBoxItem, ptCanvas, out pos) as SFCCell : null;
+			SFCCell cell = !IsOnline() ? FindDropCell(toolBoxItem, ptCanvas, out pos) as SFCCell : null;
 			ISFCImplementationObject implementation = GetImplementationObject(false);
 			ISFCElement target = cell != null ? implementation.GetElement(cell.ItemId) : null;
 			if (target == null)
 			{
-				return false;
+				return;
 			}
 			_adapter.EndEdit(false);
 			if (toolBoxItem.KindOf == KindOfToolBoxItem.Action)
 			{
 				InsertAction(implementation, target, pos);
-				return true;
+				return;
 			}
 			ISFCSegment segment = implementation.GetElement(target.IdParent) as ISFCSegment;
 			if (segment == null)
 			{
-				return false;
+				return;
 			}
 			int nIndex = segment.Find(target) + (pos == Pos.AfterElement ? 1 : 0);
 			CompoundAction compound = new CompoundAction(this, true);
@@ -661,7 +660,6 @@ namespace PELTELOR.ElreVia.SFCEditor
 				compound.AddAction(new InsertElementAction(this, segment.Id, nIndex++, element, true));
 			}
 			PerformAction(compound);
-			return true;
 		}
 
 		/// <summary>

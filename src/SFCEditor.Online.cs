@@ -14,7 +14,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 	/// </summary>
 	public partial class SFCEditor : IOnlineStateEditor, IPrintableEditor
 	{
-		#region online (J15)
+		#region online
 
 		/// <summary>
 		/// The online state the host sets at login and logout: the cells are made and laid out
@@ -84,7 +84,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 
 		#endregion
 
-		#region printing (J17)
+		#region printing
 
 		/// <summary>
 		/// A painter of the whole chart, macro bodies expanded, on cells of its own: a print-mode

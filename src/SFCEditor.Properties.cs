@@ -15,7 +15,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 	/// </summary>
 	public partial class SFCEditor : IPropertyViewContent, IInputAssistantTarget
 	{
-		#region properties (J18)
+		#region properties
 
 		private static readonly EmbeddedObjectPropertyViewRendererFactory s_embeddedObjectRendererFactory = new EmbeddedObjectPropertyViewRendererFactory();
 
@@ -226,7 +226,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 
 		#endregion
 
-		#region input assistant (J5)
+		#region input assistant
 
 		/// <summary>
 		/// No arguments are inserted with function block calls.

@@ -63,19 +63,11 @@ namespace PELTELOR.ElreVia.SFCEditor
 			_gfxEdControl.ZoomChanged += new EventHandler(OnZoomChanged);
 			_gfxEdControl.KeyDown += new KeyEventHandler(OnControlKeyDown);
 
-			// The bar above the chart shows the macro path while a macro body is shown; a double
-			// click on it steps out again.
+			// The bar above the chart shows the macro path while a macro body is shown.
 			_headerPanel = new InfoBarControl();
 			_headerPanel.HeaderVisible = false;
 			_headerPanel.ContentControl = _gfxEdControl;
 			_headerPanel.Dock = DockStyle.Fill;
-			foreach (Control control in _headerPanel.Controls)
-			{
-				if (control != _gfxEdControl)
-				{
-					control.DoubleClick += new EventHandler(OnHeaderDoubleClick);
-				}
-			}
 			Controls.Add(_headerPanel);
 
 			_adapter = new SFCGfxAdapter(_gfxEdControl, false);
@@ -471,11 +463,6 @@ namespace PELTELOR.ElreVia.SFCEditor
 			{
 				e.Handled = true;
 			}
-		}
-
-		private void OnHeaderDoubleClick(object sender, EventArgs e)
-		{
-			ZoomOutOfMacro();
 		}
 
 		#endregion

@@ -36,7 +36,6 @@ namespace PELTELOR.ElreVia.SFCEditor
 
 		private GfxEdControl _control;
 		private bool _bPrintMode;
-		private bool _bDebugMode = false;
 		private ISFCImplementationObject _implementation;
 		private int _nProjectHandle = -1;
 		private Guid _guidObject = Guid.Empty;
@@ -238,7 +237,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 		/// </summary>
 		public bool DebugMode
 		{
-			get { return _bDebugMode; }
+			get { return false; }
 		}
 
 		/// <summary>

@@ -26,7 +26,6 @@ namespace PELTELOR.ElreVia.Frame
 		public const string PLUGIN_ASSEMBLY = "PELTELOR.ElreVia.SFCEditor";
 
 		private static FrameHost s_host;
-		private Assembly _plugIn;
 		private IList<ICommand> _commands;
 		private IList<ICommandCategory> _categories;
 		private IList<IHiddenObjectAdorner> _adorners;
@@ -34,8 +33,7 @@ namespace PELTELOR.ElreVia.Frame
 
 		private FrameHost()
 		{
-			_plugIn = Assembly.Load(PLUGIN_ASSEMBLY);
-			CM.Singleton.RegisterAssembly(_plugIn);
+			CM.Singleton.RegisterAssembly(Assembly.Load(PLUGIN_ASSEMBLY));
 			_commands = CM.Singleton.CreateInstances<ICommand>().ToList();
 			_categories = CM.Singleton.CreateInstances<ICommandCategory>().ToList();
 			_adorners = CM.Singleton.CreateInstances<IHiddenObjectAdorner>().ToList();
@@ -50,14 +48,6 @@ namespace PELTELOR.ElreVia.Frame
 			if (s_host == null)
 				s_host = new FrameHost();
 			return s_host;
-		}
-
-		/// <summary>
-		/// The plug-in's assembly.
-		/// </summary>
-		public Assembly PlugIn
-		{
-			get { return _plugIn; }
 		}
 
 		/// <summary>
@@ -98,14 +88,6 @@ namespace PELTELOR.ElreVia.Frame
 		public IList<IHiddenObjectAdorner> HiddenObjectAdorners
 		{
 			get { return _adorners; }
-		}
-
-		/// <summary>
-		/// Every editor factory found.
-		/// </summary>
-		public IList<IModelessEditorViewFactory> EditorFactories
-		{
-			get { return _editorFactories; }
 		}
 
 		/// <summary>

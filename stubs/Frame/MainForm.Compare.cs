@@ -164,14 +164,6 @@ namespace PELTELOR.ElreVia.Frame
 		}
 
 		/// <summary>
-		/// The viewer shown.
-		/// </summary>
-		public IEmbeddedDiffViewer Viewer
-		{
-			get { return _viewer; }
-		}
-
-		/// <summary>
 		/// Accepts every difference.
 		/// </summary>
 		public void AcceptAll()
@@ -188,12 +180,17 @@ namespace PELTELOR.ElreVia.Frame
 		/// </summary>
 		public void FinishCompare(bool bCommit)
 		{
+			Finish(bCommit);
+			DialogResult = bCommit ? DialogResult.OK : DialogResult.Cancel;
+		}
+
+		private void Finish(bool bCommit)
+		{
 			if (!_bFinished)
 			{
 				_bFinished = true;
 				_viewer.Finish(bCommit);
 			}
-			DialogResult = bCommit ? DialogResult.OK : DialogResult.Cancel;
 		}
 
 		/// <summary>
@@ -220,11 +217,7 @@ namespace PELTELOR.ElreVia.Frame
 		/// </summary>
 		protected override void OnFormClosed(FormClosedEventArgs e)
 		{
-			if (!_bFinished)
-			{
-				_bFinished = true;
-				_viewer.Finish(false);
-			}
+			Finish(false);
 			base.OnFormClosed(e);
 		}
 

@@ -89,25 +89,13 @@ namespace PELTELOR.ElreVia.Frame
 		private Control CreateToolboxPane()
 		{
 			_toolboxTree = new TreeView();
-			_toolboxTree.Dock = DockStyle.Fill;
 			_toolboxTree.ShowRootLines = false;
 			_toolboxTree.ShowNodeToolTips = true;
 			_toolboxTree.ImageList = new ImageList();
 			_toolboxTree.ImageList.ColorDepth = ColorDepth.Depth32Bit;
 			_toolboxTree.ItemDrag += OnToolboxItemDrag;
-			Label caption = new Label();
-			caption.Text = "Toolbox";
-			caption.Dock = DockStyle.Top;
-			caption.Height = 20;
-			caption.TextAlign = ContentAlignment.MiddleLeft;
-			caption.BackColor = SystemColors.ActiveCaption;
-			caption.ForeColor = SystemColors.ActiveCaptionText;
-			Panel pane = new Panel();
-			pane.Dock = DockStyle.Fill;
-			pane.Controls.Add(_toolboxTree);
-			pane.Controls.Add(caption);
 			Application.Idle += OnIdleFollowToolBoxItems;
-			return pane;
+			return CreatePane("Toolbox", _toolboxTree);
 		}
 
 		private void OnIdleFollowToolBoxItems(object sender, EventArgs e)

@@ -62,14 +62,6 @@ namespace PELTELOR.ElreVia.Frame
 		}
 
 		/// <summary>
-		/// The File menu's Print Preview item.
-		/// </summary>
-		private ToolStripMenuItem CreatePrintPreviewItem()
-		{
-			return new ToolStripMenuItem("Print Pre&view...", null, delegate { ShowPrintPreview(); });
-		}
-
-		/// <summary>
 		/// The Messages pane: the messages of every category, brought up to date on every change.
 		/// </summary>
 		private Control CreateMessagesPane()
@@ -180,7 +172,7 @@ namespace PELTELOR.ElreVia.Frame
 		/// </summary>
 		public void ShowPrintPreview()
 		{
-			IPrintableEditor editor = EditorViewInFront != null ? FindControl<IPrintableEditor>(EditorViewInFront.Control) : null;
+			IPrintableEditor editor = FindInEditorInFront<IPrintableEditor>();
 			if (editor == null)
 			{
 				MessageBox.Show(this, "The editor in front cannot print.", "Print Preview", MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -191,22 +183,6 @@ namespace PELTELOR.ElreVia.Frame
 			{
 				preview.ShowDialog(this);
 			}
-		}
-
-		/// <summary>
-		/// The control itself or the first control inside it that is a T, or null.
-		/// </summary>
-		private static T FindControl<T>(Control control) where T : class
-		{
-			if (control is T)
-				return control as T;
-			foreach (Control child in control.Controls)
-			{
-				T found = FindControl<T>(child);
-				if (found != null)
-					return found;
-			}
-			return null;
 		}
 	}
 }

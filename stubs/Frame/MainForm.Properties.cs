@@ -1,6 +1,5 @@
 // Stand-in for the absent host program: the Properties pane and the input assistant command of the main window.
 using System;
-using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core.Views;
@@ -29,23 +28,11 @@ namespace PELTELOR.ElreVia.Frame
 		private Control CreatePropertiesPane()
 		{
 			_propertyView = new PropertyViewControl();
-			_propertyView.Dock = DockStyle.Fill;
-			Label caption = new Label();
-			caption.Text = "Properties";
-			caption.Dock = DockStyle.Top;
-			caption.Height = 20;
-			caption.TextAlign = ContentAlignment.MiddleLeft;
-			caption.BackColor = SystemColors.ActiveCaption;
-			caption.ForeColor = SystemColors.ActiveCaptionText;
-			Panel pane = new Panel();
-			pane.Dock = DockStyle.Fill;
-			pane.Controls.Add(_propertyView);
-			pane.Controls.Add(caption);
 			_editorTabs.SelectedIndexChanged += delegate { FollowEditorInFront(); };
 			_editorTabs.ControlAdded += delegate { FollowEditorInFront(); };
 			_editorTabs.ControlRemoved += delegate { FollowEditorInFront(); };
 			FormClosed += delegate { _propertyView.Content = null; };
-			return pane;
+			return CreatePane("Properties", _propertyView);
 		}
 
 		/// <summary>

@@ -78,6 +78,26 @@ namespace PELTELOR.ElreVia.Frame
 		}
 
 		/// <summary>
+		/// A pane of the window: a caption above the content, which fills the rest.
+		/// </summary>
+		private static Control CreatePane(string stCaption, Control content)
+		{
+			Label caption = new Label();
+			caption.Text = stCaption;
+			caption.Dock = DockStyle.Top;
+			caption.Height = 20;
+			caption.TextAlign = ContentAlignment.MiddleLeft;
+			caption.BackColor = SystemColors.ActiveCaption;
+			caption.ForeColor = SystemColors.ActiveCaptionText;
+			content.Dock = DockStyle.Fill;
+			Panel pane = new Panel();
+			pane.Dock = DockStyle.Fill;
+			pane.Controls.Add(content);
+			pane.Controls.Add(caption);
+			return pane;
+		}
+
+		/// <summary>
 		/// The project tree.
 		/// </summary>
 		public NavigatorView Navigator
@@ -107,7 +127,7 @@ namespace PELTELOR.ElreVia.Frame
 			file.DropDownItems.Add(new ToolStripMenuItem("&Open...", null, delegate { OpenProjectFile(); }, Keys.Control | Keys.O));
 			file.DropDownItems.Add(new ToolStripMenuItem("&Save", null, delegate { SaveProject(false); }, Keys.Control | Keys.S));
 			file.DropDownItems.Add(new ToolStripMenuItem("Save &As...", null, delegate { SaveProject(true); }));
-			file.DropDownItems.Add(CreatePrintPreviewItem());
+			file.DropDownItems.Add(new ToolStripMenuItem("Print Pre&view...", null, delegate { ShowPrintPreview(); }));
 			file.DropDownItems.Add(new ToolStripSeparator());
 			file.DropDownItems.Add(new ToolStripMenuItem("E&xit", null, delegate { Close(); }));
 			_menu.Items.Add(file);
@@ -169,6 +189,24 @@ namespace PELTELOR.ElreVia.Frame
 			catch (Exception ex)
 			{
 				MessageBox.Show(Form.ActiveForm, ex.Message, command.Name, MessageBoxButtons.OK, MessageBoxIcon.Error);
+			}
+		}
+
+		/// <summary>
+		/// Fills a context menu with the commands visible in context menus, enabled and checked as
+		/// each command says.
+		/// </summary>
+		public static void FillContextMenu(ToolStripItemCollection items, IEnumerable<ICommand> commands)
+		{
+			items.Clear();
+			foreach (ICommand command in commands.Where(c => c.IsVisible(true)))
+			{
+				ICommand run = command;
+				ToolStripMenuItem item = new ToolStripMenuItem(command.Name, null, delegate { RunCommand(run); });
+				item.Enabled = command.Enabled;
+				IToggleCommand toggle = command as IToggleCommand;
+				item.Checked = toggle != null && toggle.Checked;
+				items.Add(item);
 			}
 		}
 
@@ -291,15 +329,7 @@ namespace PELTELOR.ElreVia.Frame
 		public void DisplayContextMenu(Guid guidMenu, object context, object arguments, Control control, Point point)
 		{
 			ContextMenuStrip menu = new ContextMenuStrip();
-			foreach (ICommand command in _host.Commands.Where(c => c.IsVisible(true)))
-			{
-				ICommand run = command;
-				ToolStripMenuItem item = new ToolStripMenuItem(command.Name, null, delegate { RunCommand(run); });
-				item.Enabled = command.Enabled;
-				IToggleCommand toggle = command as IToggleCommand;
-				item.Checked = toggle != null && toggle.Checked;
-				menu.Items.Add(item);
-			}
+			FillContextMenu(menu.Items, _host.Commands);
 			if (menu.Items.Count > 0)
 				menu.Show(control, point);
 		}

@@ -55,7 +55,7 @@ namespace PELTELOR.ElreVia.Frame
 			};
 			_contextMenu.Opening += delegate(object sender, System.ComponentModel.CancelEventArgs e)
 			{
-				FillContextMenu();
+				MainForm.FillContextMenu(_contextMenu.Items, _commands);
 				e.Cancel = _contextMenu.Items.Count == 0;
 			};
 			Controls.Add(_tree);
@@ -137,18 +137,6 @@ namespace PELTELOR.ElreVia.Frame
 			{
 				TreeNode node = _tree.SelectedNode;
 				project.SelectedSVNodes = node != null && node.Tag is Guid ? new ISVNode[] { new SVNode(project.Handle, (Guid)node.Tag) } : new ISVNode[0];
-			}
-		}
-
-		private void FillContextMenu()
-		{
-			_contextMenu.Items.Clear();
-			foreach (ICommand command in _commands.Where(c => c.IsVisible(true)))
-			{
-				ICommand run = command;
-				ToolStripMenuItem item = new ToolStripMenuItem(command.Name, null, delegate { MainForm.RunCommand(run); });
-				item.Enabled = command.Enabled;
-				_contextMenu.Items.Add(item);
 			}
 		}
 	}

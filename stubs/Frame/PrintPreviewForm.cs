@@ -90,7 +90,6 @@ namespace PELTELOR.ElreVia.Frame
 		/// </summary>
 		public PrintPreviewForm(string stTitle, List<Bitmap> pages)
 		{
-			Pages = pages;
 			Text = string.Format("Print Preview - {0} ({1} page(s))", stTitle, pages.Count);
 			Size = new Size(1260, 900);
 			StartPosition = FormStartPosition.CenterParent;
@@ -108,10 +107,5 @@ namespace PELTELOR.ElreVia.Frame
 					page.Dispose();
 			};
 		}
-
-		/// <summary>
-		/// The pages shown.
-		/// </summary>
-		public List<Bitmap> Pages { get; private set; }
 	}
 }

@@ -57,7 +57,7 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 			om.AddObject(_nHandle, _guidPou, Guid.Empty, new DefaultTransitionObject(new STImplementationObject() { Text = "bDone" }), "T1", -1);
 			_view = _frame.Editors.Open(_nHandle, _guidPou);
 			Application.DoEvents();
-			_editor = FindEditor(_view.Control);
+			_editor = TestEnvironment.FindEditor(_view.Control);
 			_editor.GfxEdControl.Focus();
 			Application.DoEvents();
 		}
@@ -67,11 +67,6 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 			MessageServiceStandIn.Answer = null;
 			OptionsHelper.StepActionsDefaultInsertionMethod = (int)StepActionsInsertionMethod.InCallDefaultQualifier;
 			_frame.Dispose();
-		}
-
-		private static SFCEditor FindEditor(Control control)
-		{
-			return control as SFCEditor ?? control.Controls.Cast<Control>().Select(FindEditor).FirstOrDefault(e => e != null);
 		}
 
 		private ISFCSegment Root
@@ -225,24 +220,21 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 		}
 
 		[Fact]
-		public void J10_DeepDuplicationIsSetAndRemovedOnActionsAndTransitions_AfterYes_AndTheTreeFollows()
+		public void J10_DeepDuplicationIsSetAndRemovedOnActionsAndTransitions_AndTheTreeFollows()
 		{
 			bool bShown = OptionsHelper.ShowEmbeddedObjects;
 			OptionsHelper.ShowEmbeddedObjects = false;
 			try
 			{
-				// The commands ask through the keyed message service.
-				MessageServiceStandIn.Answer = (m, c) => PromptResult.Yes;
-				Assert.Equal(PromptResult.Yes, ((IMessageServiceWithKeys)APEnvironment.MessageService).Prompt(Strings.GetString("Message.AskSetDuplication"), PromptChoice.YES_NO, PromptResult.No, "SetDuplication"));
 				_editor.ChangeObjectDuplicationMode(true);
 				Assert.True(IsDeep("ACT"));
 				Assert.True(IsDeep("T1"));
-				Assert.Null(FindNode(_frame.Navigator.Tree.Nodes, "ACT"));
-				Assert.Null(FindNode(_frame.Navigator.Tree.Nodes, "T1"));
+				Assert.Null(TestEnvironment.FindNode(_frame.Navigator.Tree.Nodes, "ACT"));
+				Assert.Null(TestEnvironment.FindNode(_frame.Navigator.Tree.Nodes, "T1"));
 				_editor.ChangeObjectDuplicationMode(false);
 				Assert.False(IsDeep("ACT"));
 				Assert.False(IsDeep("T1"));
-				Assert.NotNull(FindNode(_frame.Navigator.Tree.Nodes, "ACT"));
+				Assert.NotNull(TestEnvironment.FindNode(_frame.Navigator.Tree.Nodes, "ACT"));
 				_view.ExecuteEditCommand(EditCommand.Undo);
 				Assert.True(IsDeep("ACT"));
 				Assert.True(IsDeep("T1"));
@@ -251,19 +243,6 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 			{
 				OptionsHelper.ShowEmbeddedObjects = bShown;
 			}
-		}
-
-		private static TreeNode FindNode(TreeNodeCollection nodes, string stName)
-		{
-			foreach (TreeNode node in nodes)
-			{
-				TreeNode found = node.Text == stName ? node : FindNode(node.Nodes, stName);
-				if (found != null)
-				{
-					return found;
-				}
-			}
-			return null;
 		}
 	}
 }

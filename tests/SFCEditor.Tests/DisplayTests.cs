@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core;
@@ -147,26 +146,9 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 			view.Form.Controls.Add(view.EditorView.Control);
 			view.Form.Show();
 			Application.DoEvents();
-			view.Editor = FindEditor(view.EditorView.Control);
+			view.Editor = TestEnvironment.FindEditor(view.EditorView.Control);
 			Assert.NotNull(view.Editor);
 			return view;
-		}
-
-		private static SFCEditor FindEditor(Control control)
-		{
-			if (control is SFCEditor)
-			{
-				return (SFCEditor)control;
-			}
-			foreach (Control child in control.Controls)
-			{
-				SFCEditor editor = FindEditor(child);
-				if (editor != null)
-				{
-					return editor;
-				}
-			}
-			return null;
 		}
 
 		private static IEnumerable<Control> All(Control control)
@@ -179,11 +161,6 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 					yield return grandChild;
 				}
 			}
-		}
-
-		private static void Raise(Control control, string stMethod, EventArgs e)
-		{
-			typeof(Control).GetMethod(stMethod, BindingFlags.Instance | BindingFlags.NonPublic, null, new Type[] { e.GetType() }, null).Invoke(control, new object[] { e });
 		}
 
 		/// <summary>
@@ -208,16 +185,16 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 		private static void Click(View view, GfxCell cell, int nClicks = 1)
 		{
 			Point pt = PointOf(view.Gfx, cell);
-			Raise(view.Gfx, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, nClicks, pt.X, pt.Y, 0));
+			TestEnvironment.Raise(view.Gfx, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, nClicks, pt.X, pt.Y, 0));
 			if (nClicks == 2)
 			{
-				Raise(view.Gfx, "OnMouseDoubleClick", new MouseEventArgs(MouseButtons.Left, 2, pt.X, pt.Y, 0));
+				TestEnvironment.Raise(view.Gfx, "OnMouseDoubleClick", new MouseEventArgs(MouseButtons.Left, 2, pt.X, pt.Y, 0));
 			}
 		}
 
 		private static void Press(View view, Keys keys)
 		{
-			Raise(view.Gfx, "OnKeyDown", new KeyEventArgs(keys));
+			TestEnvironment.Raise(view.Gfx, "OnKeyDown", new KeyEventArgs(keys));
 		}
 
 		/// <summary>
@@ -404,9 +381,6 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 			int nHandle = CreateProject(host, chart, new Chart(), out guidPou, out guidAction);
 			using (View view = Open(host, nHandle, guidPou, typeof(SFCPOUEditorFactory)))
 			{
-				List<MacroNavigationEventArgs> events = new List<MacroNavigationEventArgs>();
-				view.Editor.MacroNavigation += delegate(object sender, MacroNavigationEventArgs e) { events.Add(e); };
-
 				Click(view, view.Cell(chart.Macro.Id), 2);
 				Assert.Equal(chart.Macro.GetSegment().Id, view.Editor.CurrentSegment.Id);
 				AssertSegment(view, chart.Macro.GetSegment());
@@ -417,49 +391,10 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 				Assert.Equal(chart.Object.Root.Id, view.Editor.CurrentSegment.Id);
 				AssertSegment(view, chart.Object.Root);
 				AssertFocused(view, view.Cell(chart.Macro.Id));
-				Assert.Equal(new long[] { chart.Macro.Id, chart.Object.Root.Id }, events.Select(e => e.Id));
-				Assert.Equal(new bool[] { false, true }, events.Select(e => e.Out));
 
 				// At the top level Backspace does nothing.
 				Press(view, Keys.Back);
 				Assert.Equal(chart.Object.Root.Id, view.Editor.CurrentSegment.Id);
-			}
-		}
-
-		#endregion
-
-		#region model
-
-		[Fact]
-		public void ChangesThroughTheWritableChartShowInTheReadChartAndTheirCellsAndAreStored()
-		{
-			FrameHost host = TestEnvironment.Start();
-			Chart chart = new Chart();
-			Guid guidPou, guidAction;
-			int nHandle = CreateProject(host, chart, new Chart(), out guidPou, out guidAction);
-			using (View view = Open(host, nHandle, guidPou, typeof(SFCPOUEditorFactory)))
-			{
-				// Two insertions in one compound change: the actions read positions with the read
-				// chart and insert with the writable one, inside nested updates.
-				SFCElementFactory factory = new SFCElementFactory();
-				CompoundAction compound = new CompoundAction(view.Editor, true);
-				compound.AddAction(new InsertElementAction(view.Editor, chart.Object.Root.Id, 1, factory.CreateTransition("bNew"), true));
-				compound.AddAction(new InsertElementAction(view.Editor, chart.Object.Root.Id, 2, factory.CreateStep("SNew"), true));
-				compound.Redo(true);
-
-				ISFCSegment root = view.Editor.GetImplementationObject(false).Root;
-				Assert.Same(root, view.Editor.GetImplementationObject(true).Root);
-				Assert.Equal(new string[] { "Init", "bNew", "SNew", "bStart" }, Enumerable.Range(0, 4).Select(i => root.GetElement(i).Name.Value.Value));
-				AssertSegment(view, root);
-
-				view.EditorView.Editor.Save(true);
-				ISFCImplementationObject stored = (ISFCImplementationObject)((POUObject.IPOUObject)host.ObjectManager.GetObjectToRead(nHandle, guidPou).Object).Implementation;
-				Assert.Equal("SNew", stored.Root.GetElement(2).Name.Value.Value);
-
-				compound.Undo(true);
-				Assert.Equal("bStart", view.Editor.GetImplementationObject(false).Root.GetElement(1).Name.Value.Value);
-				Assert.Null(view.Cell(root.GetElement(2).Id));
-				AssertSegment(view, view.Editor.GetImplementationObject(false).Root);
 			}
 		}
 

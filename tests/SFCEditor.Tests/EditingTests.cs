@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.ActionObject;
 using PELTELOR.ElreVia.Controls.Controls;
@@ -83,14 +82,9 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 				prepare(frame);
 			}
 			frame.Form.Show();
-			frame.Editor = FindEditor(frame.Form.Editors.Open(frame.Handle, frame.Pou).Control);
+			frame.Editor = TestEnvironment.FindEditor(frame.Form.Editors.Open(frame.Handle, frame.Pou).Control);
 			Application.DoEvents();
 			return frame;
-		}
-
-		private static SFCEditor FindEditor(Control control)
-		{
-			return control as SFCEditor ?? control.Controls.Cast<Control>().Select(FindEditor).FirstOrDefault(e => e != null);
 		}
 
 		private static ISFCElement Find(ISFCElement element, string stName)
@@ -141,11 +135,6 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 			return Dump(chart.Root);
 		}
 
-		private static void Raise(Control control, string stMethod, EventArgs e)
-		{
-			typeof(Control).GetMethod(stMethod, BindingFlags.Instance | BindingFlags.NonPublic, null, new Type[] { e.GetType() }, null).Invoke(control, new object[] { e });
-		}
-
 		private static void Select(Frame frame, params GfxCell[] cells)
 		{
 			frame.Gfx.DeselectAll();
@@ -165,9 +154,9 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 			Assert.Equal(pos, ((ISFCDropCell)cell).GetDropPosition(item, ptCanvas));
 			Point ptScreen = frame.Gfx.PointToScreen(frame.Gfx.RectangleToControl(new Rectangle(ptCanvas, new Size(1, 1))).Location);
 			DragEventArgs e = new DragEventArgs(new DataObject(item), 0, ptScreen.X, ptScreen.Y, DragDropEffects.Copy, DragDropEffects.None);
-			Raise(frame.Gfx, "OnDragOver", e);
+			TestEnvironment.Raise(frame.Gfx, "OnDragOver", e);
 			Assert.Equal(DragDropEffects.Copy, e.Effect);
-			Raise(frame.Gfx, "OnDragDrop", e);
+			TestEnvironment.Raise(frame.Gfx, "OnDragDrop", e);
 			Application.DoEvents();
 		}
 
@@ -228,10 +217,10 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 				// A double click on the step's name edits it; Enter takes the new name.
 				GfxCell name = frame.Gfx.GetCellByTag(frame.Element("Init").Name.Id, 0);
 				Point pt = frame.Gfx.RectangleToControl(new Rectangle(name.AbsoluteBounds.Location + new Size(2, 2), new Size(1, 1))).Location;
-				Raise(frame.Gfx, "OnMouseDoubleClick", new MouseEventArgs(MouseButtons.Left, 2, pt.X, pt.Y, 0));
+				TestEnvironment.Raise(frame.Gfx, "OnMouseDoubleClick", new MouseEventArgs(MouseButtons.Left, 2, pt.X, pt.Y, 0));
 				Assert.Equal("Init", InlineTextBox(frame).Text);
 				InlineTextBox(frame).Text = "Start";
-				Raise(InlineTextBox(frame), "OnKeyDown", new KeyEventArgs(Keys.Enter));
+				TestEnvironment.Raise(InlineTextBox(frame), "OnKeyDown", new KeyEventArgs(Keys.Enter));
 				Assert.Empty(frame.Gfx.Controls);
 				ISFCStep step = (ISFCStep)frame.Element("Start");
 				Assert.Equal("Start", name.Text);
@@ -242,20 +231,20 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 				// offers the POU's variables; Esc drops the text, Enter takes it.
 				GfxCell transition = frame.Cell("TRUE");
 				Select(frame, transition);
-				Raise(frame.Gfx, "OnKeyPress", new KeyPressEventArgs('b'));
+				TestEnvironment.Raise(frame.Gfx, "OnKeyPress", new KeyPressEventArgs('b'));
 				Assert.Equal("b", InlineTextBox(frame).Text);
-				Raise(InlineTextBox(frame), "OnKeyDown", new KeyEventArgs(Keys.Control | Keys.Space));
+				TestEnvironment.Raise(InlineTextBox(frame), "OnKeyDown", new KeyEventArgs(Keys.Control | Keys.Space));
 				Control list = frame.Form.Controls.Cast<Control>().Single(c => c.GetType().Name == "IntelliSenseList");
 				Assert.True(list.Visible);
 				object entries = list.GetType().GetProperty("Entries").GetValue(list);
 				Assert.Equal(new[] { "bDone", "bStart" }, ((System.Collections.IEnumerable)entries).Cast<object>().Select(en => (string)en.GetType().GetField("Text").GetValue(en)));
-				Raise(InlineTextBox(frame), "OnKeyDown", new KeyEventArgs(Keys.Escape));
-				Raise(InlineTextBox(frame), "OnKeyDown", new KeyEventArgs(Keys.Escape));
+				TestEnvironment.Raise(InlineTextBox(frame), "OnKeyDown", new KeyEventArgs(Keys.Escape));
+				TestEnvironment.Raise(InlineTextBox(frame), "OnKeyDown", new KeyEventArgs(Keys.Escape));
 				Assert.Empty(frame.Gfx.Controls);
 				Assert.Equal("[Start TRUE ->Init]", Dump(frame.Chart).Replace("*", ""));
-				Raise(frame.Gfx, "OnKeyDown", new KeyEventArgs(Keys.F2));
+				TestEnvironment.Raise(frame.Gfx, "OnKeyDown", new KeyEventArgs(Keys.F2));
 				InlineTextBox(frame).Text = "bStart AND nCount > 3";
-				Raise(InlineTextBox(frame), "OnKeyDown", new KeyEventArgs(Keys.Enter));
+				TestEnvironment.Raise(InlineTextBox(frame), "OnKeyDown", new KeyEventArgs(Keys.Enter));
 				Assert.Equal("[*Start bStart AND nCount > 3 ->Init]", frame.Stored);
 
 				// Each edit is one undo step; the action object's name comes back with the step's.

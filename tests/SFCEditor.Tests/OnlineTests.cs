@@ -56,7 +56,7 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 			_frame.Show();
 			_nHandle = _frame.Projects.PrimaryProject.Handle;
 			_guidPou = _host.ObjectManager.AddObject(_nHandle, Guid.Empty, Guid.Empty, new POUObject.DefaultPOUObject(new VarDeclObject.DefaultVarDeclObject("PROGRAM Chart\nVAR\n\tbStart : BOOL;\n\tbDone : BOOL;\nEND_VAR\n"), chart), "Chart", -1);
-			_editor = FindEditor(_frame.Editors.Open(_nHandle, _guidPou).Control);
+			_editor = TestEnvironment.FindEditor(_frame.Editors.Open(_nHandle, _guidPou).Control);
 			Application.DoEvents();
 		}
 
@@ -65,11 +65,6 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 			OnlineManager.Shared.Logout();
 			OptionsHelper.ShowOnlineStepTime = _bShowStepTime;
 			_frame.Dispose();
-		}
-
-		private static SFCEditor FindEditor(Control control)
-		{
-			return control as SFCEditor ?? control.Controls.Cast<Control>().Select(FindEditor).FirstOrDefault(e => e != null);
 		}
 
 		private SFCCell Cell(ISFCItem item)

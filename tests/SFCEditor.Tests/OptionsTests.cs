@@ -106,15 +106,5 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 			}
 			Assert.False(OptionsHelper.GetShowPropertyValue("Step", guidMinTime));
 		}
-
-		[Fact]
-		public void InsertionMethodIsCappedAtTheLargestMethod()
-		{
-			TestEnvironment.Start();
-			int nOld = OptionsHelper.StepActionsDefaultInsertionMethod;
-			OptionsHelper.StepActionsDefaultInsertionMethod = 7;
-			Assert.Equal((int)StepActionsInsertionMethod.InCallDefaultQualifier, OptionsHelper.StepActionsDefaultInsertionMethod);
-			OptionsHelper.StepActionsDefaultInsertionMethod = nOld;
-		}
 	}
 }

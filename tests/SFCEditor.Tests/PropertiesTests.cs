@@ -7,7 +7,6 @@ using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.Frame;
 using PELTELOR.ElreVia.IECTextEditor;
-using PELTELOR.ElreVia.InputAssistant;
 using PELTELOR.ElreVia.PropertyView;
 using PELTELOR.ElreVia.SFCObject;
 using PELTELOR.ElreVia.TransitionObject;
@@ -41,14 +40,9 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 			IObjectManager om = host.ObjectManager;
 			int nHandle = form.Projects.PrimaryProject.Handle;
 			Guid guidPou = om.GetRootObjectGuids(nHandle).Single(g => om.GetMetaObjectStub(nHandle, g).Name == "SFC_PRG");
-			editor = Find(form.Editors.Open(nHandle, guidPou).Control);
+			editor = TestEnvironment.FindEditor(form.Editors.Open(nHandle, guidPou).Control);
 			Application.DoEvents();
 			return form;
-		}
-
-		private static SFCEditor Find(Control control)
-		{
-			return control as SFCEditor ?? control.Controls.Cast<Control>().Select(Find).FirstOrDefault(e => e != null);
 		}
 
 		private static T Select<T>(SFCEditor editor) where T : GfxCell
@@ -160,29 +154,6 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 				Control control = ((IPropertyViewEditor2)item.EditorFactory.CreatePropertyViewEditor(item.Id)).BeginEdit(new Description { Value = item.Value }, 0, '\0', ref bComplete);
 				Assert.True(((TextBox)((ISingleLineIECTextEditor)control.Tag).Control).ReadOnly);
 				Assert.False(control.Controls.OfType<Button>().Single().Visible);
-			}
-		}
-
-		[Fact]
-		public void PropertyEditorIsReadOnlyWithoutButtonOrAcceptsTheText()
-		{
-			IInputAssistantCategory[] categories = { new VariablesInputAssistantCategory() };
-			InputAssistantTextBoxEditorFactory factory = new InputAssistantTextBoxEditorFactory(categories, false, 0, Guid.Empty);
-			Assert.Same(factory.CreatePropertyViewEditor(Guid.NewGuid()), factory.CreatePropertyViewEditor(Guid.NewGuid()));
-			IPropertyViewEditor2 editor = (IPropertyViewEditor2)factory.CreatePropertyViewEditor(Guid.Empty);
-			bool bComplete = false;
-			using (Control control = editor.BeginEdit(new Description { Value = "old" }, 1, 'x', ref bComplete))
-			{
-				Assert.True(control.Controls.OfType<Button>().Single().Visible);
-				Assert.Equal("x", editor.AcceptEdit(null, control));
-			}
-
-			editor = (IPropertyViewEditor2)new InputAssistantTextBoxEditorFactory(categories, true, 0, Guid.Empty).CreatePropertyViewEditor(Guid.Empty);
-			using (Control control = editor.BeginEdit(new Description { Value = "old" }, 1, '\0', ref bComplete))
-			{
-				Assert.False(control.Controls.OfType<Button>().Single().Visible);
-				Assert.True(((TextBox)((ISingleLineIECTextEditor)control.Tag).Control).ReadOnly);
-				Assert.Equal("old", editor.AcceptEdit(null, control));
 			}
 		}
 	}

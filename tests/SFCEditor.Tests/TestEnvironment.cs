@@ -1,5 +1,7 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Frame;
 
@@ -35,6 +37,36 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 		public static T Find<T>(Control parent, string stName) where T : Control
 		{
 			return (T)parent.Controls.Find(stName, true).Single();
+		}
+
+		/// <summary>
+		/// The chart editor inside the control, or null.
+		/// </summary>
+		public static SFCEditor FindEditor(Control control)
+		{
+			return control as SFCEditor ?? control.Controls.Cast<Control>().Select(FindEditor).FirstOrDefault(e => e != null);
+		}
+
+		/// <summary>
+		/// The first tree node of that text, or null.
+		/// </summary>
+		public static TreeNode FindNode(TreeNodeCollection nodes, string stName)
+		{
+			foreach (TreeNode node in nodes)
+			{
+				TreeNode found = node.Text == stName ? node : FindNode(node.Nodes, stName);
+				if (found != null)
+					return found;
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// Raises an event of the control as a user's input does, through its protected On... method.
+		/// </summary>
+		public static void Raise(Control control, string stMethod, EventArgs e)
+		{
+			typeof(Control).GetMethod(stMethod, BindingFlags.Instance | BindingFlags.NonPublic, null, new Type[] { e.GetType() }, null).Invoke(control, new object[] { e });
 		}
 	}
 }

@@ -42,11 +42,8 @@ namespace PELTELOR.ElreVia.ActionObject
 	/// An action; a clone holds a clone of its implementation.
 	/// </summary>
 	[TypeGuid("{6BA90C47-2278-498F-B452-300876F73D5B}")]
-	public class DefaultActionObject : GenericObject2, IActionObject2, IObjectWithEmbeddedObjects
+	public class DefaultActionObject : ImplementedObject, IActionObject2
 	{
-		[DefaultSerialization("Implementation"), DefaultDuplication(DuplicationMethod.Deep)]
-		private IObject _implementation;
-
 		/// <summary>
 		/// Creates an action with no implementation yet.
 		/// </summary>
@@ -59,21 +56,7 @@ namespace PELTELOR.ElreVia.ActionObject
 		/// </summary>
 		public DefaultActionObject(IObject implementation)
 		{
-			_implementation = implementation;
-		}
-
-		/// <summary>
-		/// The implementation object.
-		/// </summary>
-		public IObject Implementation
-		{
-			get { return _implementation; }
-			set { _implementation = value; }
-		}
-
-		IObject[] IObjectWithEmbeddedObjects.EmbeddedObjects
-		{
-			get { return new IObject[] { _implementation }; }
+			Implementation = implementation;
 		}
 	}
 
@@ -81,18 +64,7 @@ namespace PELTELOR.ElreVia.ActionObject
 	/// The duplication-mode property of an action; its type guid is the property's guid.
 	/// </summary>
 	[TypeGuid("{6A58C9AE-B0E2-4127-8D9C-CBFC36A09580}")]
-	public class ActionObjectDuplicationModeProperty : GenericObject2, IActionObjectDuplicationModeProperty
+	public class ActionObjectDuplicationModeProperty : DuplicationModeProperty, IActionObjectDuplicationModeProperty
 	{
-		[DefaultSerialization("Deep"), DefaultDuplication(DuplicationMethod.Shallow)]
-		private bool _bDeep;
-
-		/// <summary>
-		/// True where the action is duplicated deep.
-		/// </summary>
-		public bool Deep
-		{
-			get { return _bDeep; }
-			set { _bDeep = value; }
-		}
 	}
 }

@@ -1,12 +1,10 @@
 // Stand-in for the absent host framework: the compiler's check of the charts (unknown identifiers).
 using System;
 using System.Collections.Generic;
-using PELTELOR.ElreVia.ActionObject;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.POUObject;
 using PELTELOR.ElreVia.SFCObject;
 using PELTELOR.ElreVia.Utilities;
 using CM = PELTELOR.ElreVia.Core.ComponentModel.ComponentModel;
@@ -75,14 +73,8 @@ namespace PELTELOR.ElreVia.Compiler
 		{
 			IObjectManager om = CM.Singleton.GetSharedInstance<IObjectManager>(null);
 			List<IMessage> messages = new List<IMessage>();
-			Stack<Guid> pending = new Stack<Guid>(om.GetRootObjectGuids(nProjectHandle));
-			while (pending.Count > 0)
-			{
-				Guid guid = pending.Pop();
-				messages.AddRange(Check(nProjectHandle, guid));
-				foreach (Guid guidSub in om.GetMetaObjectStub(nProjectHandle, guid).SubObjectGuids)
-					pending.Push(guidSub);
-			}
+			foreach (IMetaObjectStub stub in LanguageModelManager.Instance.GetStubs(nProjectHandle, om.GetRootObjectGuids(nProjectHandle)))
+				messages.AddRange(Check(nProjectHandle, stub.ObjectGuid));
 			Storage.ClearMessages(CompileCategory);
 			foreach (IMessage message in messages)
 				Storage.AddMessage(CompileCategory, message);
@@ -100,23 +92,16 @@ namespace PELTELOR.ElreVia.Compiler
 			if (s_bPreCheckStarted)
 				return;
 			s_bPreCheckStarted = true;
-			IObjectManager om = CM.Singleton.GetSharedInstance<IObjectManager>(null);
-			om.ObjectModified += delegate(object sender, ObjectModifiedEventArgs e)
+			LanguageModelManager lm = LanguageModelManager.Instance;
+			// The language model's object manager: its own handler, added first, drops the built
+			// signatures before the check reads them.
+			lm.ObjectMgr.ObjectModified += delegate(object sender, ObjectModifiedEventArgs e)
 			{
-				if (!om.ExistsObject(e.ProjectHandle, e.ObjectGuid))
+				IMetaObjectStub pou = lm.GetPOUStub(e.ProjectHandle, e.ObjectGuid);
+				if (pou == null)
 					return;
-				Guid guidPou = e.ObjectGuid;
-				for (IMetaObjectStub stub = om.GetMetaObjectStub(e.ProjectHandle, guidPou); stub.ParentObjectGuid != Guid.Empty; stub = om.GetMetaObjectStub(e.ProjectHandle, guidPou))
-					guidPou = stub.ParentObjectGuid;
-				Stack<Guid> pending = new Stack<Guid>();
-				pending.Push(guidPou);
-				while (pending.Count > 0)
-				{
-					Guid guid = pending.Pop();
-					PreCheck(e.ProjectHandle, guid);
-					foreach (Guid guidSub in om.GetMetaObjectStub(e.ProjectHandle, guid).SubObjectGuids)
-						pending.Push(guidSub);
-				}
+				foreach (IMetaObjectStub stub in lm.GetStubs(e.ProjectHandle, new[] { pou.ObjectGuid }))
+					PreCheck(e.ProjectHandle, stub.ObjectGuid);
 			};
 		}
 
@@ -124,7 +109,7 @@ namespace PELTELOR.ElreVia.Compiler
 		/// Checks the chart of the object and puts the messages into the pre-check category in
 		/// place of the object's messages there.
 		/// </summary>
-		public static void PreCheck(int nProjectHandle, Guid objectGuid)
+		private static void PreCheck(int nProjectHandle, Guid objectGuid)
 		{
 			IList<IMessage> messages = Check(nProjectHandle, objectGuid);
 			Storage.RemoveMessages(PreCompileCategory, m => m.ObjectGuid == objectGuid);
@@ -139,12 +124,7 @@ namespace PELTELOR.ElreVia.Compiler
 		{
 			List<IMessage> messages = new List<IMessage>();
 			IObjectManager om = CM.Singleton.GetSharedInstance<IObjectManager>(null);
-			IObject obj = om.GetObjectToRead(nProjectHandle, objectGuid).Object;
-			ISFCImplementationObject chart = null;
-			if (obj is IPOUObject)
-				chart = ((IPOUObject)obj).Implementation as ISFCImplementationObject;
-			else if (obj is IActionObject)
-				chart = ((IActionObject)obj).Implementation as ISFCImplementationObject;
+			ISFCImplementationObject chart = LanguageModelManager.GetImplementation(om.GetObjectToRead(nProjectHandle, objectGuid).Object) as ISFCImplementationObject;
 			if (chart == null)
 				return messages;
 
@@ -155,16 +135,17 @@ namespace PELTELOR.ElreVia.Compiler
 				return messages;
 			string stObject = om.GetMetaObjectStub(nProjectHandle, objectGuid).Name;
 
-			ChartTextCollector collector = new ChartTextCollector();
-			chart.Root.Accept(collector);
-			foreach (ChartText text in collector.Texts)
+			foreach (ISFCElement element in ChartElementCollector.Collect(chart))
 			{
-				foreach (string stName in GetIdentifiers(lm, text.Text, text.Action))
+				bool bAction = element is ISFCActionAssociation;
+				if (!bAction && !(element is ISFCTransition))
+					continue;
+				foreach (string stName in GetIdentifiers(lm, element.Name.Value.Value, bAction))
 				{
 					if (context.GetIdentifierInfo(signature.ObjectGuid, stName) == null)
 					{
-						messages.Add(new SimpleMessage(nProjectHandle, objectGuid, PositionHelper.CombinePosition(text.ElementId, 0), Severity.Error,
-							string.Format(text.Action ? "{0}: the action '{1}' is not declared." : "{0}: the identifier '{1}' in the transition condition is not declared.", stObject, stName)));
+						messages.Add(new SimpleMessage(nProjectHandle, objectGuid, PositionHelper.CombinePosition(element.Id, 0), Severity.Error,
+							string.Format(bAction ? "{0}: the action '{1}' is not declared." : "{0}: the identifier '{1}' in the transition condition is not declared.", stObject, stName)));
 					}
 				}
 			}
@@ -193,62 +174,6 @@ namespace PELTELOR.ElreVia.Compiler
 				previous = token;
 			}
 			return names;
-		}
-
-		/// <summary>
-		/// A transition condition or action name and the element holding it.
-		/// </summary>
-		private class ChartText
-		{
-			public long ElementId;
-			public string Text;
-			public bool Action;
-		}
-
-		/// <summary>
-		/// Collects the transition conditions and action names of a chart, macros and branches
-		/// included.
-		/// </summary>
-		private class ChartTextCollector : ISFCElementVisitor
-		{
-			public List<ChartText> Texts = new List<ChartText>();
-
-			public void VisitSegment(ISFCSegment sfcsegment)
-			{
-				for (int i = 0; i < sfcsegment.ElementCount; i++)
-					sfcsegment.GetElement(i).Accept(this);
-			}
-
-			public void VisitBranch(ISFCBranch sfcbranch)
-			{
-				for (int i = 0; i < sfcbranch.SegmentCount; i++)
-					sfcbranch.GetSegment(i).Accept(this);
-			}
-
-			public void VisitTransition(ISFCTransition sfctrans)
-			{
-				Texts.Add(new ChartText { ElementId = sfctrans.Id, Text = sfctrans.Name.Value.Value, Action = false });
-			}
-
-			public void VisitJump(ISFCJump sfcjump)
-			{
-			}
-
-			public void VisitStep(ISFCStep sfcstep)
-			{
-				for (int i = 0; i < sfcstep.ActionCount; i++)
-					sfcstep.GetActionAssociation(i).Accept(this);
-			}
-
-			public void VisitActionAssociation(ISFCActionAssociation sfcaa)
-			{
-				Texts.Add(new ChartText { ElementId = sfcaa.Id, Text = sfcaa.Name.Value.Value, Action = true });
-			}
-
-			public void VisitMacro(ISFCMacro sfcmacro)
-			{
-				sfcmacro.GetSegment().Accept(this);
-			}
 		}
 	}
 }

@@ -7,59 +7,40 @@ using CM = PELTELOR.ElreVia.Core.ComponentModel.ComponentModel;
 namespace PELTELOR.ElreVia.ComponentModel
 {
 	/// <summary>
-	/// Creates a new instance of the component that implements T, chosen by the property's name
-	/// where several do.
+	/// Gives the components that implement T: a new instance (chosen by the name of the property that asks for
+	/// it where several implement T), the shared one, or one of each.
 	/// </summary>
-	internal class SingleInstanceProvider<T> : ISingleInstanceProvider<T>
+	internal class ComponentProvider<T> : ISingleInstanceProvider<T>, ISharedSingleInstanceProvider<T>, IMultipleInstancesProvider<T>
 	{
 		private CM _model;
 		private string _stName;
 
-		public SingleInstanceProvider(CM model, string stName)
+		/// <summary>
+		/// Creates the provider for the property with the given name.
+		/// </summary>
+		public ComponentProvider(CM model, string stName)
 		{
 			_model = model;
 			_stName = stName;
 		}
 
+		/// <summary>
+		/// A new instance.
+		/// </summary>
 		public T Create()
 		{
 			return _model.CreateInstance<T>(_stName);
 		}
-	}
 
-	/// <summary>
-	/// Gives the shared instance of the component that implements T.
-	/// </summary>
-	internal class SharedSingleInstanceProvider<T> : ISharedSingleInstanceProvider<T>
-	{
-		private CM _model;
-		private string _stName;
-
-		public SharedSingleInstanceProvider(CM model, string stName)
-		{
-			_model = model;
-			_stName = stName;
-		}
-
+		/// <summary>
+		/// The shared instance.
+		/// </summary>
 		public T Value
 		{
 			get { return _model.GetSharedInstance<T>(_stName); }
 		}
-	}
 
-	/// <summary>
-	/// Creates an instance of every component that implements T.
-	/// </summary>
-	internal class MultipleInstancesProvider<T> : IMultipleInstancesProvider<T>
-	{
-		private CM _model;
-
-		public MultipleInstancesProvider(CM model, string stName)
-		{
-			_model = model;
-		}
-
-		public IEnumerable<T> Create()
+		IEnumerable<T> IMultipleInstancesProvider<T>.Create()
 		{
 			return _model.CreateInstances<T>();
 		}
@@ -72,11 +53,17 @@ namespace PELTELOR.ElreVia.ComponentModel
 	{
 		private CM _model;
 
+		/// <summary>
+		/// Creates the proxy of the model's main window.
+		/// </summary>
 		public WinFormWrapperProxy(CM model)
 		{
 			_model = model;
 		}
 
+		/// <summary>
+		/// The main window, or null before the host shows it.
+		/// </summary>
 		public IWinFormWrapper FrameForm
 		{
 			get { return _model.FrameForm; }

@@ -7,8 +7,8 @@ namespace PELTELOR.ElreVia.Core
 	/// <summary>
 	/// Writes a value to a stream: an object derived from
 	/// <see cref="PELTELOR.ElreVia.Core.Components.GenericObject2"/> with its fields marked
-	/// [DefaultSerialization], and the values of those fields (primitives, strings, guids, enums,
-	/// null, such objects, lists and arrays of them).
+	/// [DefaultSerialization], and the values of those fields (booleans, longs, strings, guids,
+	/// null, such objects and lists of them).
 	/// </summary>
 	public interface IArchiveWriter
 	{

@@ -13,13 +13,11 @@ namespace PELTELOR.ElreVia.Core
 	/// </summary>
 	internal enum ArchiveTag : byte
 	{
-		Null, Reference, Object, List, Array, Enum,
-		Boolean, Byte, SByte, Int16, UInt16, Int32, UInt32, Int64, UInt64, Single, Double, Decimal, Char,
-		String, Guid, DateTime, TimeSpan
+		Null, Reference, Object, List, Boolean, Int64, String, Guid
 	}
 
 	/// <summary>
-	/// The archive's header, its stored fields per class, and the type names of lists, arrays and enums.
+	/// The archive's header, its stored fields per class, and the type names of lists.
 	/// </summary>
 	internal static class ArchiveFormat
 	{
@@ -31,7 +29,7 @@ namespace PELTELOR.ElreVia.Core
 		/// <summary>
 		/// The format version that follows the magic number.
 		/// </summary>
-		public const byte VERSION = 1;
+		public const byte VERSION = 2;
 
 		private static Dictionary<Type, FieldInfo[]> s_fields = new Dictionary<Type, FieldInfo[]>();
 		private static Dictionary<string, Type> s_types = new Dictionary<string, Type>();
@@ -73,30 +71,15 @@ namespace PELTELOR.ElreVia.Core
 		}
 
 		/// <summary>
-		/// Writes a type: an array by its element type, a generic type by its definition and
-		/// arguments, any other by its full name.
+		/// Writes a type: a generic type by its definition and arguments, any other by its full name.
 		/// </summary>
 		public static void WriteType(BinaryWriter writer, Type type)
 		{
-			if (type.IsArray)
-			{
-				writer.Write((byte)1);
-				WriteType(writer, type.GetElementType());
-			}
-			else if (type.IsGenericType)
-			{
-				writer.Write((byte)2);
-				writer.Write(type.GetGenericTypeDefinition().FullName);
-				Type[] args = type.GetGenericArguments();
-				writer.Write((byte)args.Length);
-				foreach (Type arg in args)
-					WriteType(writer, arg);
-			}
-			else
-			{
-				writer.Write((byte)0);
-				writer.Write(type.FullName);
-			}
+			Type[] args = type.IsGenericType ? type.GetGenericArguments() : Type.EmptyTypes;
+			writer.Write((type.IsGenericType ? type.GetGenericTypeDefinition() : type).FullName);
+			writer.Write((byte)args.Length);
+			foreach (Type arg in args)
+				WriteType(writer, arg);
 		}
 
 		/// <summary>
@@ -104,18 +87,11 @@ namespace PELTELOR.ElreVia.Core
 		/// </summary>
 		public static Type ReadType(BinaryReader reader)
 		{
-			byte kind = reader.ReadByte();
-			if (kind == 1)
-				return ReadType(reader).MakeArrayType();
 			Type type = FindType(reader.ReadString());
-			if (kind == 2)
-			{
-				Type[] args = new Type[reader.ReadByte()];
-				for (int i = 0; i < args.Length; i++)
-					args[i] = ReadType(reader);
-				type = type.MakeGenericType(args);
-			}
-			return type;
+			Type[] args = new Type[reader.ReadByte()];
+			for (int i = 0; i < args.Length; i++)
+				args[i] = ReadType(reader);
+			return args.Length > 0 ? type.MakeGenericType(args) : type;
 		}
 
 		private static Type FindType(string stFullName)

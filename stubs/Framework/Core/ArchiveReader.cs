@@ -56,27 +56,10 @@ namespace PELTELOR.ElreVia.Core
 				case ArchiveTag.Reference: return _references[_reader.ReadInt32()];
 				case ArchiveTag.Object: return ReadObject();
 				case ArchiveTag.List: return ReadList();
-				case ArchiveTag.Array: return ReadArray();
-				case ArchiveTag.Enum:
-					Type enumType = ArchiveFormat.ReadType(_reader);
-					return Enum.ToObject(enumType, _reader.ReadInt64());
 				case ArchiveTag.Boolean: return _reader.ReadBoolean();
-				case ArchiveTag.Byte: return _reader.ReadByte();
-				case ArchiveTag.SByte: return _reader.ReadSByte();
-				case ArchiveTag.Int16: return _reader.ReadInt16();
-				case ArchiveTag.UInt16: return _reader.ReadUInt16();
-				case ArchiveTag.Int32: return _reader.ReadInt32();
-				case ArchiveTag.UInt32: return _reader.ReadUInt32();
 				case ArchiveTag.Int64: return _reader.ReadInt64();
-				case ArchiveTag.UInt64: return _reader.ReadUInt64();
-				case ArchiveTag.Single: return _reader.ReadSingle();
-				case ArchiveTag.Double: return _reader.ReadDouble();
-				case ArchiveTag.Decimal: return _reader.ReadDecimal();
-				case ArchiveTag.Char: return (char)_reader.ReadUInt16();
 				case ArchiveTag.String: return _reader.ReadString();
 				case ArchiveTag.Guid: return new Guid(_reader.ReadBytes(16));
-				case ArchiveTag.DateTime: return DateTime.FromBinary(_reader.ReadInt64());
-				case ArchiveTag.TimeSpan: return new TimeSpan(_reader.ReadInt64());
 			}
 			throw new InvalidDataException("The archive holds an unknown value kind " + (byte)tag + ".");
 		}
@@ -103,7 +86,7 @@ namespace PELTELOR.ElreVia.Core
 				FieldInfo field = fields.Find(f => ArchiveFormat.GetName(f) == stName);
 				if (field != null)
 				{
-					field.SetValue(obj, Convert(value, field.FieldType));
+					field.SetValue(obj, value);
 					fields.Remove(field);
 				}
 			}
@@ -112,38 +95,12 @@ namespace PELTELOR.ElreVia.Core
 
 		private object ReadList()
 		{
-			Type type = ArchiveFormat.ReadType(_reader);
-			IList list = (IList)Activator.CreateInstance(type, true);
+			IList list = (IList)Activator.CreateInstance(ArchiveFormat.ReadType(_reader), true);
 			_references.Add(list);
-			Type itemType = type.IsGenericType ? type.GetGenericArguments()[0] : typeof(object);
 			int nCount = _reader.ReadInt32();
 			for (int i = 0; i < nCount; i++)
-				list.Add(Convert(ReadValue(), itemType));
+				list.Add(ReadValue());
 			return list;
-		}
-
-		private object ReadArray()
-		{
-			Type itemType = ArchiveFormat.ReadType(_reader);
-			Array array = Array.CreateInstance(itemType, _reader.ReadInt32());
-			_references.Add(array);
-			for (int i = 0; i < array.Length; i++)
-				array.SetValue(Convert(ReadValue(), itemType), i);
-			return array;
-		}
-
-		/// <summary>
-		/// The value as the given type: an enum or number stored under another type is converted.
-		/// </summary>
-		private static object Convert(object value, Type type)
-		{
-			if (value == null || type.IsInstanceOfType(value))
-				return value;
-			if (type.IsEnum)
-				return Enum.ToObject(type, value);
-			if (value is IConvertible && typeof(IConvertible).IsAssignableFrom(type))
-				return System.Convert.ChangeType(value, type);
-			throw new InvalidDataException("The archive holds a " + value.GetType().FullName + " where a " + type.FullName + " is expected.");
 		}
 	}
 }

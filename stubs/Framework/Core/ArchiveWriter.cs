@@ -39,64 +39,40 @@ namespace PELTELOR.ElreVia.Core
 
 		private void WriteValue(object value)
 		{
+			int nIndex;
 			if (value == null)
+				WriteTagged(ArchiveTag.Null);
+			else if (value is bool)
 			{
-				_writer.Write((byte)ArchiveTag.Null);
-				return;
+				WriteTagged(ArchiveTag.Boolean);
+				_writer.Write((bool)value);
 			}
-			Type type = value.GetType();
-			if (type.IsEnum)
+			else if (value is long)
 			{
-				_writer.Write((byte)ArchiveTag.Enum);
-				ArchiveFormat.WriteType(_writer, type);
-				_writer.Write(Enum.GetUnderlyingType(type) == typeof(ulong) ? unchecked((long)Convert.ToUInt64(value)) : Convert.ToInt64(value));
-				return;
+				WriteTagged(ArchiveTag.Int64);
+				_writer.Write((long)value);
 			}
-			switch (Type.GetTypeCode(type))
+			else if (value is string)
 			{
-				case TypeCode.Boolean: WriteTagged(ArchiveTag.Boolean); _writer.Write((bool)value); return;
-				case TypeCode.Byte: WriteTagged(ArchiveTag.Byte); _writer.Write((byte)value); return;
-				case TypeCode.SByte: WriteTagged(ArchiveTag.SByte); _writer.Write((sbyte)value); return;
-				case TypeCode.Int16: WriteTagged(ArchiveTag.Int16); _writer.Write((short)value); return;
-				case TypeCode.UInt16: WriteTagged(ArchiveTag.UInt16); _writer.Write((ushort)value); return;
-				case TypeCode.Int32: WriteTagged(ArchiveTag.Int32); _writer.Write((int)value); return;
-				case TypeCode.UInt32: WriteTagged(ArchiveTag.UInt32); _writer.Write((uint)value); return;
-				case TypeCode.Int64: WriteTagged(ArchiveTag.Int64); _writer.Write((long)value); return;
-				case TypeCode.UInt64: WriteTagged(ArchiveTag.UInt64); _writer.Write((ulong)value); return;
-				case TypeCode.Single: WriteTagged(ArchiveTag.Single); _writer.Write((float)value); return;
-				case TypeCode.Double: WriteTagged(ArchiveTag.Double); _writer.Write((double)value); return;
-				case TypeCode.Decimal: WriteTagged(ArchiveTag.Decimal); _writer.Write((decimal)value); return;
-				case TypeCode.Char: WriteTagged(ArchiveTag.Char); _writer.Write((ushort)(char)value); return;
-				case TypeCode.String: WriteTagged(ArchiveTag.String); _writer.Write((string)value); return;
-				case TypeCode.DateTime: WriteTagged(ArchiveTag.DateTime); _writer.Write(((DateTime)value).ToBinary()); return;
+				WriteTagged(ArchiveTag.String);
+				_writer.Write((string)value);
 			}
-			if (value is Guid)
+			else if (value is Guid)
 			{
 				WriteTagged(ArchiveTag.Guid);
 				_writer.Write(((Guid)value).ToByteArray());
-				return;
 			}
-			if (value is TimeSpan)
-			{
-				WriteTagged(ArchiveTag.TimeSpan);
-				_writer.Write(((TimeSpan)value).Ticks);
-				return;
-			}
-			int nIndex;
-			if (_references.TryGetValue(value, out nIndex))
+			else if (_references.TryGetValue(value, out nIndex))
 			{
 				WriteTagged(ArchiveTag.Reference);
 				_writer.Write(nIndex);
-				return;
 			}
-			if (value is GenericObject2)
+			else if (value is GenericObject2)
 				WriteObject((GenericObject2)value);
-			else if (value is Array)
-				WriteArray((Array)value);
 			else if (value is IList)
 				WriteList((IList)value);
 			else
-				throw new NotSupportedException("The archive cannot hold a value of the type " + type.FullName + ".");
+				throw new NotSupportedException("The archive cannot hold a value of the type " + value.GetType().FullName + ".");
 		}
 
 		private void WriteTagged(ArchiveTag tag)
@@ -107,12 +83,12 @@ namespace PELTELOR.ElreVia.Core
 		private void WriteObject(GenericObject2 obj)
 		{
 			Type type = obj.GetType();
-			object[] attrs = type.GetCustomAttributes(typeof(TypeGuidAttribute), false);
-			if (attrs.Length == 0)
+			TypeGuidAttribute typeGuid = TypeGuidAttribute.FromObject(obj);
+			if (typeGuid == null)
 				throw new InvalidOperationException("The class " + type.FullName + " has no type guid, so the archive cannot hold it.");
 			_references.Add(obj, _references.Count);
 			WriteTagged(ArchiveTag.Object);
-			_writer.Write(((TypeGuidAttribute)attrs[0]).Guid.ToByteArray());
+			_writer.Write(typeGuid.Guid.ToByteArray());
 			FieldInfo[] fields = ArchiveFormat.GetFields(type);
 			_writer.Write(fields.Length);
 			foreach (FieldInfo field in fields)
@@ -120,16 +96,6 @@ namespace PELTELOR.ElreVia.Core
 				_writer.Write(ArchiveFormat.GetName(field));
 				WriteValue(field.GetValue(obj));
 			}
-		}
-
-		private void WriteArray(Array array)
-		{
-			_references.Add(array, _references.Count);
-			WriteTagged(ArchiveTag.Array);
-			ArchiveFormat.WriteType(_writer, array.GetType().GetElementType());
-			_writer.Write(array.Length);
-			foreach (object item in array)
-				WriteValue(item);
 		}
 
 		private void WriteList(IList list)

@@ -1,6 +1,5 @@
 // Stand-in for the absent host framework: the engine and its services.
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core.Objects;
@@ -156,11 +155,6 @@ namespace PELTELOR.ElreVia.Core
 		/// Shows an error.
 		/// </summary>
 		void Error(string stMessage);
-
-		/// <summary>
-		/// Asks the user and gives the answer.
-		/// </summary>
-		PromptResult Prompt(string stMessage, PromptChoice choice, PromptResult defaultResult);
 	}
 
 	/// <summary>
@@ -255,16 +249,6 @@ namespace PELTELOR.ElreVia.Core
 		Control ControlToSelect { get; }
 
 		/// <summary>
-		/// The ids of the parts.
-		/// </summary>
-		IList<string> SubControlIDs { get; }
-
-		/// <summary>
-		/// The value of a part, with the values it allows.
-		/// </summary>
-		string GetValue(string stSubControlID, out IList<string> AllowedValues);
-
-		/// <summary>
 		/// Sets the value of a part.
 		/// </summary>
 		void SetValue(string stSubControlID, string stValue);
@@ -275,9 +259,5 @@ namespace PELTELOR.ElreVia.Core
 	/// </summary>
 	public interface IValidateableControl
 	{
-		/// <summary>
-		/// False with a message and the control to focus where the input is wrong.
-		/// </summary>
-		bool Validate(ref string stMessage, ref Control failedControl);
 	}
 }

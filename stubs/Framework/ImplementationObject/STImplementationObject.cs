@@ -15,13 +15,6 @@ namespace PELTELOR.ElreVia.ImplementationObject
 		private string _stText = string.Empty;
 
 		/// <summary>
-		/// An empty body.
-		/// </summary>
-		public STImplementationObject()
-		{
-		}
-
-		/// <summary>
 		/// The text; null is kept as "".
 		/// </summary>
 		public string Text
@@ -37,13 +30,6 @@ namespace PELTELOR.ElreVia.ImplementationObject
 	[TypeGuid("{F5CA312F-0F4D-466F-9205-E6D6BEA1188A}")]
 	public class STImplementationObjectFactory : IImplementationObjectFactory
 	{
-		/// <summary>
-		/// Creates the factory.
-		/// </summary>
-		public STImplementationObjectFactory()
-		{
-		}
-
 		/// <summary>
 		/// The language's name.
 		/// </summary>

@@ -7,7 +7,6 @@ using PELTELOR.ElreVia.ActionObject;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.POUObject;
 using PELTELOR.ElreVia.TransitionObject;
 
 namespace PELTELOR.ElreVia.InputAssistant
@@ -58,7 +57,7 @@ namespace PELTELOR.ElreVia.InputAssistant
 	}
 
 	/// <summary>
-	/// What the categories share: the icons, the filter and the POU of an object.
+	/// What the categories share: the icons, the filter and the sub-object items.
 	/// </summary>
 	internal static class CategoryHelper
 	{
@@ -91,29 +90,11 @@ namespace PELTELOR.ElreVia.InputAssistant
 		}
 
 		/// <summary>
-		/// The object itself where it is a POU, else the nearest POU above it, or null.
-		/// </summary>
-		public static IMetaObjectStub GetPOU(int nProjectHandle, Guid objectGuid)
-		{
-			IObjectManager objectMgr = LanguageModelManager.Instance.ObjectMgr;
-			for (Guid guid = objectGuid; guid != Guid.Empty; )
-			{
-				IMetaObjectStub stub = objectMgr.ExistsObject(nProjectHandle, guid) ? objectMgr.GetMetaObjectStub(nProjectHandle, guid) : null;
-				if (stub == null)
-					return null;
-				if (typeof(IPOUObject).IsAssignableFrom(stub.ObjectType))
-					return stub;
-				guid = stub.ParentObjectGuid;
-			}
-			return null;
-		}
-
-		/// <summary>
 		/// The items for the sub-objects of the object's POU of the given type.
 		/// </summary>
 		public static IInputAssistantItem[] GetSubObjectItems(Type type, string stIcon, string stKind, string stFilter, int nProjectHandle, Guid objectGuid)
 		{
-			IMetaObjectStub pou = GetPOU(nProjectHandle, objectGuid);
+			IMetaObjectStub pou = LanguageModelManager.Instance.GetPOUStub(nProjectHandle, objectGuid);
 			if (pou == null)
 				return new IInputAssistantItem[0];
 			IObjectManager objectMgr = LanguageModelManager.Instance.ObjectMgr;

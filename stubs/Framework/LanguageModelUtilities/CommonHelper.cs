@@ -8,7 +8,6 @@ using PELTELOR.ElreVia.ImplementationObject;
 using PELTELOR.ElreVia.POUObject;
 using PELTELOR.ElreVia.SFCObject;
 using PELTELOR.ElreVia.TransitionObject;
-using PELTELOR.ElreVia.Utilities;
 
 namespace PELTELOR.ElreVia.LanguageModelUtilities
 {
@@ -20,13 +19,6 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
 	{
 		private static readonly Guid GUID_ACTION_DUPLICATION_MODE_PROPERTY = new Guid("{6A58C9AE-B0E2-4127-8D9C-CBFC36A09580}");
 		private static readonly Guid GUID_TRANSITION_DUPLICATION_MODE_PROPERTY = new Guid("{B692D244-1E38-4327-8158-14155DCD4996}");
-
-		/// <summary>
-		/// Creates the helper.
-		/// </summary>
-		public CommonHelper()
-		{
-		}
 
 		/// <summary>
 		/// The action sub-object named by the attribute, or null.
@@ -89,22 +81,15 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
 			IObjectManager objectManager = ObjectManager;
 			foreach (int nProjectHandle in objectManager.ProjectHandles)
 			{
-				LStack<Guid> pending = new LStack<Guid>();
-				foreach (Guid guid in objectManager.GetRootObjectGuids(nProjectHandle))
-					pending.Push(guid);
+				Stack<Guid> pending = new Stack<Guid>(objectManager.GetRootObjectGuids(nProjectHandle));
 				while (pending.Count > 0)
 				{
-					IMetaObjectStub mos = objectManager.GetMetaObjectStub(nProjectHandle, pending.Pop());
-					if (mos == null)
-						continue;
-					foreach (Guid guid in mos.SubObjectGuids)
+					IMetaObject meta = objectManager.GetObjectToRead(nProjectHandle, pending.Pop());
+					foreach (Guid guid in meta.SubObjectGuids)
 						pending.Push(guid);
-					if (!EmbedsChart(mos))
-						continue;
-					IMetaObject meta = objectManager.GetObjectToRead(nProjectHandle, mos.ObjectGuid);
-					SFCImplementationObject other = meta != null ? GetChart(meta.Object) as SFCImplementationObject : null;
+					SFCImplementationObject other = GetChart(meta.Object) as SFCImplementationObject;
 					if (other != null && other.ChartGuid == chart.ChartGuid)
-						return GetPOUObject(nProjectHandle, mos.ObjectGuid);
+						return GetPOUObject(nProjectHandle, meta.ObjectGuid);
 				}
 			}
 			return null;
@@ -180,21 +165,6 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
 		private static IObjectManager ObjectManager
 		{
 			get { return Core.ComponentModel.ComponentModel.Singleton.GetSharedInstance<IObjectManager>(null); }
-		}
-
-		/// <summary>
-		/// True where the object embeds a chart.
-		/// </summary>
-		private static bool EmbedsChart(IMetaObjectStub mos)
-		{
-			if (mos.EmbeddedObjectTypes == null)
-				return false;
-			foreach (Type type in mos.EmbeddedObjectTypes)
-			{
-				if (type != null && typeof(ISFCImplementationObject).IsAssignableFrom(type))
-					return true;
-			}
-			return false;
 		}
 
 		/// <summary>

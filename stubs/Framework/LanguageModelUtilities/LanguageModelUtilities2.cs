@@ -12,22 +12,15 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
 	public interface ILanguageModelUtilities2
 	{
 		/// <summary>
-		/// The precompile helpers; newer versions implement <see cref="IPreCompileUtilities9"/>.
+		/// The precompile helpers.
 		/// </summary>
-		IPreCompileUtilities PreCompileUtils { get; }
-	}
-
-	/// <summary>
-	/// Precompile helpers (the base of their versions).
-	/// </summary>
-	public interface IPreCompileUtilities
-	{
+		IPreCompileUtilities9 PreCompileUtils { get; }
 	}
 
 	/// <summary>
 	/// Precompile helpers that repair identifiers.
 	/// </summary>
-	public interface IPreCompileUtilities9 : IPreCompileUtilities
+	public interface IPreCompileUtilities9
 	{
 		/// <summary>
 		/// The text made an identifier: other characters (without bUnicode: non-ASCII letters too)
@@ -42,12 +35,12 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
 	[TypeGuid("{D3E6A2C1-7F4B-4C8E-9B21-5A0F3E6C7D18}")]
 	internal class LanguageModelUtilities : ILanguageModelUtilities2
 	{
-		private IPreCompileUtilities _preCompileUtils = new PreCompileUtilities();
+		private IPreCompileUtilities9 _preCompileUtils = new PreCompileUtilities();
 
 		/// <summary>
 		/// The precompile helpers.
 		/// </summary>
-		public IPreCompileUtilities PreCompileUtils
+		public IPreCompileUtilities9 PreCompileUtils
 		{
 			get { return _preCompileUtils; }
 		}

@@ -6,7 +6,6 @@ using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.OnlineUI;
-using PELTELOR.ElreVia.POUObject;
 using CM = PELTELOR.ElreVia.Core.ComponentModel.ComponentModel;
 
 namespace PELTELOR.ElreVia.Online
@@ -91,17 +90,8 @@ namespace PELTELOR.ElreVia.Online
 		/// </summary>
 		public OnlineState CreateOnlineState(int nProjectHandle, Guid objectGuid)
 		{
-			if (!IsLoggedIn || nProjectHandle != _nProjectHandle)
-				return new OnlineState();
-			IObjectManager om = CM.Singleton.GetSharedInstance<IObjectManager>(null);
-			for (Guid guid = objectGuid; guid != Guid.Empty && om.ExistsObject(nProjectHandle, guid); )
-			{
-				IMetaObjectStub stub = om.GetMetaObjectStub(nProjectHandle, guid);
-				if (typeof(IPOUObject).IsAssignableFrom(stub.ObjectType))
-					return new OnlineState(_guidApplication, APPLICATION_NAME + "." + stub.Name);
-				guid = stub.ParentObjectGuid;
-			}
-			return new OnlineState();
+			IMetaObjectStub pou = IsLoggedIn && nProjectHandle == _nProjectHandle ? LanguageModelManager.Instance.GetPOUStub(nProjectHandle, objectGuid) : null;
+			return pou != null ? new OnlineState(_guidApplication, APPLICATION_NAME + "." + pou.Name) : new OnlineState();
 		}
 
 		/// <summary>

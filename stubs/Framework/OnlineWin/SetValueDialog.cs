@@ -7,9 +7,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Online;
-using PELTELOR.ElreVia.POUObject;
 using CM = PELTELOR.ElreVia.Core.ComponentModel.ComponentModel;
 
 namespace PELTELOR.ElreVia.OnlineWin
@@ -114,22 +112,9 @@ namespace PELTELOR.ElreVia.OnlineWin
 		private List<string> GetVariables()
 		{
 			List<string> result = new List<string>();
-			IObjectManager om = CM.Singleton.GetSharedInstance<IObjectManager>(null);
-			if (_manager.ProjectHandle < 0)
-				return result;
-			Stack<Guid> pending = new Stack<Guid>(om.GetRootObjectGuids(_manager.ProjectHandle));
-			while (pending.Count > 0)
+			foreach (Signature signature in LanguageModelManager.Instance.GetPOUSignatures(_manager.ProjectHandle))
 			{
-				IMetaObjectStub stub = om.GetMetaObjectStub(_manager.ProjectHandle, pending.Pop());
-				foreach (Guid guidSub in stub.SubObjectGuids)
-					pending.Push(guidSub);
-				if (!typeof(IPOUObject).IsAssignableFrom(stub.ObjectType))
-					continue;
-				IPreCompileContext context;
-				ISignature2 signature = _languageModel.FindSignature(stub.ObjectGuid, out context) as ISignature2;
-				if (signature == null)
-					continue;
-				foreach (IVariable2 variable in _languageModel.GetAllVariables(signature))
+				foreach (Variable variable in signature.Variables)
 				{
 					string[] astMembers = variable.Type.EndsWith("SFCStepType", StringComparison.OrdinalIgnoreCase) ? new[] { "._x", ".t" }
 						: variable.Type.EndsWith("SFCActionType", StringComparison.OrdinalIgnoreCase) ? new[] { ".x" } : new[] { string.Empty };

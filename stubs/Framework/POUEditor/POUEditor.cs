@@ -45,13 +45,8 @@ namespace PELTELOR.ElreVia.POUEditor
 		/// </summary>
 		public POUEditorShell()
 		{
-			_textDeclaration = new TextBox();
-			_textDeclaration.Multiline = true;
+			_textDeclaration = CreateDeclarationTextBox();
 			_textDeclaration.AcceptsTab = true;
-			_textDeclaration.ScrollBars = ScrollBars.Both;
-			_textDeclaration.WordWrap = false;
-			_textDeclaration.Font = new Font(FontFamily.GenericMonospace, 9f);
-			_textDeclaration.Dock = DockStyle.Fill;
 			_textDeclaration.TextChanged += OnDeclarationTextChanged;
 			_textDeclaration.Leave += OnDeclarationLeave;
 			_splitContainer = new SplitContainer();
@@ -91,15 +86,37 @@ namespace PELTELOR.ElreVia.POUEditor
 		#region declaration
 
 		/// <summary>
+		/// A multi-line text box in a fixed-width font for a declaration, filling its parent.
+		/// </summary>
+		internal static TextBox CreateDeclarationTextBox()
+		{
+			TextBox text = new TextBox();
+			text.Multiline = true;
+			text.ScrollBars = ScrollBars.Both;
+			text.WordWrap = false;
+			text.Font = new Font(FontFamily.GenericMonospace, 9f);
+			text.Dock = DockStyle.Fill;
+			return text;
+		}
+
+		/// <summary>
+		/// The declaration text of the POU with CR LF line breaks; empty for another object or none.
+		/// </summary>
+		internal static string GetDeclarationText(IMetaObject metaObject)
+		{
+			IPOUObject pou = metaObject != null ? metaObject.Object as IPOUObject : null;
+			return pou != null && pou.Declaration != null ? (pou.Declaration.Text ?? string.Empty).Replace("\r\n", "\n").Replace("\n", "\r\n") : string.Empty;
+		}
+
+		/// <summary>
 		/// Shows the declaration of the opened POU.
 		/// </summary>
 		protected override void OnObjectLoaded()
 		{
-			IPOUObject pou = GetObjectToRead().Object as IPOUObject;
 			_bShowingDeclaration = true;
 			try
 			{
-				_textDeclaration.Text = pou != null && pou.Declaration != null ? pou.Declaration.Text.Replace("\r\n", "\n").Replace("\n", "\r\n") : string.Empty;
+				_textDeclaration.Text = GetDeclarationText(GetObjectToRead());
 			}
 			finally
 			{

@@ -1,10 +1,8 @@
 // Stand-in for the absent host framework: the diff viewer of POUs (declarations above the implementation).
 using System;
-using System.Drawing;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.POUObject;
 using PELTELOR.ElreVia.ProjectCompare;
 
 namespace PELTELOR.ElreVia.POUEditor
@@ -26,7 +24,6 @@ namespace PELTELOR.ElreVia.POUEditor
 	[TypeGuid("{D0B8E6A4-3C71-4F2B-9A15-6E4C2D8B7F30}")]
 	public class POUEmbeddedDiffViewer : EmbeddedDiffViewerShell, IPOUEmbeddedDiffViewer
 	{
-		private SplitContainer _splitDeclarations;
 		private TextBox _textLeft;
 		private TextBox _textRight;
 
@@ -35,15 +32,17 @@ namespace PELTELOR.ElreVia.POUEditor
 		/// </summary>
 		protected override Control[] CreateParts()
 		{
-			_splitDeclarations = new SplitContainer();
-			_splitDeclarations.Dock = DockStyle.Top;
-			_splitDeclarations.Height = 8 * Font.Height;
-			_textLeft = CreateText("_textLeftDeclaration");
-			_textRight = CreateText("_textRightDeclaration");
-			_splitDeclarations.Panel1.Controls.Add(_textLeft);
-			_splitDeclarations.Panel2.Controls.Add(_textRight);
-			Resize += delegate { _splitDeclarations.SplitterDistance = Math.Max(1, _splitDeclarations.Width / 2); };
-			return new Control[] { _splitDeclarations };
+			SplitContainer split = new SplitContainer();
+			split.Dock = DockStyle.Top;
+			split.Height = 8 * Font.Height;
+			_textLeft = POUEditorShell.CreateDeclarationTextBox();
+			_textLeft.ReadOnly = true;
+			_textRight = POUEditorShell.CreateDeclarationTextBox();
+			_textRight.ReadOnly = true;
+			split.Panel1.Controls.Add(_textLeft);
+			split.Panel2.Controls.Add(_textRight);
+			Resize += delegate { split.SplitterDistance = Math.Max(1, split.Width / 2); };
+			return new Control[] { split };
 		}
 
 		/// <summary>
@@ -51,29 +50,8 @@ namespace PELTELOR.ElreVia.POUEditor
 		/// </summary>
 		protected override void UpdateParts(IMetaObject leftObject, IMetaObject rightObject)
 		{
-			_textLeft.Text = GetDeclaration(leftObject);
-			_textRight.Text = GetDeclaration(rightObject);
-		}
-
-		private static TextBox CreateText(string stName)
-		{
-			TextBox text = new TextBox();
-			text.Name = stName;
-			text.Multiline = true;
-			text.ReadOnly = true;
-			text.ScrollBars = ScrollBars.Both;
-			text.WordWrap = false;
-			text.Font = new Font(FontFamily.GenericMonospace, 9F);
-			text.Dock = DockStyle.Fill;
-			return text;
-		}
-
-		private static string GetDeclaration(IMetaObject metaObject)
-		{
-			IPOUObject pou = metaObject != null ? metaObject.Object as IPOUObject : null;
-			if (pou == null || pou.Declaration == null)
-				return string.Empty;
-			return (pou.Declaration.Text ?? string.Empty).Replace("\r\n", "\n").Replace("\n", Environment.NewLine);
+			_textLeft.Text = POUEditorShell.GetDeclarationText(leftObject);
+			_textRight.Text = POUEditorShell.GetDeclarationText(rightObject);
 		}
 	}
 }

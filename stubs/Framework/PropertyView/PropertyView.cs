@@ -150,29 +150,10 @@ namespace PELTELOR.ElreVia.PropertyView
 	}
 
 	/// <summary>
-	/// Edits a value: the text operations of the edit control.
+	/// Edits a value; the view works with the editors that are <see cref="IPropertyViewEditor2"/>.
 	/// </summary>
 	public interface IPropertyViewEditor
 	{
-		/// <summary>
-		/// Handles a click on the editor's button (opens a dialog); returns a control to show, or null.
-		/// </summary>
-		Control PerformButtonClick(IWin32Window owner, Control control);
-
-		/// <summary>
-		/// True where the edit control's text can be edited as text.
-		/// </summary>
-		bool IsTextEditable(Control control);
-
-		/// <summary>
-		/// The edit control's text.
-		/// </summary>
-		string ConvertToString(Control control);
-
-		/// <summary>
-		/// Puts a text into the edit control.
-		/// </summary>
-		void ConvertFromString(string stText, Control control);
 	}
 
 	/// <summary>
@@ -195,16 +176,6 @@ namespace PELTELOR.ElreVia.PropertyView
 		/// True where a single click starts editing.
 		/// </summary>
 		bool OneClickEdit(IPropertyViewNodeDescription nodeDescription, int nColumnIndex);
-
-		/// <summary>
-		/// Sets the selection of the edit control (start and length combined).
-		/// </summary>
-		void SetPositionOffset(long lPositionOffset, Control control);
-
-		/// <summary>
-		/// The selection of the edit control (start and length combined).
-		/// </summary>
-		long GetPositionOffset(Control control);
 	}
 
 	/// <summary>
@@ -239,16 +210,6 @@ namespace PELTELOR.ElreVia.PropertyView
 		/// The area an edit control is placed in.
 		/// </summary>
 		Rectangle GetEditableArea(IPropertyViewNodeDescription nodeDescription, int nColumnIndex, Graphics g);
-
-		/// <summary>
-		/// The width the cell needs.
-		/// </summary>
-		int GetPreferredWidth(IPropertyViewNodeDescription nodeDescription, int nColumnIndex, Graphics g);
-
-		/// <summary>
-		/// The value as text.
-		/// </summary>
-		string GetStringRepresentation(IPropertyViewNodeDescription nodeDescription, int nColumnIndex);
 	}
 
 	/// <summary>

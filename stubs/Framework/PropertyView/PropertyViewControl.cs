@@ -29,7 +29,6 @@ namespace PELTELOR.ElreVia.PropertyView
 		private TreeTableView _view = new TreeTableView();
 		private IPropertyViewContent _content;
 		private HashSet<string> _collapsed = new HashSet<string>();
-		private Control _editControl;
 		private bool _bUpdatePending;
 
 		/// <summary>
@@ -38,25 +37,8 @@ namespace PELTELOR.ElreVia.PropertyView
 		public PropertyViewControl()
 		{
 			_view.Dock = DockStyle.Fill;
-			_view.Name = "_propertyTreeTableView";
-			_view.BorderStyle = BorderStyle.Fixed3D;
 			_view.GridLines = true;
-			_view.HeaderStyle = ColumnHeaderStyle.Nonclickable;
-			_view.OpenEditOnDblClk = true;
-			_view.ShowRootLines = true;
-			_view.ShowPlusMinus = true;
-			_view.NoSearchStrings = true;
 			_view.SizeChanged += new EventHandler(FitValueColumn);
-			_view.ControlAdded += delegate(object sender, ControlEventArgs e)
-			{
-				if (!(e.Control is ScrollBar))
-					_editControl = e.Control;
-			};
-			_view.ControlRemoved += delegate(object sender, ControlEventArgs e)
-			{
-				if (e.Control == _editControl)
-					_editControl = null;
-			};
 			Controls.Add(_view);
 			UpdateModel();
 		}
@@ -96,7 +78,7 @@ namespace PELTELOR.ElreVia.PropertyView
 		/// </summary>
 		public void UpdateModel()
 		{
-			if (_editControl != null && IsHandleCreated)
+			if (_view.IsEditing && IsHandleCreated)
 			{
 				if (!_bUpdatePending)
 				{
@@ -114,9 +96,7 @@ namespace PELTELOR.ElreVia.PropertyView
 
 		private void ReadNodes()
 		{
-			string stFocused = null;
-			foreach (TreeTableViewNode node in _view.SelectedNodes)
-				stFocused = GetPath(node);
+			string stFocused = _view.SelectedNode != null ? GetPath(_view.SelectedNode) : null;
 			RememberCollapsed(_view.Nodes);
 
 			PropertyViewTreeModel model = new PropertyViewTreeModel(this);
@@ -257,14 +237,6 @@ namespace PELTELOR.ElreVia.PropertyView
 			get { return _item; }
 		}
 
-		/// <summary>
-		/// The model of the row.
-		/// </summary>
-		public PropertyViewTreeModel Model
-		{
-			get { return _model; }
-		}
-
 		public bool HasChildren
 		{
 			get { return _children.Count > 0; }
@@ -288,13 +260,6 @@ namespace PELTELOR.ElreVia.PropertyView
 		public int GetIndex(ITreeTableNode node)
 		{
 			return _children.IndexOf(node as PropertyViewTreeNode);
-		}
-
-		public void SwapChildren(int nIndex1, int nIndex2)
-		{
-			PropertyViewTreeNode node = _children[nIndex1];
-			_children[nIndex1] = _children[nIndex2];
-			_children[nIndex2] = node;
 		}
 
 		/// <summary>
@@ -416,18 +381,6 @@ namespace PELTELOR.ElreVia.PropertyView
 			return renderer != null ? renderer.GetEditableArea(new PropertyNodeDescription(node, nColumnIndex, true), nColumnIndex, g) : base.GetEditableArea(node, nColumnIndex, g);
 		}
 
-		public override int GetPreferredWidth(TreeTableViewNode node, int nColumnIndex, Graphics g)
-		{
-			IPropertyViewRenderer renderer = GetRenderer(node);
-			return renderer != null ? renderer.GetPreferredWidth(new PropertyNodeDescription(node, nColumnIndex, false), nColumnIndex, g) : base.GetPreferredWidth(node, nColumnIndex, g);
-		}
-
-		public override string GetStringRepresentation(TreeTableViewNode node, int nColumnIndex)
-		{
-			IPropertyViewRenderer renderer = GetRenderer(node);
-			return renderer != null ? renderer.GetStringRepresentation(new PropertyNodeDescription(node, nColumnIndex, false), nColumnIndex) : base.GetStringRepresentation(node, nColumnIndex);
-		}
-
 		protected override Brush GetBackColorBrush(TreeTableViewNode node, int nColumnIndex)
 		{
 			return PropertyNameRenderer.CategoryBrush(node) ?? base.GetBackColorBrush(node, nColumnIndex);
@@ -452,8 +405,6 @@ namespace PELTELOR.ElreVia.PropertyView
 		{
 			_editor = null;
 			IPropertyViewNodeItem item = PropertyNodeDescription.GetItem(node);
-			if (item == null || item.IsCategory)
-				return null;
 			if (item.ObjectWrapper != null)
 			{
 				ComboBox combo = new ComboBox();
@@ -492,8 +443,6 @@ namespace PELTELOR.ElreVia.PropertyView
 		public bool OneClickEdit(TreeTableViewNode node, int nColumnIndex)
 		{
 			IPropertyViewNodeItem item = PropertyNodeDescription.GetItem(node);
-			if (item == null || item.IsCategory)
-				return false;
 			if (item.ObjectWrapper != null)
 				return true;
 			IPropertyViewEditor2 editor = item.EditorFactory != null ? item.EditorFactory.CreatePropertyViewEditor(item.Id) as IPropertyViewEditor2 : null;

@@ -92,8 +92,6 @@ namespace PELTELOR.ElreVia.PropertyView
 		/// </summary>
 		public void AddChild(IPropertyViewNodeItem child)
 		{
-			if (child == null)
-				throw new ArgumentNullException("child");
 			_children.Add(child);
 		}
 	}

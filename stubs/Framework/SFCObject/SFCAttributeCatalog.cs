@@ -9,7 +9,6 @@ namespace PELTELOR.ElreVia.SFCObject
 	/// </summary>
 	public class SFCAttributeDescription : ISFCAttributeDescription3
 	{
-		private Guid _guidId;
 		private string _stTitle;
 		private Guid _guidCategory;
 		private bool _bHidden;
@@ -20,23 +19,14 @@ namespace PELTELOR.ElreVia.SFCObject
 		/// <summary>
 		/// Creates a description.
 		/// </summary>
-		public SFCAttributeDescription(Guid guidId, string stTitle, Guid guidCategory, bool bHidden, bool bEditorVisibilityHint, bool bMultiLineEdit, string[] astEnumValues)
+		public SFCAttributeDescription(string stTitle, Guid guidCategory, bool bHidden, bool bEditorVisibilityHint, bool bMultiLineEdit, string[] astEnumValues)
 		{
-			_guidId = guidId;
 			_stTitle = stTitle;
 			_guidCategory = guidCategory;
 			_bHidden = bHidden;
 			_bEditorVisibilityHint = bEditorVisibilityHint;
 			_bMultiLineEdit = bMultiLineEdit;
 			_astEnumValues = astEnumValues;
-		}
-
-		/// <summary>
-		/// The attribute id described.
-		/// </summary>
-		public Guid Id
-		{
-			get { return _guidId; }
 		}
 
 		/// <summary>
@@ -95,16 +85,14 @@ namespace PELTELOR.ElreVia.SFCObject
 	{
 		private Guid _guidId;
 		private string _stTitle;
-		private Guid _guidParent;
 
 		/// <summary>
-		/// Creates a category.
+		/// Creates a top-level category.
 		/// </summary>
-		public SFCAttributeCategory(Guid guidId, string stTitle, Guid guidParent)
+		public SFCAttributeCategory(Guid guidId, string stTitle)
 		{
 			_guidId = guidId;
 			_stTitle = stTitle;
-			_guidParent = guidParent;
 		}
 
 		/// <summary>
@@ -124,11 +112,11 @@ namespace PELTELOR.ElreVia.SFCObject
 		}
 
 		/// <summary>
-		/// The enclosing category, or <see cref="Guid.Empty"/>.
+		/// <see cref="Guid.Empty"/>: every category is a top-level one.
 		/// </summary>
 		public Guid ParentCategory
 		{
-			get { return _guidParent; }
+			get { return Guid.Empty; }
 		}
 	}
 
@@ -261,12 +249,12 @@ namespace PELTELOR.ElreVia.SFCObject
 
 		private static void AddCategory(Guid guid, string stTitle)
 		{
-			s_categories[guid] = new SFCAttributeCategory(guid, stTitle, Guid.Empty);
+			s_categories[guid] = new SFCAttributeCategory(guid, stTitle);
 		}
 
 		private static void Add(Guid guid, string stTitle, Guid guidCategory, bool bHidden, bool bVisibilityHint, bool bMultiLine, string[] astValues, string stDefault)
 		{
-			s_descriptions[guid] = new SFCAttributeDescription(guid, stTitle, guidCategory, bHidden, bVisibilityHint, bMultiLine, astValues);
+			s_descriptions[guid] = new SFCAttributeDescription(stTitle, guidCategory, bHidden, bVisibilityHint, bMultiLine, astValues);
 			s_defaults[guid] = stDefault;
 		}
 	}

@@ -7,72 +7,14 @@ using PELTELOR.ElreVia.InputAssistant;
 namespace PELTELOR.ElreVia.SFCObject
 {
 	/// <summary>
-	/// Called when an item of a chart gets a new id.
+	/// Called when an item of a chart gets a new id (the chart model raises it nowhere).
 	/// </summary>
-	public delegate void SFCItemIdChangedEventHandler(object sender, SFCItemIdChangedEventArgs e);
+	public delegate void SFCItemIdChangedEventHandler(object sender, EventArgs e);
 
 	/// <summary>
-	/// Called when an attribute is added to an element.
+	/// Called when an attribute is added to an element (the chart model raises it nowhere).
 	/// </summary>
-	public delegate void SFCAttributeEventHandler(object sender, SFCAttributeEventArgs e);
-
-	/// <summary>
-	/// The old and the new id of an item whose id changed.
-	/// </summary>
-	public class SFCItemIdChangedEventArgs : EventArgs
-	{
-		private long _lOldId;
-		private long _lNewId;
-
-		/// <summary>
-		/// Creates the arguments from the old and the new id.
-		/// </summary>
-		public SFCItemIdChangedEventArgs(long lOldId, long lNewId)
-		{
-			_lOldId = lOldId;
-			_lNewId = lNewId;
-		}
-
-		/// <summary>
-		/// The id before the change.
-		/// </summary>
-		public long OldId
-		{
-			get { return _lOldId; }
-		}
-
-		/// <summary>
-		/// The id after the change.
-		/// </summary>
-		public long NewId
-		{
-			get { return _lNewId; }
-		}
-	}
-
-	/// <summary>
-	/// Names the attribute an event is about.
-	/// </summary>
-	public class SFCAttributeEventArgs : EventArgs
-	{
-		private ISFCAttribute _attribute;
-
-		/// <summary>
-		/// Creates the arguments for an attribute.
-		/// </summary>
-		public SFCAttributeEventArgs(ISFCAttribute attribute)
-		{
-			_attribute = attribute;
-		}
-
-		/// <summary>
-		/// The attribute.
-		/// </summary>
-		public ISFCAttribute Attribute
-		{
-			get { return _attribute; }
-		}
-	}
+	public delegate void SFCAttributeEventHandler(object sender, EventArgs e);
 
 	/// <summary>
 	/// Anything of a chart that has an id: elements and their attributes.
@@ -95,19 +37,9 @@ namespace PELTELOR.ElreVia.SFCObject
 		long IDVOID { get; }
 
 		/// <summary>
-		/// The item's text; with bWord, the offset and length are widened to the identifier at the offset.
-		/// </summary>
-		string GetContentString(ref short nOffset, ref int nLength, bool bWord);
-
-		/// <summary>
 		/// The input assistant categories that fit the item, or null for no restriction.
 		/// </summary>
 		IInputAssistantCategory[] InputAssistantCategories { get; }
-
-		/// <summary>
-		/// Raised when the item gets a new id.
-		/// </summary>
-		event SFCItemIdChangedEventHandler IdChanged;
 	}
 
 	/// <summary>
@@ -156,11 +88,6 @@ namespace PELTELOR.ElreVia.SFCObject
 		/// The attribute with the given id, or null.
 		/// </summary>
 		ISFCAttribute GetAttribute(Guid attributeId);
-
-		/// <summary>
-		/// Raised when an attribute is added.
-		/// </summary>
-		event SFCAttributeEventHandler AttributeAdded;
 	}
 
 	/// <summary>
@@ -172,21 +99,6 @@ namespace PELTELOR.ElreVia.SFCObject
 		/// The name attribute (a transition: its condition; a jump: its target; an action association: the action), or null.
 		/// </summary>
 		ISFCAttribute Name { get; }
-
-		/// <summary>
-		/// The comment attribute, or null.
-		/// </summary>
-		ISFCAttribute Comment { get; }
-
-		/// <summary>
-		/// The attribute that excludes the element from the build, or null.
-		/// </summary>
-		ISFCAttribute Exclude { get; }
-
-		/// <summary>
-		/// The attribute that gives the symbol access of the element's variable, or null.
-		/// </summary>
-		ISFCAttribute Symbol { get; }
 
 		/// <summary>
 		/// Calls the visitor's method for this element (only; the visitor descends itself).

@@ -18,11 +18,6 @@ namespace PELTELOR.ElreVia.SFCObject
 		private SFCImplementationObject _owner;
 
 		/// <summary>
-		/// Raised when an attribute is added.
-		/// </summary>
-		public event SFCAttributeEventHandler AttributeAdded;
-
-		/// <summary>
 		/// The attributes in their order.
 		/// </summary>
 		public ISFCAttribute[] Attributes
@@ -44,30 +39,6 @@ namespace PELTELOR.ElreVia.SFCObject
 		public ISFCAttribute Name
 		{
 			get { return GetAttribute(SFCAttributeCatalog.NAME); }
-		}
-
-		/// <summary>
-		/// The comment attribute, or null.
-		/// </summary>
-		public ISFCAttribute Comment
-		{
-			get { return GetAttribute(SFCAttributeCatalog.COMMENT); }
-		}
-
-		/// <summary>
-		/// The exclude-from-build attribute, or null.
-		/// </summary>
-		public ISFCAttribute Exclude
-		{
-			get { return GetAttribute(SFCAttributeCatalog.EXCLUDE); }
-		}
-
-		/// <summary>
-		/// The symbol access attribute, or null.
-		/// </summary>
-		public ISFCAttribute Symbol
-		{
-			get { return GetAttribute(SFCAttributeCatalog.SYMBOL); }
 		}
 
 		/// <summary>
@@ -104,22 +75,13 @@ namespace PELTELOR.ElreVia.SFCObject
 		}
 
 		/// <summary>
-		/// A deep copy with the same ids, outside any chart and without event handlers.
+		/// A deep copy with the same ids, outside any chart.
 		/// </summary>
 		public override object Clone()
 		{
 			SFCElement clone = (SFCElement)base.Clone();
 			clone._owner = null;
-			clone.AttributeAdded = null;
 			return clone;
-		}
-
-		/// <summary>
-		/// The name's text.
-		/// </summary>
-		protected override string ContentText
-		{
-			get { return Name != null ? Name.Value.Value : string.Empty; }
 		}
 
 		/// <summary>
@@ -148,15 +110,12 @@ namespace PELTELOR.ElreVia.SFCObject
 		}
 
 		/// <summary>
-		/// Adds an attribute and tells the handlers of <see cref="AttributeAdded"/>.
+		/// Adds an attribute.
 		/// </summary>
 		internal void AddAttribute(SFCAttribute attribute)
 		{
 			attribute.SetIdParent(Id);
 			_attributes.Add(attribute);
-			SFCAttributeEventHandler handler = AttributeAdded;
-			if (handler != null)
-				handler(this, new SFCAttributeEventArgs(attribute));
 		}
 
 		/// <summary>

@@ -17,13 +17,6 @@ namespace PELTELOR.ElreVia.SFCObject
 		private static Icon s_blankIcon;
 
 		/// <summary>
-		/// Creates the factory.
-		/// </summary>
-		public SFCElementFactory()
-		{
-		}
-
-		/// <summary>
 		/// A new empty segment.
 		/// </summary>
 		public ISFCSegment CreateSegment()
@@ -189,13 +182,6 @@ namespace PELTELOR.ElreVia.SFCObject
 	[TypeGuid("{A31C2A17-F062-4991-820F-3BB4597B04B7}")]
 	public class SFCImplementationObjectFactory : IImplementationObjectFactory, IRequiresState
 	{
-		/// <summary>
-		/// Creates the factory.
-		/// </summary>
-		public SFCImplementationObjectFactory()
-		{
-		}
-
 		/// <summary>
 		/// The language's name.
 		/// </summary>

@@ -14,13 +14,6 @@ namespace PELTELOR.ElreVia.SFCObject
 	public class SFCSegment : SFCContainer, ISFCSegment
 	{
 		/// <summary>
-		/// An empty segment.
-		/// </summary>
-		public SFCSegment()
-		{
-		}
-
-		/// <summary>
 		/// The number of elements.
 		/// </summary>
 		public int ElementCount
@@ -75,13 +68,6 @@ namespace PELTELOR.ElreVia.SFCObject
 	[TypeGuid("{3C5D6751-2FC3-42C7-96D6-77E6772DAADF}")]
 	public class SFCBranch : SFCContainer, ISFCBranch
 	{
-		/// <summary>
-		/// A branch without attributes and arms (for the archive).
-		/// </summary>
-		public SFCBranch()
-		{
-		}
-
 		/// <summary>
 		/// True where the parallel attribute says "TRUE".
 		/// </summary>
@@ -149,13 +135,6 @@ namespace PELTELOR.ElreVia.SFCObject
 		private SFCSegment _segment = new SFCSegment();
 
 		/// <summary>
-		/// A macro with an empty body.
-		/// </summary>
-		public SFCMacro()
-		{
-		}
-
-		/// <summary>
 		/// The body.
 		/// </summary>
 		public ISFCSegment GetSegment()
@@ -203,13 +182,6 @@ namespace PELTELOR.ElreVia.SFCObject
 
 		[DefaultSerialization("EmbeddedExitActionProperties"), DefaultDuplication(DuplicationMethod.Deep)]
 		private LList<IObjectProperty> _embeddedExitActionProperties = new LList<IObjectProperty>();
-
-		/// <summary>
-		/// A step without attributes (for the archive).
-		/// </summary>
-		public SFCStep()
-		{
-		}
 
 		/// <summary>
 		/// True where the initial-step attribute says "TRUE".
@@ -366,13 +338,6 @@ namespace PELTELOR.ElreVia.SFCObject
 	public class SFCActionAssociation : SFCElement, ISFCActionAssociation
 	{
 		/// <summary>
-		/// An action association without attributes (for the archive).
-		/// </summary>
-		public SFCActionAssociation()
-		{
-		}
-
-		/// <summary>
 		/// The qualifier attribute.
 		/// </summary>
 		public ISFCAttribute Qualifier
@@ -416,13 +381,6 @@ namespace PELTELOR.ElreVia.SFCObject
 
 		[DefaultSerialization("EmbeddedTransitionProperties"), DefaultDuplication(DuplicationMethod.Deep)]
 		private LList<IObjectProperty> _embeddedTransitionProperties = new LList<IObjectProperty>();
-
-		/// <summary>
-		/// A transition without attributes (for the archive).
-		/// </summary>
-		public SFCTransition()
-		{
-		}
 
 		/// <summary>
 		/// The carried transition object, or null.
@@ -479,13 +437,6 @@ namespace PELTELOR.ElreVia.SFCObject
 	[TypeGuid("{E0C6DC54-4181-4B89-ACCB-AD7875A16502}")]
 	public class SFCJump : SFCElement, ISFCJump
 	{
-		/// <summary>
-		/// A jump without attributes (for the archive).
-		/// </summary>
-		public SFCJump()
-		{
-		}
-
 		/// <summary>
 		/// Calls <see cref="ISFCElementVisitor.VisitJump"/>.
 		/// </summary>

@@ -87,13 +87,6 @@ namespace PELTELOR.ElreVia.SFCObject
 		private CommonHelper _helper = new CommonHelper();
 
 		/// <summary>
-		/// Creates the collector.
-		/// </summary>
-		public SFCEmbeddedObjectsReferenceCollector()
-		{
-		}
-
-		/// <summary>
 		/// Starts a new collection for the chart of the object.
 		/// </summary>
 		public void Initialize(int nProjectHandle, Guid objectGuid, ObjectsCollectorModes mode, bool bEmbeddedOnly)

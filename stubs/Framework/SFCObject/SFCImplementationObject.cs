@@ -1,6 +1,7 @@
 // Stand-in for the absent host framework: the chart (SFC implementation object) that holds the root segment and hands out ids.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Utilities;
@@ -78,24 +79,8 @@ namespace PELTELOR.ElreVia.SFCObject
 		/// </summary>
 		public ISFCElement GetElement(long lId)
 		{
-			if (lId == SFCItem.ID_VOID)
-				return null;
-			SFCElement found = null;
-			Walk(LinkedRoot, e =>
-			{
-				if (e.Id == lId)
-					found = e;
-				else
-				{
-					foreach (SFCAttribute attribute in e.AttributeItems)
-					{
-						if (attribute.Id == lId)
-							found = e;
-					}
-				}
-				return found == null;
-			});
-			return found;
+			ISFCItem item;
+			return Find(lId, out item);
 		}
 
 		/// <summary>
@@ -111,24 +96,9 @@ namespace PELTELOR.ElreVia.SFCObject
 		/// </summary>
 		public ISFCItem FindItem(long lId)
 		{
-			if (lId == SFCItem.ID_VOID)
-				return null;
-			ISFCItem found = null;
-			Walk(LinkedRoot, e =>
-			{
-				if (e.Id == lId)
-					found = e;
-				else
-				{
-					foreach (SFCAttribute attribute in e.AttributeItems)
-					{
-						if (attribute.Id == lId)
-							found = attribute;
-					}
-				}
-				return found == null;
-			});
-			return found;
+			ISFCItem item;
+			Find(lId, out item);
+			return item;
 		}
 
 		/// <summary>
@@ -229,6 +199,27 @@ namespace PELTELOR.ElreVia.SFCObject
 		internal static void Detach(SFCElement element)
 		{
 			Walk(element, e => { e.Owner = null; return true; });
+		}
+
+		/// <summary>
+		/// The element with the id or holding the attribute with the id, and in item the element or the attribute;
+		/// null where none.
+		/// </summary>
+		private SFCElement Find(long lId, out ISFCItem item)
+		{
+			ISFCItem found = null;
+			SFCElement holder = null;
+			if (lId != SFCItem.ID_VOID)
+			{
+				Walk(LinkedRoot, e =>
+				{
+					found = e.Id == lId ? e : (ISFCItem)e.AttributeItems.FirstOrDefault(a => a.Id == lId);
+					holder = found != null ? e : null;
+					return found == null;
+				});
+			}
+			item = found;
+			return holder;
 		}
 
 		private void KeepOrRenumber(SFCItem item, HashSet<long> used, LList<SFCItem> renumber)

@@ -6,7 +6,7 @@ using PELTELOR.ElreVia.InputAssistant;
 namespace PELTELOR.ElreVia.SFCObject
 {
 	/// <summary>
-	/// Base of everything in a chart that has an id. A clone keeps the ids and has no event handlers.
+	/// Base of everything in a chart that has an id. A clone keeps the ids.
 	/// </summary>
 	public abstract class SFCItem : GenericObject2, ISFCItem
 	{
@@ -20,11 +20,6 @@ namespace PELTELOR.ElreVia.SFCObject
 
 		[DefaultSerialization("IdParent")]
 		private long _lIdParent = ID_VOID;
-
-		/// <summary>
-		/// Raised when the item gets a new id.
-		/// </summary>
-		public event SFCItemIdChangedEventHandler IdChanged;
 
 		/// <summary>
 		/// The id, unique within the chart.
@@ -59,52 +54,11 @@ namespace PELTELOR.ElreVia.SFCObject
 		}
 
 		/// <summary>
-		/// The text the item shows (an attribute: its value; an element: its name).
-		/// </summary>
-		protected abstract string ContentText { get; }
-
-		/// <summary>
-		/// The item's text; with bWord, offset and length are widened to the identifier that covers the offset.
-		/// </summary>
-		public string GetContentString(ref short nOffset, ref int nLength, bool bWord)
-		{
-			string stText = ContentText ?? string.Empty;
-			if (bWord && nOffset >= 0 && nOffset <= stText.Length)
-			{
-				int nStart = nOffset;
-				int nEnd = nOffset;
-				while (nStart > 0 && IsIdentifierChar(stText[nStart - 1]))
-					nStart--;
-				while (nEnd < stText.Length && IsIdentifierChar(stText[nEnd]))
-					nEnd++;
-				nOffset = (short)nStart;
-				nLength = nEnd - nStart;
-			}
-			return stText;
-		}
-
-		/// <summary>
-		/// A copy with the same ids and no event handlers.
-		/// </summary>
-		public override object Clone()
-		{
-			SFCItem clone = (SFCItem)base.Clone();
-			clone.IdChanged = null;
-			return clone;
-		}
-
-		/// <summary>
-		/// Sets the id and tells the handlers of <see cref="IdChanged"/>.
+		/// Sets the id.
 		/// </summary>
 		internal void SetId(long lId)
 		{
-			long lOldId = _lId;
-			if (lOldId == lId)
-				return;
 			_lId = lId;
-			SFCItemIdChangedEventHandler handler = IdChanged;
-			if (handler != null)
-				handler(this, new SFCItemIdChangedEventArgs(lOldId, lId));
 		}
 
 		/// <summary>
@@ -113,14 +67,6 @@ namespace PELTELOR.ElreVia.SFCObject
 		internal void SetIdParent(long lIdParent)
 		{
 			_lIdParent = lIdParent;
-		}
-
-		/// <summary>
-		/// True for a letter, digit or underscore.
-		/// </summary>
-		internal static bool IsIdentifierChar(char c)
-		{
-			return char.IsLetterOrDigit(c) || c == '_';
 		}
 
 		/// <summary>
@@ -136,7 +82,7 @@ namespace PELTELOR.ElreVia.SFCObject
 			if (nStart >= st.Length || !(char.IsLetter(st[nStart]) || st[nStart] == '_'))
 				return string.Empty;
 			int nEnd = nStart;
-			while (nEnd < st.Length && IsIdentifierChar(st[nEnd]))
+			while (nEnd < st.Length && (char.IsLetterOrDigit(st[nEnd]) || st[nEnd] == '_'))
 				nEnd++;
 			return st.Substring(nStart, nEnd - nStart);
 		}
@@ -234,14 +180,6 @@ namespace PELTELOR.ElreVia.SFCObject
 		public ISFCAttributeValue Value
 		{
 			get { return _value; }
-		}
-
-		/// <summary>
-		/// The value's text.
-		/// </summary>
-		protected override string ContentText
-		{
-			get { return _value.Value; }
 		}
 	}
 }

@@ -92,11 +92,6 @@ namespace PELTELOR.ElreVia.SFCObject
 	public interface ISFCAttributeDescription
 	{
 		/// <summary>
-		/// The attribute id described.
-		/// </summary>
-		Guid Id { get; }
-
-		/// <summary>
 		/// The title shown to the user.
 		/// </summary>
 		string Title { get; }
@@ -161,9 +156,10 @@ namespace PELTELOR.ElreVia.SFCObject
 	}
 
 	/// <summary>
-	/// Creates chart elements with their attributes; the new elements have void ids until put into a chart.
+	/// Creates chart elements with their attributes (the new elements have void ids until put into a chart) and
+	/// tells about the element classes.
 	/// </summary>
-	public interface ISFCElementFactory
+	public interface ISFCElementFactory2
 	{
 		/// <summary>
 		/// A new empty segment (an arm of a branch).
@@ -199,13 +195,7 @@ namespace PELTELOR.ElreVia.SFCObject
 		/// A new action association with the given qualifier and action name.
 		/// </summary>
 		ISFCActionAssociation CreateActionAssociation(string stQualifier, string stActionName);
-	}
 
-	/// <summary>
-	/// An element factory that tells about the element classes.
-	/// </summary>
-	public interface ISFCElementFactory2 : ISFCElementFactory
-	{
 		/// <summary>
 		/// One new element of each class (step, transition, action association, jump, macro, branch).
 		/// </summary>

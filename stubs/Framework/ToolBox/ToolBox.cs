@@ -24,11 +24,6 @@ namespace PELTELOR.ElreVia.ToolBox
 		string Description { get; }
 
 		/// <summary>
-		/// The large icon.
-		/// </summary>
-		Icon LargeIcon { get; }
-
-		/// <summary>
 		/// The small icon.
 		/// </summary>
 		Icon SmallIcon { get; }

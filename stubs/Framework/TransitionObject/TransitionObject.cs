@@ -46,11 +46,8 @@ namespace PELTELOR.ElreVia.TransitionObject
 	/// A transition; a clone holds a clone of its implementation.
 	/// </summary>
 	[TypeGuid("{B8C6955B-47E3-4538-A91D-314AC539BF2C}")]
-	public class DefaultTransitionObject : GenericObject2, ITransitionObject, IObjectWithEmbeddedObjects
+	public class DefaultTransitionObject : ImplementedObject, ITransitionObject
 	{
-		[DefaultSerialization("Implementation"), DefaultDuplication(DuplicationMethod.Deep)]
-		private IObject _implementation;
-
 		/// <summary>
 		/// Creates a transition with no implementation yet.
 		/// </summary>
@@ -63,21 +60,7 @@ namespace PELTELOR.ElreVia.TransitionObject
 		/// </summary>
 		public DefaultTransitionObject(IObject implementation)
 		{
-			_implementation = implementation;
-		}
-
-		/// <summary>
-		/// The implementation object.
-		/// </summary>
-		public IObject Implementation
-		{
-			get { return _implementation; }
-			set { _implementation = value; }
-		}
-
-		IObject[] IObjectWithEmbeddedObjects.EmbeddedObjects
-		{
-			get { return new IObject[] { _implementation }; }
+			Implementation = implementation;
 		}
 	}
 
@@ -85,18 +68,7 @@ namespace PELTELOR.ElreVia.TransitionObject
 	/// The duplication-mode property of a transition; its type guid is the property's guid.
 	/// </summary>
 	[TypeGuid("{B692D244-1E38-4327-8158-14155DCD4996}")]
-	public class TransitionObjectDuplicationModeProperty : GenericObject2, ITransitionObjectDuplicationModeProperty
+	public class TransitionObjectDuplicationModeProperty : DuplicationModeProperty, ITransitionObjectDuplicationModeProperty
 	{
-		[DefaultSerialization("Deep"), DefaultDuplication(DuplicationMethod.Shallow)]
-		private bool _bDeep;
-
-		/// <summary>
-		/// True where the transition is duplicated deep.
-		/// </summary>
-		public bool Deep
-		{
-			get { return _bDeep; }
-			set { _bDeep = value; }
-		}
 	}
 }

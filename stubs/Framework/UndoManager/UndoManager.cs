@@ -49,13 +49,7 @@ namespace PELTELOR.ElreVia.UndoManager
 		/// </summary>
 		public object Undo()
 		{
-			if (_undoActions.Count == 0)
-				return null;
-			IUndoableAction action = _undoActions[_undoActions.Count - 1];
-			object result = action.Undo();
-			_undoActions.RemoveAt(_undoActions.Count - 1);
-			_redoActions.Add(action);
-			return result;
+			return Move(_undoActions, _redoActions, true);
 		}
 
 		/// <summary>
@@ -63,13 +57,7 @@ namespace PELTELOR.ElreVia.UndoManager
 		/// </summary>
 		public object Redo()
 		{
-			if (_redoActions.Count == 0)
-				return null;
-			IUndoableAction action = _redoActions[_redoActions.Count - 1];
-			object result = action.Redo();
-			_redoActions.RemoveAt(_redoActions.Count - 1);
-			_undoActions.Add(action);
-			return result;
+			return Move(_redoActions, _undoActions, false);
 		}
 
 		/// <summary>
@@ -79,6 +67,20 @@ namespace PELTELOR.ElreVia.UndoManager
 		{
 			_undoActions.Clear();
 			_redoActions.Clear();
+		}
+
+		/// <summary>
+		/// Undoes or redoes the last action of one list and moves it to the other; null where the list is empty.
+		/// </summary>
+		private static object Move(List<IUndoableAction> from, List<IUndoableAction> to, bool bUndo)
+		{
+			if (from.Count == 0)
+				return null;
+			IUndoableAction action = from[from.Count - 1];
+			object result = bUndo ? action.Undo() : action.Redo();
+			from.RemoveAt(from.Count - 1);
+			to.Add(action);
+			return result;
 		}
 	}
 }

@@ -11,15 +11,6 @@ namespace PELTELOR.ElreVia.Utilities
 		private StringBuilder _sb = new StringBuilder();
 
 		/// <summary>
-		/// Appends the text of a value.
-		/// </summary>
-		public LStringBuilder Append(object value)
-		{
-			_sb.Append(value);
-			return this;
-		}
-
-		/// <summary>
 		/// Appends a character.
 		/// </summary>
 		public LStringBuilder Append(char c)
@@ -29,21 +20,11 @@ namespace PELTELOR.ElreVia.Utilities
 		}
 
 		/// <summary>
-		/// Appends a formatted text.
-		/// </summary>
-		public LStringBuilder AppendFormat(string stFormat, params object[] args)
-		{
-			_sb.AppendFormat(stFormat, args);
-			return this;
-		}
-
-		/// <summary>
 		/// The length of the text so far.
 		/// </summary>
 		public int Length
 		{
 			get { return _sb.Length; }
-			set { _sb.Length = value; }
 		}
 
 		/// <summary>
@@ -52,7 +33,6 @@ namespace PELTELOR.ElreVia.Utilities
 		public char this[int nIndex]
 		{
 			get { return _sb[nIndex]; }
-			set { _sb[nIndex] = value; }
 		}
 
 		/// <summary>

@@ -93,14 +93,7 @@ namespace PELTELOR.ElreVia.SFCEditor
             this._headerPanel.Dock = DockStyle.Fill;
             this.Controls.Clear();
             this.Controls.Add(this._headerPanel);
-            // A double click on the macro path bar, or Backspace, steps out of a macro.
-            foreach (Control control in this._headerPanel.Controls)
-            {
-                if (control != this._gfxEdControl)
-                {
-                    control.DoubleClick += delegate { this.ZoomMacro(true); };
-                }
-            }
+            // Backspace steps out of a macro.
             this._gfxEdControl.KeyDown += delegate(object sender, KeyEventArgs e) { if (e.KeyData == Keys.Back) this.ZoomMacro(true); };
 
             _adapter = new SFCGfxAdapter(_gfxEdControl, false);

@@ -136,7 +136,10 @@ namespace PELTELOR.ElreVia.Controls.Controls
 			set
 			{
 				_attributes = value;
-				Invalidate();
+				if (_control != null)
+				{
+					_control.Invalidate();
+				}
 			}
 		}
 
@@ -195,9 +198,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
 				string stNew = value ?? string.Empty;
 				if (stNew != _stText)
 				{
-					string stOld = _stText;
 					_stText = stNew;
-					OnTextChanged(new GfxCellTextChangedEventArgs(this, stOld, stNew));
+					OnTextChanged(new GfxCellTextChangedEventArgs(this, stNew));
 				}
 			}
 		}
@@ -445,17 +447,6 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		#endregion
 
 		#region painting
-
-		/// <summary>
-		/// Marks the cell for repainting.
-		/// </summary>
-		public void Invalidate()
-		{
-			if (_control != null)
-			{
-				_control.Invalidate();
-			}
-		}
 
 		/// <summary>
 		/// Repaints the cell at once.

@@ -5,21 +5,14 @@ using System.Drawing;
 namespace PELTELOR.ElreVia.Controls.Controls
 {
 	/// <summary>
-	/// Font and colours shared by many cells (<see cref="GfxCell.Attributes"/>). A change shows once
+	/// Font and colours shared by many cells (<see cref="GfxCell.Attributes"/>). A font change shows once
 	/// the control is repainted.
 	/// </summary>
 	public class GfxCellAttributes
 	{
 		private Font _font;
-		private Color _foreColor = SystemColors.WindowText;
-		private Color _backColor = Color.Transparent;
-
-		/// <summary>
-		/// Creates attributes with no own font, the window text colour and a transparent background.
-		/// </summary>
-		public GfxCellAttributes()
-		{
-		}
+		private readonly Color _foreColor;
+		private readonly Color _backColor;
 
 		/// <summary>
 		/// Creates attributes with the given font and colours.
@@ -46,7 +39,6 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		public Color ForeColor
 		{
 			get { return _foreColor; }
-			set { _foreColor = value; }
 		}
 
 		/// <summary>
@@ -55,7 +47,6 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		public Color BackColor
 		{
 			get { return _backColor; }
-			set { _backColor = value; }
 		}
 	}
 }

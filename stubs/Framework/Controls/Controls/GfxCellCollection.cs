@@ -7,8 +7,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
 {
 	/// <summary>
 	/// The ordered cells of a <see cref="GfxEdControl"/> (top-level cells) or of a <see cref="GfxCell"/>
-	/// (child cells). Adding a cell removes it from its former list first. The order is the paint
-	/// order: later cells are painted above earlier ones.
+	/// (child cells). The order is the paint order: later cells are painted above earlier ones.
 	/// </summary>
 	public class GfxCellCollection : IEnumerable<GfxCell>
 	{
@@ -44,36 +43,11 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		}
 
 		/// <summary>
-		/// Appends a cell (with its children).
+		/// Appends a new cell (with its children).
 		/// </summary>
 		public void Add(GfxCell cell)
 		{
-			Insert(_list.Count, cell);
-		}
-
-		private void Insert(int nIndex, GfxCell cell)
-		{
-			if (cell == null)
-			{
-				throw new ArgumentNullException("cell");
-			}
-			for (GfxCell c = _owner; c != null; c = c.Parent)
-			{
-				if (c == cell)
-				{
-					throw new ArgumentException("A cell cannot be added below itself.", "cell");
-				}
-			}
-			GfxCellCollection former = cell.Parent != null ? cell.Parent.Cells : (cell.Control != null ? cell.Control.Cells : null);
-			if (former != null && former._list.Contains(cell))
-			{
-				if (former == this && _list.IndexOf(cell) < nIndex)
-				{
-					nIndex--;
-				}
-				former.Remove(cell);
-			}
-			_list.Insert(nIndex, cell);
+			_list.Add(cell);
 			GfxEdControl control = Control;
 			cell.SetOwner(control, _owner);
 			if (control != null)
@@ -94,10 +68,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
 			}
 		}
 
-		/// <summary>
-		/// Removes the cell at the given index (with its children).
-		/// </summary>
-		public void RemoveAt(int nIndex)
+		private void RemoveAt(int nIndex)
 		{
 			GfxCell cell = _list[nIndex];
 			GfxEdControl control = Control;
@@ -122,14 +93,6 @@ namespace PELTELOR.ElreVia.Controls.Controls
 			{
 				RemoveAt(i);
 			}
-		}
-
-		/// <summary>
-		/// Index of the cell in this list, or -1.
-		/// </summary>
-		public int IndexOf(GfxCell cell)
-		{
-			return _list.IndexOf(cell);
 		}
 
 		/// <summary>

@@ -45,28 +45,18 @@ namespace PELTELOR.ElreVia.Controls.Controls
 	}
 
 	/// <summary>
-	/// Data of <see cref="GfxCell.TextChanged"/>: the cell with its old and new text.
+	/// Data of <see cref="GfxCell.TextChanged"/>: the cell with its new text.
 	/// </summary>
 	public class GfxCellTextChangedEventArgs : GfxCellEventArgs
 	{
-		private readonly string _stOldText;
 		private readonly string _stNewText;
 
 		/// <summary>
 		/// Creates the data for a text change of the given cell.
 		/// </summary>
-		public GfxCellTextChangedEventArgs(GfxCell cell, string stOldText, string stNewText) : base(cell)
+		public GfxCellTextChangedEventArgs(GfxCell cell, string stNewText) : base(cell)
 		{
-			_stOldText = stOldText;
 			_stNewText = stNewText;
-		}
-
-		/// <summary>
-		/// The text before the change.
-		/// </summary>
-		public string OldText
-		{
-			get { return _stOldText; }
 		}
 
 		/// <summary>

@@ -29,12 +29,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		private GfxCell _focusedCell;
 		private GfxCell _hoveredCell;
 		private float _fZoom = 1f;
-		private bool _bAutoUpdateCanvasSize = true;
 		private bool _bCanvasDirty;
 		private Size _canvasSize;
-		private Size _minimumCanvasSize;
-		private Rectangle? _danglingCellsArea;
-		private MouseTool _mouseTool = MouseTool.Edit;
 		private GfxNeighborCellHandler _neighborCellHandler;
 		private GfxCellSelectionHandler _cellSelectionHandler;
 		private bool _bZoomButtonVisible;
@@ -90,7 +86,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		public event EventHandler SelectionChanged;
 
 		/// <summary>
-		/// Raised when <see cref="ZoomFactor"/> changes, also by the zoom button or Ctrl+wheel.
+		/// Raised when <see cref="ZoomFactor"/> changes, also by the zoom button.
 		/// </summary>
 		public event EventHandler ZoomChanged;
 
@@ -347,8 +343,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		}
 
 		/// <summary>
-		/// Finds the cell an arrow key moves to; null moves to the nearest selectable cell in that
-		/// direction.
+		/// Finds the cell an arrow key moves to; with none the arrow keys only focus the first cell
+		/// while no cell has the focus.
 		/// </summary>
 		public GfxNeighborCellHandler NeighborCellHandler
 		{
@@ -462,29 +458,27 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		#region canvas, zoom and scrolling
 
 		/// <summary>
-		/// What the left mouse button does.
+		/// Kept for the designer; the left mouse button always edits (<see cref="MouseTool.Edit"/>).
 		/// </summary>
-		public MouseTool MouseTool
-		{
-			get { return _mouseTool; }
-			set { _mouseTool = value; }
-		}
+		public MouseTool MouseTool { get; set; }
 
 		/// <summary>
-		/// True to grow and shrink <see cref="CanvasSize"/> with the cells.
+		/// Kept for the designer; <see cref="CanvasSize"/> always grows and shrinks with the cells.
 		/// </summary>
-		public bool AutoUpdateCanvasSize
-		{
-			get { return _bAutoUpdateCanvasSize; }
-			set
-			{
-				_bAutoUpdateCanvasSize = value;
-				OnCellGeometryChanged();
-			}
-		}
+		public bool AutoUpdateCanvasSize { get; set; } = true;
 
 		/// <summary>
-		/// The unzoomed size of the scrollable canvas.
+		/// Kept for the designer; the canvas is as large as its cells need.
+		/// </summary>
+		public Size MinimumCanvasSize { get; set; }
+
+		/// <summary>
+		/// Kept for the designer; the canvas is as large as its cells need.
+		/// </summary>
+		public Rectangle? DanglingCellsArea { get; set; }
+
+		/// <summary>
+		/// The unzoomed size of the scrollable canvas; set, it holds until cells are added or moved.
 		/// </summary>
 		public Size CanvasSize
 		{
@@ -496,32 +490,6 @@ namespace PELTELOR.ElreVia.Controls.Controls
 			set
 			{
 				_canvasSize = value;
-				ApplyScrollSize();
-			}
-		}
-
-		/// <summary>
-		/// The canvas is never smaller than this.
-		/// </summary>
-		public Size MinimumCanvasSize
-		{
-			get { return _minimumCanvasSize; }
-			set
-			{
-				_minimumCanvasSize = value;
-				ApplyScrollSize();
-			}
-		}
-
-		/// <summary>
-		/// A canvas area that is always scrollable into view; null for none.
-		/// </summary>
-		public Rectangle? DanglingCellsArea
-		{
-			get { return _danglingCellsArea; }
-			set
-			{
-				_danglingCellsArea = value;
 				ApplyScrollSize();
 			}
 		}
@@ -723,24 +691,15 @@ namespace PELTELOR.ElreVia.Controls.Controls
 			if (_bCanvasDirty)
 			{
 				_bCanvasDirty = false;
-				if (_bAutoUpdateCanvasSize)
-				{
-					Rectangle rect = GetCellsExtent();
-					_canvasSize = new Size(Math.Max(0, rect.Right) + CANVAS_MARGIN, Math.Max(0, rect.Bottom) + CANVAS_MARGIN);
-				}
+				Rectangle rect = GetCellsExtent();
+				_canvasSize = new Size(Math.Max(0, rect.Right) + CANVAS_MARGIN, Math.Max(0, rect.Bottom) + CANVAS_MARGIN);
 				ApplyScrollSize();
 			}
 		}
 
 		private void ApplyScrollSize()
 		{
-			Size size = new Size(Math.Max(_canvasSize.Width, _minimumCanvasSize.Width), Math.Max(_canvasSize.Height, _minimumCanvasSize.Height));
-			if (_danglingCellsArea.HasValue)
-			{
-				size.Width = Math.Max(size.Width, _danglingCellsArea.Value.Right);
-				size.Height = Math.Max(size.Height, _danglingCellsArea.Value.Bottom);
-			}
-			Size sizeZoomed = new Size((int)Math.Ceiling(size.Width * _fZoom), (int)Math.Ceiling(size.Height * _fZoom));
+			Size sizeZoomed = new Size((int)Math.Ceiling(_canvasSize.Width * _fZoom), (int)Math.Ceiling(_canvasSize.Height * _fZoom));
 			if (AutoScrollMinSize != sizeZoomed)
 			{
 				AutoScrollMinSize = sizeZoomed;
@@ -890,7 +849,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
 
 		private void ClickCell(GfxCell cell, MouseButtons button, int nClicks, bool bControl, bool bShift)
 		{
-			if (button == MouseButtons.Left && _mouseTool == MouseTool.Edit)
+			if (button == MouseButtons.Left)
 			{
 				if (cell == null)
 				{
@@ -993,19 +952,10 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		}
 
 		/// <summary>
-		/// Ctrl+wheel zooms; otherwise the wheel scrolls. Then raises MouseWheel.
+		/// Scrolls the canvas, then raises MouseWheel.
 		/// </summary>
 		protected override void OnMouseWheel(MouseEventArgs e)
 		{
-			if ((ModifierKeys & Keys.Control) != 0)
-			{
-				ZoomFactor = _fZoom * (e.Delta > 0 ? 1.1f : 1 / 1.1f);
-				if (e is HandledMouseEventArgs)
-				{
-					((HandledMouseEventArgs)e).Handled = true;
-				}
-				return;
-			}
 			UpdateCanvasSize();
 			base.OnMouseWheel(e);
 			Invalidate();
@@ -1020,15 +970,16 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		/// </summary>
 		protected override bool IsInputKey(Keys keyData)
 		{
-			switch (keyData & Keys.KeyCode)
-			{
-				case Keys.Up:
-				case Keys.Down:
-				case Keys.Left:
-				case Keys.Right:
-					return true;
-			}
-			return base.IsInputKey(keyData);
+			return IsArrowKey(keyData) || base.IsInputKey(keyData);
+		}
+
+		/// <summary>
+		/// True for an arrow key, with any modifier.
+		/// </summary>
+		internal static bool IsArrowKey(Keys keyData)
+		{
+			Keys key = keyData & Keys.KeyCode;
+			return key == Keys.Up || key == Keys.Down || key == Keys.Left || key == Keys.Right;
 		}
 
 		/// <summary>
@@ -1062,19 +1013,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
 					return;
 			}
 			e.Handled = true;
-			GfxCell next;
-			if (_focusedCell == null)
-			{
-				next = FindFirstCell(_cells);
-			}
-			else if (_neighborCellHandler != null)
-			{
-				next = _neighborCellHandler(_focusedCell, direction, e.Alt);
-			}
-			else
-			{
-				next = FindNearestCell(_focusedCell, direction);
-			}
+			GfxCell next = _focusedCell == null ? FindFirstCell(_cells)
+				: (_neighborCellHandler != null ? _neighborCellHandler(_focusedCell, direction, e.Alt) : null);
 			if (next == null || next.Control != this || !next.Visible || !next.Enabled)
 			{
 				return;
@@ -1111,61 +1051,6 @@ namespace PELTELOR.ElreVia.Controls.Controls
 				}
 			}
 			return null;
-		}
-
-		private GfxCell FindNearestCell(GfxCell from, GfxDirection direction)
-		{
-			Rectangle rectFrom = from.AbsoluteBounds;
-			Point ptFrom = new Point(rectFrom.Left + rectFrom.Width / 2, rectFrom.Top + rectFrom.Height / 2);
-			GfxCell best = null;
-			long lBest = long.MaxValue;
-			FindNearestCell(_cells, from, direction, ptFrom, ref best, ref lBest);
-			return best;
-		}
-
-		private static void FindNearestCell(GfxCellCollection cells, GfxCell from, GfxDirection direction, Point ptFrom, ref GfxCell best, ref long lBest)
-		{
-			foreach (GfxCell cell in cells)
-			{
-				if (!cell.LocalVisible || !cell.LocalEnabled)
-				{
-					continue;
-				}
-				if (cell != from && cell.UserCanSelect)
-				{
-					Rectangle rect = cell.AbsoluteBounds;
-					int nDX = rect.Left + rect.Width / 2 - ptFrom.X;
-					int nDY = rect.Top + rect.Height / 2 - ptFrom.Y;
-					int nAhead;
-					int nAside;
-					switch (direction)
-					{
-						case GfxDirection.Up:
-							nAhead = -nDY;
-							nAside = nDX;
-							break;
-						case GfxDirection.Down:
-							nAhead = nDY;
-							nAside = nDX;
-							break;
-						case GfxDirection.Left:
-							nAhead = -nDX;
-							nAside = nDY;
-							break;
-						default:
-							nAhead = nDX;
-							nAside = nDY;
-							break;
-					}
-					long lScore = nAhead + 2L * Math.Abs(nAside);
-					if (nAhead > 0 && lScore < lBest)
-					{
-						lBest = lScore;
-						best = cell;
-					}
-				}
-				FindNearestCell(cell.Cells, from, direction, ptFrom, ref best, ref lBest);
-			}
 		}
 
 		#endregion

@@ -19,7 +19,6 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		private const float FIXED_FONT_DPI = 96f;
 
 		private readonly GfxEdControl _control;
-		private bool _bPaginated;
 		private int _nPage;
 		private int _nPageWidth;
 		private int _nPageHeight;
@@ -33,10 +32,6 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		/// </summary>
 		public GfxEdPrint(GfxEdControl control)
 		{
-			if (control == null)
-			{
-				throw new ArgumentNullException("control");
-			}
 			_control = control;
 			if (s_bFixedFontResolution)
 			{
@@ -62,16 +57,9 @@ namespace PELTELOR.ElreVia.Controls.Controls
 
 		/// <summary>
 		/// Cuts the current cells into pages and returns how many pages wide and high the print is.
-		/// Call it after the cells are laid out; printing starts again with the first page.
+		/// Call it after the cells are laid out and before the first page.
 		/// </summary>
 		public void GetPageCount(Rectangle rectThisPage, Rectangle rectFullPage, out int nHorzPages, out int nVertPages)
-		{
-			Paginate(rectThisPage, rectFullPage);
-			nHorzPages = _nHorzPages;
-			nVertPages = _nVertPages;
-		}
-
-		private void Paginate(Rectangle rectThisPage, Rectangle rectFullPage)
 		{
 			_nPageWidth = Math.Max(1, rectFullPage.Width);
 			_nPageHeight = Math.Max(1, rectFullPage.Height);
@@ -80,8 +68,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
 			_nHorzPages = Math.Max(1, (_rectExtent.Right + _nPageWidth - 1) / _nPageWidth);
 			int nRest = _rectExtent.Bottom - _nFirstPageHeight;
 			_nVertPages = 1 + Math.Max(0, (nRest + _nPageHeight - 1) / _nPageHeight);
-			_nPage = 0;
-			_bPaginated = true;
+			nHorzPages = _nHorzPages;
+			nVertPages = _nVertPages;
 		}
 
 		/// <summary>
@@ -90,10 +78,6 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		/// </summary>
 		public bool PrintPage(Graphics g, Rectangle rectThisPage, out int nConsumedHeight)
 		{
-			if (!_bPaginated)
-			{
-				Paginate(rectThisPage, rectThisPage);
-			}
 			int nRow = _nPage / _nHorzPages;
 			int nCol = _nPage % _nHorzPages;
 			int nTop = nRow == 0 ? 0 : _nFirstPageHeight + (nRow - 1) * _nPageHeight;
@@ -120,12 +104,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
 			bool bLastRow = nRow == _nVertPages - 1;
 			nConsumedHeight = bLastRow ? Math.Max(0, Math.Min(rectClip.Height, _rectExtent.Bottom - nTop)) : rectClip.Height;
 			_nPage++;
-			if (_nPage < _nHorzPages * _nVertPages)
-			{
-				return true;
-			}
-			_nPage = 0;
-			return false;
+			return _nPage < _nHorzPages * _nVertPages;
 		}
 	}
 }

@@ -40,11 +40,6 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		/// Returns the width the cell needs to show its whole value.
 		/// </summary>
 		int GetPreferredWidth(TreeTableViewNode node, int nColumnIndex, Graphics g);
-
-		/// <summary>
-		/// Returns the cell value as text.
-		/// </summary>
-		string GetStringRepresentation(TreeTableViewNode node, int nColumnIndex);
 	}
 
 	/// <summary>
@@ -95,8 +90,6 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		/// </summary>
 		public virtual void DrawCell(TreeTableViewNode node, int nColumnIndex, Graphics g)
 		{
-			if (node == null)
-				throw new ArgumentNullException("node");
 			Rectangle area = node.GetBounds(nColumnIndex, CellBoundsPortion.Content);
 			using (Brush brush = GetBackColorBrush(node, nColumnIndex))
 				g.FillRectangle(brush, area);
@@ -116,8 +109,6 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		/// </summary>
 		public virtual Rectangle GetEditableArea(TreeTableViewNode node, int nColumnIndex, Graphics g)
 		{
-			if (node == null)
-				throw new ArgumentNullException("node");
 			return node.GetBounds(nColumnIndex, CellBoundsPortion.Content);
 		}
 
@@ -126,23 +117,11 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		/// </summary>
 		public virtual int GetPreferredWidth(TreeTableViewNode node, int nColumnIndex, Graphics g)
 		{
-			if (node == null)
-				throw new ArgumentNullException("node");
 			string st = ConvertToString(node.CellValues[nColumnIndex]);
 			if (string.IsNullOrEmpty(st))
 				return 4;
 			using (Font font = new Font(node.View.Font, GetFontStyle(node, nColumnIndex)))
 				return (int)Math.Ceiling(g.MeasureString(st, font).Width) + 4;
-		}
-
-		/// <summary>
-		/// The cell value as text.
-		/// </summary>
-		public virtual string GetStringRepresentation(TreeTableViewNode node, int nColumnIndex)
-		{
-			if (node == null)
-				throw new ArgumentNullException("node");
-			return ConvertToString(node.CellValues[nColumnIndex]);
 		}
 
 		/// <summary>
@@ -211,20 +190,11 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		}
 
 		/// <summary>
-		/// Creates the editor.
-		/// </summary>
-		public TextBoxTreeTableViewEditor()
-		{
-		}
-
-		/// <summary>
 		/// Returns a text box over the editable area of the cell, holding the value as text (or the
 		/// typed character) and the old value in its Tag.
 		/// </summary>
 		public virtual Control BeginEdit(TreeTableViewNode node, int nColumnIndex, char cImmediate, ref bool bEditComplete)
 		{
-			if (node == null)
-				throw new ArgumentNullException("node");
 			object value = node.CellValues[nColumnIndex];
 			TextBox textBox = new TextBox();
 			textBox.AutoSize = false;
@@ -247,8 +217,6 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		/// </summary>
 		public virtual object AcceptEdit(TreeTableViewNode node, Control control)
 		{
-			if (control == null)
-				throw new ArgumentNullException("control");
 			if (control.Tag == null)
 				return control.Text;
 			return ConvertFromString(control.Text, control.Tag.GetType());

@@ -36,11 +36,6 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		int GetIndex(ITreeTableNode node);
 
 		/// <summary>
-		/// Swaps two child nodes.
-		/// </summary>
-		void SwapChildren(int nIndex1, int nIndex2);
-
-		/// <summary>
 		/// Whether the value of the column may be edited.
 		/// </summary>
 		bool IsEditable(int nColumnIndex);
@@ -57,35 +52,17 @@ namespace PELTELOR.ElreVia.Controls.Controls
 	}
 
 	/// <summary>
-	/// Tells which node of a tree-table model was inserted, removed or changed.
+	/// Tells which node of a tree-table model was inserted or changed.
 	/// </summary>
 	public class TreeTableModelEventArgs : EventArgs
 	{
 		/// <summary>
 		/// Creates the event data: the parent node (null for the root level), the index of the
-		/// node within its parent and the node itself.
+		/// node within its parent and the node itself. A view finds its row by the node alone.
 		/// </summary>
 		public TreeTableModelEventArgs(ITreeTableNode parentNode, int nIndex, ITreeTableNode node)
 		{
-			_parentNode = parentNode;
-			_nIndex = nIndex;
 			_node = node;
-		}
-
-		/// <summary>
-		/// The parent node, null for the root level.
-		/// </summary>
-		public ITreeTableNode ParentNode
-		{
-			get { return _parentNode; }
-		}
-
-		/// <summary>
-		/// The index of the node within its parent.
-		/// </summary>
-		public int Index
-		{
-			get { return _nIndex; }
 		}
 
 		/// <summary>
@@ -96,8 +73,6 @@ namespace PELTELOR.ElreVia.Controls.Controls
 			get { return _node; }
 		}
 
-		private ITreeTableNode _parentNode;
-		private int _nIndex;
 		private ITreeTableNode _node;
 	}
 
@@ -220,16 +195,6 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		}
 
 		/// <summary>
-		/// Swaps two root nodes.
-		/// </summary>
-		public void SwapChildren(int nIndex1, int nIndex2)
-		{
-			ITreeTableNode node = _roots[nIndex1];
-			_roots[nIndex1] = _roots[nIndex2];
-			_roots[nIndex2] = node;
-		}
-
-		/// <summary>
 		/// The sentinel is never edited.
 		/// </summary>
 		public bool IsEditable(int nColumnIndex)
@@ -261,6 +226,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		internal UnderlyingTreeTableModel(AbstractTreeTableModel owner)
 		{
 			_owner = owner;
+			_columnsReadOnly = _columns.AsReadOnly();
 		}
 
 		/// <summary>
@@ -268,7 +234,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		/// </summary>
 		public IList<TreeTableColumn> Columns
 		{
-			get { return _columns.AsReadOnly(); }
+			get { return _columnsReadOnly; }
 		}
 
 		/// <summary>
@@ -293,8 +259,6 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		/// </summary>
 		public void AddRootNode(ITreeTableNode node)
 		{
-			if (node == null)
-				throw new ArgumentNullException("node");
 			_sentinel._roots.Add(node);
 			_owner.RaiseInserted(new TreeTableModelEventArgs(null, _sentinel._roots.Count - 1, node));
 		}
@@ -310,6 +274,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
 
 		private AbstractTreeTableModel _owner;
 		private List<TreeTableColumn> _columns = new List<TreeTableColumn>();
+		private IList<TreeTableColumn> _columnsReadOnly;
 		private TreeTableSentinelNode _sentinel = new TreeTableSentinelNode();
 	}
 
@@ -341,11 +306,6 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		public event EventHandler<TreeTableModelEventArgs> Inserted;
 
 		/// <summary>
-		/// Raised after a node was removed.
-		/// </summary>
-		public event EventHandler<TreeTableModelEventArgs> Removed;
-
-		/// <summary>
 		/// Raised after the values of a node changed.
 		/// </summary>
 		public event EventHandler<TreeTableModelEventArgs> Changed;
@@ -361,14 +321,6 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		public void RaiseInserted(TreeTableModelEventArgs e)
 		{
 			Inserted?.Invoke(this, e);
-		}
-
-		/// <summary>
-		/// Tells the views that a node was removed.
-		/// </summary>
-		public void RaiseRemoved(TreeTableModelEventArgs e)
-		{
-			Removed?.Invoke(this, e);
 		}
 
 		/// <summary>

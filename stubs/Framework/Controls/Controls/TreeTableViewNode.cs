@@ -39,7 +39,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		/// <summary>
 		/// The depth in the tree, 0 for a root row.
 		/// </summary>
-		public int Level
+		internal int Level
 		{
 			get { return _nLevel; }
 		}
@@ -86,7 +86,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		/// </summary>
 		public bool Selected
 		{
-			get { return _view.IsSelected(this); }
+			get { return _view.SelectedNode == this; }
 			set { _view.SetSelected(this, value); }
 		}
 
@@ -138,15 +138,6 @@ namespace PELTELOR.ElreVia.Controls.Controls
 			_children = new List<TreeTableViewNode>();
 			_childrenReadOnly = _children.AsReadOnly();
 			_view.FillChildren(this, _children, _modelNode);
-		}
-
-		/// <summary>
-		/// Forgets the child rows; they are built anew from the model when next needed.
-		/// </summary>
-		internal void DropChildren()
-		{
-			_children = null;
-			_childrenReadOnly = null;
 		}
 
 		internal int _nRow = -1;

@@ -1,6 +1,5 @@
 // Stand-in for the absent host framework: the command contracts.
 using System;
-using System.Drawing;
 
 namespace PELTELOR.ElreVia.Core.Commands
 {
@@ -9,11 +8,6 @@ namespace PELTELOR.ElreVia.Core.Commands
 	/// </summary>
 	public interface ICommandCategory
 	{
-		/// <summary>
-		/// The description.
-		/// </summary>
-		string Description { get; }
-
 		/// <summary>
 		/// The menu text.
 		/// </summary>
@@ -36,21 +30,6 @@ namespace PELTELOR.ElreVia.Core.Commands
 		string Name { get; }
 
 		/// <summary>
-		/// The description.
-		/// </summary>
-		string Description { get; }
-
-		/// <summary>
-		/// The small icon.
-		/// </summary>
-		Icon SmallIcon { get; }
-
-		/// <summary>
-		/// The large icon.
-		/// </summary>
-		Icon LargeIcon { get; }
-
-		/// <summary>
 		/// True where the command can run now.
 		/// </summary>
 		bool Enabled { get; }
@@ -59,11 +38,6 @@ namespace PELTELOR.ElreVia.Core.Commands
 		/// True where the command is shown in a menu, or in a context menu.
 		/// </summary>
 		bool IsVisible(bool bContextMenu);
-
-		/// <summary>
-		/// The words that name the command in a batch file.
-		/// </summary>
-		string[] BatchCommand { get; }
 
 		/// <summary>
 		/// The arguments of a run that the user started from a menu.
@@ -88,11 +62,6 @@ namespace PELTELOR.ElreVia.Core.Commands
 	/// </summary>
 	public interface IToggleCommand : ICommand
 	{
-		/// <summary>
-		/// True where the mark is a radio mark.
-		/// </summary>
-		bool RadioCheck { get; }
-
 		/// <summary>
 		/// True where the mark is shown.
 		/// </summary>

@@ -61,7 +61,7 @@ namespace PELTELOR.ElreVia.Core.ComponentModel
 		/// The component classes that can be assigned to the given type, in the order of their
 		/// assemblies and names.
 		/// </summary>
-		public Type[] GetComponentTypes(Type itf)
+		private Type[] GetComponentTypes(Type itf)
 		{
 			List<Type> result = new List<Type>();
 			Assembly[] assemblies;
@@ -110,7 +110,7 @@ namespace PELTELOR.ElreVia.Core.ComponentModel
 		/// The component class that implements the type. Where several do, the one named by the
 		/// hint (a class name, or the name of the property that asks for it) is taken.
 		/// </summary>
-		public Type FindComponentType(Type itf, string stHint)
+		private Type FindComponentType(Type itf, string stHint)
 		{
 			Type[] types = GetComponentTypes(itf);
 			if (types.Length == 0)
@@ -179,26 +179,10 @@ namespace PELTELOR.ElreVia.Core.ComponentModel
 			foreach (PropertyInfo property in type.GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 			{
 				object provider = null;
-				Type propertyType = property.PropertyType;
 				if (property.IsDefined(typeof(InjectSingleInstanceAttribute), true) || property.IsDefined(typeof(InjectMultipleInstancesAttribute), true))
-				{
-					Type itf = propertyType.GetGenericArguments()[0];
-					Type providerType = propertyType.GetGenericTypeDefinition();
-					Type implementation;
-					if (providerType == typeof(ISharedSingleInstanceProvider<>))
-						implementation = typeof(SharedSingleInstanceProvider<>);
-					else if (providerType == typeof(ISingleInstanceProvider<>))
-						implementation = typeof(SingleInstanceProvider<>);
-					else if (providerType == typeof(IMultipleInstancesProvider<>))
-						implementation = typeof(MultipleInstancesProvider<>);
-					else
-						throw new InvalidOperationException("Cannot inject " + property.Name + ".");
-					provider = Activator.CreateInstance(implementation.MakeGenericType(itf), this, property.Name);
-				}
+					provider = Activator.CreateInstance(typeof(ComponentProvider<>).MakeGenericType(property.PropertyType.GetGenericArguments()[0]), this, property.Name);
 				else if (property.IsDefined(typeof(InjectFrameFormAttribute), true))
-				{
 					provider = new WinFormWrapperProxy(this);
-				}
 				if (provider != null)
 					property.SetValue(target, provider, null);
 			}

@@ -71,52 +71,31 @@ namespace PELTELOR.ElreVia.Core.Components
 	}
 
 	/// <summary>
-	/// The storage version of a class or field.
+	/// The storage version of a class or field; the archive here has one version and ignores it.
 	/// </summary>
 	[AttributeUsage(AttributeTargets.Class | AttributeTargets.Field)]
 	public class StorageVersionAttribute : Attribute
 	{
-		private string _stVersion;
-
 		/// <summary>
 		/// Creates the attribute with the version text.
 		/// </summary>
 		public StorageVersionAttribute(string stVersion)
 		{
-			_stVersion = stVersion;
-		}
-
-		/// <summary>
-		/// The version text.
-		/// </summary>
-		public string Version
-		{
-			get { return _stVersion; }
 		}
 	}
 
 	/// <summary>
-	/// Marks a collection field that archives of the given versions hold as a plain collection.
+	/// Marks a collection field that archives of the given versions hold as a plain collection; the archive here
+	/// has one version and ignores it.
 	/// </summary>
 	[AttributeUsage(AttributeTargets.Field)]
 	public class StorageSaveAsNonGenericCollectionAttribute : Attribute
 	{
-		private string _stVersions;
-
 		/// <summary>
 		/// Creates the attribute with the version range.
 		/// </summary>
 		public StorageSaveAsNonGenericCollectionAttribute(string stVersions)
 		{
-			_stVersions = stVersions;
-		}
-
-		/// <summary>
-		/// The version range.
-		/// </summary>
-		public string Versions
-		{
-			get { return _stVersions; }
 		}
 	}
 
@@ -147,7 +126,7 @@ namespace PELTELOR.ElreVia.Core.Components
 		/// <summary>
 		/// A clone of a value; a list gets a new list of clones of its items.
 		/// </summary>
-		protected static object DeepCopy(object value)
+		private static object DeepCopy(object value)
 		{
 			IList list = value as IList;
 			if (list != null && !(value is Array))

@@ -34,19 +34,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 		public string Type { get; private set; }
 
 		/// <summary>
-		/// The initial value as written, or null.
-		/// </summary>
-		public string InitialValue { get; set; }
-
-		/// <summary>
 		/// The comment, or null.
 		/// </summary>
 		public string Comment { get; set; }
-
-		/// <summary>
-		/// The address after AT, or null.
-		/// </summary>
-		public string Address { get; set; }
 
 		/// <summary>
 		/// The flags.
@@ -124,11 +114,6 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 		public Signature Parent { get; set; }
 
 		/// <summary>
-		/// The return type of a function, or null.
-		/// </summary>
-		public string ReturnType { get; set; }
-
-		/// <summary>
 		/// The variables in their order.
 		/// </summary>
 		public List<Variable> Variables
@@ -188,14 +173,6 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 		}
 
 		/// <summary>
-		/// The names of the built-in function blocks.
-		/// </summary>
-		public static IEnumerable<Signature> Builtins
-		{
-			get { return s_builtinSignatures.Values; }
-		}
-
-		/// <summary>
 		/// Reads a declaration text into a signature (kind and name from the header, "PROGRAM" and
 		/// an empty name where it has none).
 		/// </summary>
@@ -246,11 +223,6 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 					signature.Kind = stWord;
 					if (i + 1 < tokens.Count && tokens[i + 1].Type == TokenType.Ident)
 						signature.Name = tokens[++i].Text;
-					if (stWord == "FUNCTION" && i + 2 < tokens.Count && tokens[i + 1].Is(":"))
-					{
-						signature.ReturnType = tokens[i + 2].Text;
-						i += 2;
-					}
 					i++;
 				}
 				else if (stWord != null && stWord.StartsWith("VAR", StringComparison.Ordinal))
@@ -313,7 +285,6 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 		private static int ParseDeclaration(string stText, List<Token> tokens, int i, HashSet<VarFlag> blockFlags, List<Variable> declared)
 		{
 			List<string> names = new List<string>();
-			string stAddress = null;
 			while (i < tokens.Count && tokens[i].Type == TokenType.Ident)
 			{
 				names.Add(tokens[i++].Text);
@@ -323,12 +294,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 					break;
 			}
 			if (i + 1 < tokens.Count && tokens[i].Is("AT"))
-			{
-				stAddress = tokens[i + 1].Text;
 				i += 2;
-			}
 			string stType = string.Empty;
-			string stInit = null;
 			if (i < tokens.Count && tokens[i].Is(":"))
 			{
 				i++;
@@ -336,7 +303,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 				if (i < tokens.Count && tokens[i].Is(":="))
 				{
 					i++;
-					stInit = ReadUntil(stText, tokens, ref i, null);
+					ReadUntil(stText, tokens, ref i, null);
 				}
 			}
 			if (i < tokens.Count && tokens[i].Is(";"))
@@ -344,8 +311,6 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 			foreach (string stName in names)
 			{
 				Variable v = new Variable(stName, stType);
-				v.InitialValue = stInit;
-				v.Address = stAddress;
 				foreach (VarFlag flag in blockFlags)
 					v.Flags.Add(flag);
 				declared.Add(v);

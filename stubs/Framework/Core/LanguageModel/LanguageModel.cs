@@ -205,15 +205,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 	}
 
 	/// <summary>
-	/// A variable with its initial value and comment.
+	/// A variable with its comment.
 	/// </summary>
 	public interface IVariable2 : IVariable
 	{
-		/// <summary>
-		/// The initial value as written after ":=", or null.
-		/// </summary>
-		string InitialValue { get; }
-
 		/// <summary>
 		/// The comment of the declaration, or null.
 		/// </summary>

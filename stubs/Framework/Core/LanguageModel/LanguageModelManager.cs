@@ -165,48 +165,23 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 	}
 
 	/// <summary>
-	/// Collects the steps and the implicit variables (steps, actions) of a chart.
+	/// Lists the steps, action associations and transitions of a chart in chart order, those in
+	/// branches and macros included.
 	/// </summary>
-	internal class ChartVariableCollector : ISFCElementVisitor
+	internal class ChartElementCollector : ISFCElementVisitor
 	{
-		private List<string> _steps = new List<string>();
-		private List<Variable> _variables = new List<Variable>();
+		private List<ISFCElement> _elements = new List<ISFCElement>();
 
 		/// <summary>
-		/// The step names in chart order.
+		/// The elements of the implementation where it is a chart, else none.
 		/// </summary>
-		public List<string> Steps
+		public static List<ISFCElement> Collect(object implementation)
 		{
-			get { return _steps; }
-		}
-
-		/// <summary>
-		/// The implicit variables, one per name.
-		/// </summary>
-		public List<Variable> Variables
-		{
-			get { return _variables; }
-		}
-
-		/// <summary>
-		/// Collects from the implementation where it is a chart.
-		/// </summary>
-		public void Collect(object implementation)
-		{
+			ChartElementCollector collector = new ChartElementCollector();
 			ISFCImplementation sfc = implementation as ISFCImplementation;
 			if (sfc != null && sfc.Root != null)
-				sfc.Root.Accept(this);
-		}
-
-		private void Add(ISFCElement element, string stComment)
-		{
-			string stName = element.VariableName;
-			if (string.IsNullOrEmpty(stName) || _variables.Any(v => string.Equals(v.Name, stName, StringComparison.OrdinalIgnoreCase)))
-				return;
-			Variable variable = new Variable(stName, element.GetVariableType(null));
-			variable.Flags.Add(VarFlag.Implicit);
-			variable.Comment = stComment;
-			_variables.Add(variable);
+				sfc.Root.Accept(collector);
+			return collector._elements;
 		}
 
 		/// <summary>
@@ -228,10 +203,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 		}
 
 		/// <summary>
-		/// A transition names an existing variable: nothing to add.
+		/// Adds the transition.
 		/// </summary>
 		public void VisitTransition(ISFCTransition sfctrans)
 		{
+			_elements.Add(sfctrans);
 		}
 
 		/// <summary>
@@ -242,23 +218,21 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 		}
 
 		/// <summary>
-		/// Adds the step and visits its action associations.
+		/// Adds the step and its action associations.
 		/// </summary>
 		public void VisitStep(ISFCStep sfcstep)
 		{
-			if (sfcstep.Name != null && sfcstep.Name.Value.Value.Trim().Length > 0)
-				_steps.Add(sfcstep.Name.Value.Value.Trim());
-			Add(sfcstep, "Step");
+			_elements.Add(sfcstep);
 			for (int i = 0; i < sfcstep.ActionCount; i++)
 				sfcstep.GetActionAssociation(i).Accept(this);
 		}
 
 		/// <summary>
-		/// Adds the action's variable.
+		/// Adds the action association.
 		/// </summary>
 		public void VisitActionAssociation(ISFCActionAssociation sfcaa)
 		{
-			Add(sfcaa, "Action");
+			_elements.Add(sfcaa);
 		}
 
 		/// <summary>
@@ -416,7 +390,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 						break;
 				}
 			}
-			varRef.Expression = new AtomExpression(stFullName, varRef.Type) { IsName = true };
+			varRef.Expression = new AtomExpression(stFullName, varRef.Type);
 			return varRef;
 		}
 
@@ -476,13 +450,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 				if (signature.Name.Length == 0)
 					signature.Name = stub.Name;
 				signature.ProjectHandle = nProjectHandle;
-				ChartVariableCollector collector = new ChartVariableCollector();
-				collector.Collect(pou.Implementation);
+				List<ISFCElement> elements = ChartElementCollector.Collect(pou.Implementation);
 				foreach (Guid guidSub in stub.SubObjectGuids)
 				{
 					IMetaObjectStub sub = ObjectMgr.GetMetaObjectStub(nProjectHandle, guidSub);
 					if (typeof(IActionObject).IsAssignableFrom(sub.ObjectType))
-						collector.Collect(((IActionObject)ObjectMgr.GetObjectToRead(nProjectHandle, guidSub).Object).Implementation);
+						elements.AddRange(ChartElementCollector.Collect(GetImplementation(ObjectMgr.GetObjectToRead(nProjectHandle, guidSub).Object)));
 					else if (typeof(ITransitionObject).IsAssignableFrom(sub.ObjectType) && signature.FindVariable(sub.Name) == null)
 					{
 						Variable transition = new Variable(sub.Name, "BOOL");
@@ -493,7 +466,17 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 						signature.Variables.Add(transition);
 					}
 				}
-				signature.Variables.AddRange(collector.Variables.Where(v => signature.FindVariable(v.Name) == null));
+				// Each step and action gives an implicit variable of its structure type, unless a
+				// variable of that name is there already.
+				foreach (ISFCElement element in elements.Where(e => e is ISFCStep || e is ISFCActionAssociation))
+				{
+					if (string.IsNullOrEmpty(element.VariableName) || signature.FindVariable(element.VariableName) != null)
+						continue;
+					Variable variable = new Variable(element.VariableName, element.GetVariableType(null));
+					variable.Flags.Add(VarFlag.Implicit);
+					variable.Comment = element is ISFCStep ? "Step" : "Action";
+					signature.Variables.Add(variable);
+				}
 				return signature;
 			}
 			bool bAction = typeof(IActionObject).IsAssignableFrom(stub.ObjectType);
@@ -508,23 +491,56 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 		}
 
 		/// <summary>
-		/// The signatures of the POUs of a project (all levels of its tree).
+		/// The implementation of a POU or action object, else null.
 		/// </summary>
-		internal IEnumerable<Signature> GetPOUSignatures(int nProjectHandle)
+		internal static object GetImplementation(IObject obj)
 		{
-			if (nProjectHandle < 0)
-				yield break;
-			Stack<Guid> pending = new Stack<Guid>(Enumerable.Reverse(ObjectMgr.GetRootObjectGuids(nProjectHandle)));
+			if (obj is IPOUObject)
+				return ((IPOUObject)obj).Implementation;
+			return obj is IActionObject ? ((IActionObject)obj).Implementation : null;
+		}
+
+		/// <summary>
+		/// The stubs of the objects and of all objects below them, each before its sub-objects, in
+		/// the order of the tree.
+		/// </summary>
+		internal IEnumerable<IMetaObjectStub> GetStubs(int nProjectHandle, IEnumerable<Guid> objectGuids)
+		{
+			Stack<Guid> pending = new Stack<Guid>(objectGuids.Reverse());
 			while (pending.Count > 0)
 			{
 				IMetaObjectStub stub = ObjectMgr.GetMetaObjectStub(nProjectHandle, pending.Pop());
 				if (stub == null)
 					continue;
-				if (typeof(IPOUObject).IsAssignableFrom(stub.ObjectType))
-					yield return GetSignature(nProjectHandle, stub.ObjectGuid);
+				yield return stub;
 				foreach (Guid guid in Enumerable.Reverse(stub.SubObjectGuids))
 					pending.Push(guid);
 			}
+		}
+
+		/// <summary>
+		/// The stub of the object where it is a POU, else of the nearest POU above it; null where
+		/// there is none.
+		/// </summary>
+		internal IMetaObjectStub GetPOUStub(int nProjectHandle, Guid objectGuid)
+		{
+			for (IMetaObjectStub stub = ObjectMgr.GetMetaObjectStub(nProjectHandle, objectGuid); stub != null; stub = ObjectMgr.GetMetaObjectStub(nProjectHandle, stub.ParentObjectGuid))
+			{
+				if (typeof(IPOUObject).IsAssignableFrom(stub.ObjectType))
+					return stub;
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// The signatures of the POUs of a project (all levels of its tree).
+		/// </summary>
+		internal IEnumerable<Signature> GetPOUSignatures(int nProjectHandle)
+		{
+			if (nProjectHandle < 0)
+				return Enumerable.Empty<Signature>();
+			return GetStubs(nProjectHandle, ObjectMgr.GetRootObjectGuids(nProjectHandle))
+				.Where(s => typeof(IPOUObject).IsAssignableFrom(s.ObjectType)).Select(s => GetSignature(nProjectHandle, s.ObjectGuid));
 		}
 
 		/// <summary>
@@ -544,28 +560,21 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 		}
 
 		/// <summary>
-		/// The steps of the chart of the object (a POU or an action); those of its POU's chart where
-		/// the object (a transition, a non-chart action) has none.
+		/// The step names of the chart of the object (a POU or an action), in chart order; those of
+		/// its POU's chart where the object (a transition, a non-chart action) has none.
 		/// </summary>
 		internal List<string> GetSteps(int nProjectHandle, Guid objectGuid)
 		{
-			ChartVariableCollector collector = new ChartVariableCollector();
-			for (Guid guid = objectGuid; guid != Guid.Empty && collector.Steps.Count == 0; )
+			List<string> steps = new List<string>();
+			for (IMetaObjectStub stub = ObjectMgr.GetMetaObjectStub(nProjectHandle, objectGuid); stub != null && steps.Count == 0; stub = ObjectMgr.GetMetaObjectStub(nProjectHandle, stub.ParentObjectGuid))
 			{
-				IMetaObjectStub stub = ObjectMgr.GetMetaObjectStub(nProjectHandle, guid);
-				if (stub == null)
-					break;
-				IObject obj = ObjectMgr.GetObjectToRead(nProjectHandle, guid).Object;
+				IObject obj = ObjectMgr.GetObjectToRead(nProjectHandle, stub.ObjectGuid).Object;
+				steps = ChartElementCollector.Collect(GetImplementation(obj)).OfType<ISFCStep>()
+					.Where(s => s.Name != null && s.Name.Value.Value.Trim().Length > 0).Select(s => s.Name.Value.Value.Trim()).ToList();
 				if (obj is IPOUObject)
-				{
-					collector.Collect(((IPOUObject)obj).Implementation);
 					break;
-				}
-				if (obj is IActionObject)
-					collector.Collect(((IActionObject)obj).Implementation);
-				guid = stub.ParentObjectGuid;
 			}
-			return collector.Steps;
+			return steps;
 		}
 
 		/// <summary>

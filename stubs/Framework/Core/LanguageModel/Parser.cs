@@ -22,23 +22,13 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 			"TIME", "LTIME", "DATE", "LDATE", "TIME_OF_DAY", "TOD", "LTOD", "DATE_AND_TIME", "DT", "LDT"
 		};
 
-		/// <summary>
-		/// BOOL.
-		/// </summary>
-		public static readonly CompiledType Bool = new CompiledType("BOOL", TypeClass.Elementary);
-
-		/// <summary>
-		/// TIME.
-		/// </summary>
-		public static readonly CompiledType Time = new CompiledType("TIME", TypeClass.Time);
-
 		private string _stName;
 		private TypeClass _class;
 
 		/// <summary>
 		/// Creates a type.
 		/// </summary>
-		public CompiledType(string stName, TypeClass typeClass)
+		private CompiledType(string stName, TypeClass typeClass)
 		{
 			_stName = stName;
 			_class = typeClass;
@@ -78,7 +68,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 				return new CompiledType(stName, TypeClass.Array);
 			if (stWord == "POINTER" || stWord == "REFERENCE")
 				return new CompiledType(stName, TypeClass.Pointer);
-			if (stWord == stName && isFunctionBlock != null && isFunctionBlock(stName))
+			if (stWord == stName && isFunctionBlock(stName))
 				return new CompiledType(stName, TypeClass.FunctionBlock);
 			return new CompiledType(stName, TypeClass.Userdef);
 		}
@@ -93,7 +83,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 	}
 
 	/// <summary>
-	/// A node of a parsed expression; ToString gives the normalised text.
+	/// A node of a parsed expression; ToString gives the normalised text. Only the expression of a
+	/// variable reference knows its type.
 	/// </summary>
 	internal abstract class Expression : IExpression
 	{
@@ -118,11 +109,6 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 			_stText = stText;
 			Type = type;
 		}
-
-		/// <summary>
-		/// True for a name (an identifier), whose members can be accessed.
-		/// </summary>
-		public bool IsName { get; set; }
 
 		/// <summary>
 		/// The text.
@@ -179,7 +165,6 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 		{
 			_stOperator = stOperator;
 			_operand = operand;
-			Type = stOperator == "NOT" || stOperator == "(" ? operand.Type : null;
 		}
 
 		/// <summary>
@@ -210,21 +195,6 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 			_stOperator = stOperator;
 			_left = left;
 			_right = right;
-			switch (stOperator)
-			{
-				case "=": case "<>": case "<": case ">": case "<=": case ">=":
-					Type = CompiledType.Bool;
-					break;
-				case "AND": case "OR": case "XOR": case "&":
-					if (IsBool(left) || IsBool(right))
-						Type = CompiledType.Bool;
-					break;
-			}
-		}
-
-		private static bool IsBool(Expression e)
-		{
-			return e.Type != null && e.Type.Name == "BOOL";
 		}
 
 		/// <summary>
@@ -318,24 +288,18 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 			switch (token.Type)
 			{
 				case TokenType.Ident:
-					Advance();
-					return new AtomExpression(token.Text, null) { IsName = true };
 				case TokenType.DirectAddress:
 				case TokenType.Integer:
 				case TokenType.Real:
-					Advance();
-					return new AtomExpression(token.Text, null);
 				case TokenType.String:
-					Advance();
-					return new AtomExpression(token.Text, new CompiledType(token.Text[0] == '"' ? "WSTRING" : "STRING", TypeClass.String));
 				case TokenType.TypedLiteral:
 					Advance();
-					return new AtomExpression(token.Text, LiteralType(token.Text));
+					return new AtomExpression(token.Text, null);
 				case TokenType.Keyword:
 					if (token.Is("TRUE") || token.Is("FALSE"))
 					{
 						Advance();
-						return new AtomExpression(token.Text.ToUpperInvariant(), CompiledType.Bool);
+						return new AtomExpression(token.Text.ToUpperInvariant(), null);
 					}
 					break;
 				case TokenType.Operator:
@@ -351,21 +315,6 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 			throw new FormatException("Unexpected " + token + " at " + token.Offset);
 		}
 
-		private static ICompiledType LiteralType(string stLiteral)
-		{
-			string stPrefix = stLiteral.Substring(0, stLiteral.IndexOf('#')).ToUpperInvariant();
-			switch (stPrefix)
-			{
-				case "T": return CompiledType.Time;
-				case "LT": return new CompiledType("LTIME", TypeClass.Time);
-				case "D": return new CompiledType("DATE", TypeClass.Time);
-				case "TOD": return new CompiledType("TIME_OF_DAY", TypeClass.Time);
-				case "DT": return new CompiledType("DATE_AND_TIME", TypeClass.Time);
-			}
-			CompiledType type = CompiledType.FromDeclaration(stPrefix, null);
-			return type.Class == TypeClass.Userdef ? null : type;
-		}
-
 		private Expression ParsePostfix(Expression e)
 		{
 			while (true)
@@ -375,7 +324,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 					Advance();
 					if (_token.Type != TokenType.Ident && _token.Type != TokenType.Integer)
 						throw new FormatException("Member expected at " + _token.Offset);
-					Expression member = new AtomExpression(_token.Text, null) { IsName = true };
+					Expression member = new AtomExpression(_token.Text, null);
 					Advance();
 					e = new AccessExpression(e, ".", new List<Expression> { member });
 				}

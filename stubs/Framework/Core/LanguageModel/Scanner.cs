@@ -113,16 +113,6 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 		}
 
 		/// <summary>
-		/// True where the text is exactly one identifier.
-		/// </summary>
-		public static bool IsIdentifier(string st)
-		{
-			Scanner scanner = new Scanner(st, true, true, true, false);
-			Token token = scanner.Next();
-			return token.Type == TokenType.Ident && token.Text.Length == st.Length;
-		}
-
-		/// <summary>
 		/// The next token; at the end a token of type <see cref="TokenType.EndOfText"/>.
 		/// </summary>
 		public void GetNext(out IToken token)

@@ -134,8 +134,8 @@ namespace PELTELOR.ElreVia.Core.Objects
 		/// </summary>
 		internal static Guid GetPropertyGuid(IObjectProperty property)
 		{
-			object[] attrs = property.GetType().GetCustomAttributes(typeof(TypeGuidAttribute), false);
-			return attrs.Length > 0 ? ((TypeGuidAttribute)attrs[0]).Guid : Guid.Empty;
+			TypeGuidAttribute typeGuid = TypeGuidAttribute.FromObject(property);
+			return typeGuid != null ? typeGuid.Guid : Guid.Empty;
 		}
 
 		/// <summary>

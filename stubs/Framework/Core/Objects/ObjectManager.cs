@@ -54,7 +54,7 @@ namespace PELTELOR.ElreVia.Core.Objects
 		/// <summary>
 		/// Raised when an object was renamed.
 		/// </summary>
-		public event EventHandler<ObjectRenamedEventArgs> ObjectRenamed;
+		public event EventHandler<ObjectEventArgs> ObjectRenamed;
 
 		/// <summary>
 		/// The handles of the open projects, in the order they were opened.
@@ -256,12 +256,10 @@ namespace PELTELOR.ElreVia.Core.Objects
 		/// </summary>
 		public void RenameObject(int nProjectHandle, Guid guidObject, string stName)
 		{
-			StoredObject stored = GetObject(GetProject(nProjectHandle), guidObject);
-			string stOldName = stored.Name;
-			stored.Name = stName;
-			EventHandler<ObjectRenamedEventArgs> handler = ObjectRenamed;
+			GetObject(GetProject(nProjectHandle), guidObject).Name = stName;
+			EventHandler<ObjectEventArgs> handler = ObjectRenamed;
 			if (handler != null)
-				handler(this, new ObjectRenamedEventArgs(nProjectHandle, guidObject, stOldName));
+				handler(this, new ObjectEventArgs(nProjectHandle, guidObject));
 		}
 
 		/// <summary>

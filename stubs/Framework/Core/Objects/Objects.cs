@@ -160,30 +160,6 @@ namespace PELTELOR.ElreVia.Core.Objects
 	}
 
 	/// <summary>
-	/// Tells of a renamed object.
-	/// </summary>
-	public class ObjectRenamedEventArgs : ObjectEventArgs
-	{
-		private string _stOldName;
-
-		/// <summary>
-		/// Creates the arguments for a renamed object.
-		/// </summary>
-		public ObjectRenamedEventArgs(int nProjectHandle, Guid guidObject, string stOldName) : base(nProjectHandle, guidObject)
-		{
-			_stOldName = stOldName;
-		}
-
-		/// <summary>
-		/// The name before the change.
-		/// </summary>
-		public string OldName
-		{
-			get { return _stOldName; }
-		}
-	}
-
-	/// <summary>
 	/// Holds the projects, each a tree of named objects found by guid. Content is handed out as
 	/// copies: a copy checked out with <see cref="GetObjectToModify"/> changes what others read
 	/// only once it is given back with <see cref="SetObject"/>.
@@ -208,7 +184,7 @@ namespace PELTELOR.ElreVia.Core.Objects
 		/// <summary>
 		/// Raised when an object was renamed.
 		/// </summary>
-		event EventHandler<ObjectRenamedEventArgs> ObjectRenamed;
+		event EventHandler<ObjectEventArgs> ObjectRenamed;
 
 		/// <summary>
 		/// The handles of the open projects.

@@ -9,11 +9,6 @@ namespace PELTELOR.ElreVia.Core.Objects
 	public interface IUndoableAction
 	{
 		/// <summary>
-		/// A text naming the edit (may be empty).
-		/// </summary>
-		string Description { get; }
-
-		/// <summary>
 		/// Takes the edit back; returns what the editor is to show afterwards (e.g. the ids to select), or null.
 		/// </summary>
 		object Undo();

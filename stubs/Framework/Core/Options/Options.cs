@@ -1,6 +1,5 @@
 // Stand-in for the absent host framework: the option storage contracts.
 using System;
-using System.Drawing;
 using System.Windows.Forms;
 
 namespace PELTELOR.ElreVia.Core.Options
@@ -77,29 +76,9 @@ namespace PELTELOR.ElreVia.Core.Options
 	public interface IOptionEditor
 	{
 		/// <summary>
-		/// The root the page's options belong to.
-		/// </summary>
-		OptionRoot OptionRoot { get; }
-
-		/// <summary>
-		/// The large icon.
-		/// </summary>
-		Icon LargeIcon { get; }
-
-		/// <summary>
-		/// The small icon.
-		/// </summary>
-		Icon SmallIcon { get; }
-
-		/// <summary>
 		/// The page's name.
 		/// </summary>
 		string Name { get; }
-
-		/// <summary>
-		/// The page's description.
-		/// </summary>
-		string Description { get; }
 
 		/// <summary>
 		/// A new control of the page.

@@ -1,5 +1,4 @@
 // Stand-in for the absent host framework: the contract of an editor whose contents the host can print.
-using System;
 
 namespace PELTELOR.ElreVia.Core.Printing
 {

@@ -1,5 +1,4 @@
 // Stand-in for the absent host framework: the printing contracts.
-using System;
 using System.Drawing;
 
 namespace PELTELOR.ElreVia.Core.Printing

@@ -103,15 +103,5 @@ namespace PELTELOR.ElreVia.Core.Views
 		/// The small icon.
 		/// </summary>
 		Icon SmallIcon { get; }
-
-		/// <summary>
-		/// The name.
-		/// </summary>
-		string Name { get; }
-
-		/// <summary>
-		/// The description.
-		/// </summary>
-		string Description { get; }
 	}
 }
