@@ -6,7 +6,7 @@ namespace PELTELOR.ElreVia.SFCEditor
     /// <summary>
     /// Delegate ref. Change Navigation Point
     /// </summary>
-    /// <param name="sender">The SFCEditor.</param>
+    /// <param name="sender">The SFCViewer.</param>
     /// <param name="e">The arguments event.</param>
     public delegate void MacroNavigationEventHandler(Object sender, MacroNavigationEventArgs e);
 }

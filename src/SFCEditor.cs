@@ -38,16 +38,6 @@ namespace PELTELOR.ElreVia.SFCEditor
 
 		#endregion
 
-		#region events
-
-		/// <summary>
-		/// Raised when the editor has stepped into a macro (Id: the macro) or out of it (Id: the
-		/// segment shown now, Out true).
-		/// </summary>
-		public event MacroNavigationEventHandler MacroNavigation;
-
-		#endregion
-
 		#region construction
 
 		/// <summary>
@@ -417,10 +407,6 @@ namespace PELTELOR.ElreVia.SFCEditor
 			}
 			_adapter.EndEdit(true);
 			DisplaySegment(macro.GetSegment().Id);
-			if (MacroNavigation != null)
-			{
-				MacroNavigation(this, new MacroNavigationEventArgs(macro.Id, false));
-			}
 		}
 
 		/// <summary>
@@ -446,10 +432,6 @@ namespace PELTELOR.ElreVia.SFCEditor
 				macroCell.Selected = true;
 				_gfxEdControl.FocusedCell = macroCell;
 				_gfxEdControl.EnsureVisible(macroCell);
-			}
-			if (MacroNavigation != null)
-			{
-				MacroNavigation(this, new MacroNavigationEventArgs(parent.Id, true));
 			}
 			return true;
 		}

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.EditorControl;
 
 namespace PELTELOR.ElreVia.Frame
 {
@@ -70,11 +71,20 @@ namespace PELTELOR.ElreVia.Frame
 		}
 
 		/// <summary>
-		/// Closes the tab of an editor; the editor stores its object first.
+		/// Closes the tab of an editor; the editor stores its object first. The tab in front stays
+		/// in front; where it is the one closed, the next one (else the one before) comes to front.
 		/// </summary>
 		public void Close(TabPage page)
 		{
+			int nIndex = _tabs.TabPages.IndexOf(page);
+			TabPage front = _tabs.SelectedTab;
+			if (front == page)
+				front = _tabs.TabCount > 1 ? _tabs.TabPages[nIndex < _tabs.TabCount - 1 ? nIndex + 1 : nIndex - 1] : null;
+			// Under Mono the selected index is stale while a tab is removed and the page brought to
+			// front may stay hidden: no tab is selected during the removal, the one in front after it.
+			_tabs.SelectedIndex = -1;
 			_tabs.TabPages.Remove(page);
+			_tabs.SelectedTab = front;
 			Control control = ((IEditorView)page.Tag).Control;
 			page.Controls.Remove(control);
 			control.Dispose();
@@ -100,15 +110,13 @@ namespace PELTELOR.ElreVia.Frame
 		}
 
 		/// <summary>
-		/// Stores and opens anew the object of every open editor.
+		/// Shows what every open editor holds anew, drawn with the current options; the editors keep
+		/// their undo history.
 		/// </summary>
-		public void Reload()
+		public void Refresh()
 		{
 			foreach (IEditorView view in Views)
-			{
-				view.Editor.Save(true);
-				view.Editor.SetObject(view.Editor.ProjectHandle, view.Editor.ObjectGuid);
-			}
+				MainForm.Find<IEditorControl>(view.Control).RefreshEditorContent(true);
 		}
 
 		/// <summary>

@@ -99,7 +99,11 @@ namespace PELTELOR.ElreVia.Frame
 			return view as T ?? Find<T>(view.Control);
 		}
 
-		private static T Find<T>(Control control) where T : class
+		/// <summary>
+		/// The control where it is a T, else the first control in it that is one; null where there
+		/// is none.
+		/// </summary>
+		internal static T Find<T>(Control control) where T : class
 		{
 			if (control == null)
 				return null;

@@ -280,14 +280,14 @@ namespace PELTELOR.ElreVia.Frame
 
 		/// <summary>
 		/// Shows the options dialog with every option page found; after OK the open editors show
-		/// their objects anew, drawn with the new options.
+		/// what they hold anew, drawn with the new options.
 		/// </summary>
 		public void ShowOptions()
 		{
 			using (OptionsDialog dialog = new OptionsDialog(_host.CreateOptionEditors()))
 			{
 				if (dialog.ShowDialog(this) == DialogResult.OK)
-					_editors.Reload();
+					_editors.Refresh();
 			}
 		}
 

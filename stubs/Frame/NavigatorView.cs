@@ -42,10 +42,12 @@ namespace PELTELOR.ElreVia.Frame
 			_tree.HideSelection = false;
 			_tree.ContextMenuStrip = _contextMenu;
 			_tree.AfterSelect += delegate { UpdateSelection(); };
-			_tree.NodeMouseClick += delegate(object sender, TreeNodeMouseClickEventArgs e)
+			// The node right-clicked is selected on the press, before the context menu is filled for it.
+			_tree.MouseDown += delegate(object sender, MouseEventArgs e)
 			{
-				if (e.Button == MouseButtons.Right)
-					_tree.SelectedNode = e.Node;
+				TreeNode node = _tree.GetNodeAt(e.Location);
+				if (e.Button == MouseButtons.Right && node != null)
+					_tree.SelectedNode = node;
 			};
 			_tree.NodeMouseDoubleClick += delegate(object sender, TreeNodeMouseClickEventArgs e)
 			{

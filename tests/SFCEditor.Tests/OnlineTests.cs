@@ -32,13 +32,15 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 		private ISFCStep _init, _s1;
 		private ISFCTransition _t1, _t2;
 		private ISFCMacro _macro;
+		private ISFCActionAssociation _action;
 		private SFCEditor _editor;
 		private bool _bShowStepTime = OptionsHelper.ShowOnlineStepTime;
 
 		/// <summary>
-		/// A POU "Chart": Init, t1 (bStart), S1, t2 (the condition given), macro M1 { S2 }, jump Init.
+		/// A POU "Chart": Init, t1 (bStart), S1, t2 (the condition given), macro M1 { S2 }, jump Init;
+		/// with an action name, S1 names that action and the POU holds an action ACT_Count.
 		/// </summary>
-		private void Open(string stCondition, bool bShowStepTime = false)
+		private void Open(string stCondition, bool bShowStepTime = false, string stAction = null)
 		{
 			SFCImplementationObject chart = new SFCImplementationObject();
 			SFCElementFactory factory = new SFCElementFactory();
@@ -46,6 +48,8 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 			_init.GetAttribute(Common.GUID_ATTRIBUTE_INITSTEP).Value.Value = "TRUE";
 			chart.Root.AppendElement(_t1 = factory.CreateTransition("bStart"));
 			chart.Root.AppendElement(_s1 = factory.CreateStep("S1"));
+			if (stAction != null)
+				_s1.AppendActionAssociation(_action = factory.CreateActionAssociation("N", stAction));
 			chart.Root.AppendElement(_t2 = factory.CreateTransition(stCondition));
 			chart.Root.AppendElement(_macro = factory.CreateMacro("M1"));
 			_macro.GetSegment().AppendElement(factory.CreateStep("S2"));
@@ -56,6 +60,8 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 			_frame.Show();
 			_nHandle = _frame.Projects.PrimaryProject.Handle;
 			_guidPou = _host.ObjectManager.AddObject(_nHandle, Guid.Empty, Guid.Empty, new POUObject.DefaultPOUObject(new VarDeclObject.DefaultVarDeclObject("PROGRAM Chart\nVAR\n\tbStart : BOOL;\n\tbDone : BOOL;\nEND_VAR\n"), chart), "Chart", -1);
+			if (stAction != null)
+				_host.ObjectManager.AddObject(_nHandle, _guidPou, Guid.Empty, new ActionObject.DefaultActionObject(new SFCImplementationObject()), "ACT_Count", -1);
 			_editor = TestEnvironment.FindEditor(_frame.Editors.Open(_nHandle, _guidPou).Control);
 			Application.DoEvents();
 		}
@@ -172,29 +178,35 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 		[Fact]
 		public void BuildMarksAnUndeclaredNameUntilItIsFixed()
 		{
-			Open("bStrat AND bDone");
+			Open("bStrat AND bDone", stAction: "ACT_Nope");
 			GfxCell condition = _editor.GfxEdControl.GetCellByTag(_t2.Name.Id, 0);
 			Assert.Equal(0, RedPixels(condition));
 
 			_frame.Build();
-			MessageIndication mark = _editor.MessageIndicationController.GetMessageIndications(p => true).Single();
-			Assert.Equal(_t2.Id, mark.ItemId);
+			MessageIndication[] marks = _editor.MessageIndicationController.GetMessageIndications(p => true).ToArray();
+			Assert.Equal(new[] { _action.Id, _t2.Id }, marks.Select(m => m.ItemId).ToArray());
+			MessageIndication mark = marks[1];
 			Assert.False(mark.Precompile);
 			Assert.Equal(Severity.Error, mark.Severity);
 			Assert.Contains("bStrat", mark.Text);
+			Assert.Contains("ACT_Nope", marks[0].Text);
 			Assert.Contains(_frame.MessagesList.Items.Cast<ListViewItem>(), i => i.SubItems[3].Text.Contains("bStrat"));
+			Assert.Contains(_frame.MessagesList.Items.Cast<ListViewItem>(), i => i.SubItems[3].Text.Contains("ACT_Nope"));
 			Assert.True(RedPixels(condition) > 0);
+			Assert.True(RedPixels(_editor.GfxEdControl.GetCellByTag(_action.Name.Id, 0)) > 0);
 			// Online no marks are drawn.
 			_frame.Login();
 			Assert.Empty(_editor.MessageIndicationController.GetMessageIndications(p => true));
 			_frame.Logout();
 
-			// Fixed in place and saved (as the pre-check timer saves): the mark goes.
+			// Fixed in place and saved (as the pre-check timer saves): the marks go.
 			condition = _editor.GfxEdControl.GetCellByTag(_t2.Name.Id, 0);
 			condition.Text = "bStart AND bDone";
+			_editor.GfxEdControl.GetCellByTag(_action.Name.Id, 0).Text = "ACT_Count";
 			_frame.Editors.SaveAll();
 			Assert.Empty(_editor.MessageIndicationController.GetMessageIndications(p => true));
 			Assert.Equal(0, RedPixels(_editor.GfxEdControl.GetCellByTag(_t2.Name.Id, 0)));
+			Assert.Equal(0, RedPixels(_editor.GfxEdControl.GetCellByTag(_action.Name.Id, 0)));
 
 			// Broken again and saved: the pre-check marks it.
 			_editor.GfxEdControl.GetCellByTag(_t2.Name.Id, 0).Text = "bStart AND nCount > 1";

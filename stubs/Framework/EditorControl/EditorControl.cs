@@ -26,6 +26,12 @@ namespace PELTELOR.ElreVia.EditorControl
 		void LoadObject();
 
 		/// <summary>
+		/// Shows the object anew as the editor holds it, drawn with the current options; bReset
+		/// makes its parts anew first. What the editor holds, its undo history too, stays.
+		/// </summary>
+		void RefreshEditorContent(bool bReset);
+
+		/// <summary>
 		/// True where the Edit menu command can run now.
 		/// </summary>
 		bool CanExecuteEditCommand(EditCommand command);

@@ -451,11 +451,15 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 					signature.Name = stub.Name;
 				signature.ProjectHandle = nProjectHandle;
 				List<ISFCElement> elements = ChartElementCollector.Collect(pou.Implementation);
+				HashSet<string> actions = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 				foreach (Guid guidSub in stub.SubObjectGuids)
 				{
 					IMetaObjectStub sub = ObjectMgr.GetMetaObjectStub(nProjectHandle, guidSub);
 					if (typeof(IActionObject).IsAssignableFrom(sub.ObjectType))
+					{
+						actions.Add(sub.Name);
 						elements.AddRange(ChartElementCollector.Collect(GetImplementation(ObjectMgr.GetObjectToRead(nProjectHandle, guidSub).Object)));
+					}
 					else if (typeof(ITransitionObject).IsAssignableFrom(sub.ObjectType) && signature.FindVariable(sub.Name) == null)
 					{
 						Variable transition = new Variable(sub.Name, "BOOL");
@@ -466,9 +470,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 						signature.Variables.Add(transition);
 					}
 				}
-				// Each step and action gives an implicit variable of its structure type, unless a
-				// variable of that name is there already.
-				foreach (ISFCElement element in elements.Where(e => e is ISFCStep || e is ISFCActionAssociation))
+				// Each step and each association of an action the POU holds gives an implicit variable
+				// of its structure type, unless a variable of that name is there already.
+				foreach (ISFCElement element in elements.Where(e => e is ISFCStep || e is ISFCActionAssociation && actions.Contains(e.VariableName)))
 				{
 					if (string.IsNullOrEmpty(element.VariableName) || signature.FindVariable(element.VariableName) != null)
 						continue;
