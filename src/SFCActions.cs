@@ -488,6 +488,7 @@ namespace PELTELOR.ElreVia.SFCEditor
             _stName = stName;
             _obj = obj;
             _objProperties = objProps;
+            _guidNewEmbeddedObject = Guid.NewGuid();
         }
 
         public override LList<long> Undo(bool bUpdate)
@@ -503,9 +504,9 @@ namespace PELTELOR.ElreVia.SFCEditor
 
         public override LList<long> Redo(bool bUpdate)
         {
-            // A fresh GUID on every redo, so the object gets a new identity each time it is
-            // recreated.
-            _guidNewEmbeddedObject = APEnvironment.ObjectMgr.AddObject(_nProjectHandle, _guidParent, Guid.NewGuid(), _obj, _stName, -1);
+            // The object keeps the GUID of its first creation on every redo, so the later actions
+            // that refer to it (a step's rename) find it again.
+            _guidNewEmbeddedObject = APEnvironment.ObjectMgr.AddObject(_nProjectHandle, _guidParent, _guidNewEmbeddedObject, _obj, _stName, -1);
             if (_objProperties != null)
             {
                 IMetaObject meta = APEnvironment.ObjectMgr.GetObjectToModify(_nProjectHandle, _guidNewEmbeddedObject);
@@ -549,7 +550,7 @@ namespace PELTELOR.ElreVia.SFCEditor
             _nProjectHandle = mosObject.ProjectHandle;
             _guidObjOriginal = mosObject.ObjectGuid;
             _stNameOriginal = mosObject.Name;
-            _guidObjNew = Guid.Empty;
+            _guidObjNew = bDuplicate ? Guid.NewGuid() : Guid.Empty;
             _stProposedBaseName = stProposedBaseName;
             _guidParent = guidParent;
             _bDuplicate = bDuplicate;
@@ -693,8 +694,9 @@ namespace PELTELOR.ElreVia.SFCEditor
                 IObjectProperty[] properties = metaObject.Properties;
                 IObject obj = metaObject.Object;
                 // The copy reuses the original's object and properties under the proposed name and
-                // a new GUID.
-                _guidObjNew = APEnvironment.ObjectMgr.AddObject(_nProjectHandle, _guidParent, Guid.NewGuid(), obj, _stProposedBaseName, -1);
+                // a GUID of its own, the same on every redo, so later actions that refer to the copy
+                // find it again.
+                _guidObjNew = APEnvironment.ObjectMgr.AddObject(_nProjectHandle, _guidParent, _guidObjNew, obj, _stProposedBaseName, -1);
                 IMetaObject copiedMeta = APEnvironment.ObjectMgr.GetObjectToModify(_nProjectHandle, _guidObjNew);
                 try
                 {

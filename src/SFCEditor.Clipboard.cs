@@ -22,11 +22,11 @@ namespace PELTELOR.ElreVia.SFCEditor
 		#region clipboard
 
 		/// <summary>
-		/// True if chart elements are selected.
+		/// True if chart elements are selected (as Delete counts them).
 		/// </summary>
 		internal bool CanCopy
 		{
-			get { return SelectedElements.Any(e => IsElementSelected(e)); }
+			get { return SelectedElementIds.Count > 0; }
 		}
 
 		/// <summary>
@@ -80,8 +80,9 @@ namespace PELTELOR.ElreVia.SFCEditor
 			{
 				return;
 			}
-			// Only elements whose own cell is selected are copied, as SFCRemoveUnselected keeps them.
-			ISFCElement[] selected = SelectedElements.Where(e => IsElementSelected(e)).ToArray();
+			// The elements that Delete removes are copied, as SFCRemoveUnselected keeps them.
+			LList<long> llSelected = SelectedElementIds;
+			ISFCElement[] selected = SelectedElements.Where(e => llSelected.Contains(e.Id)).ToArray();
 			if (selected.Length == 0)
 			{
 				return;
@@ -102,11 +103,11 @@ namespace PELTELOR.ElreVia.SFCEditor
 				for (int i = copy.ElementCount - 1; i >= 0; i--)
 				{
 					ISFCElement element = copy.GetElement(i);
-					if (element is ISFCBranch && !IsElementSelected(element))
+					if (element is ISFCBranch && !llSelected.Contains(element.Id))
 					{
-						element.Accept(new SFCRemoveUnselected(_adapter));
+						element.Accept(new SFCRemoveUnselected(llSelected));
 					}
-					else if (!IsElementSelected(element))
+					else if (!llSelected.Contains(element.Id))
 					{
 						copy.RemoveElement(i);
 					}
@@ -115,7 +116,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 				for (int i = 0; i < copy.ElementCount; i++)
 				{
 					ISFCElement element = copy.GetElement(i);
-					if (element is ISFCBranch && !IsElementSelected(element))
+					if (element is ISFCBranch && !llSelected.Contains(element.Id))
 					{
 						selection.UnselectedBranch = true;
 					}
@@ -146,7 +147,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 			ISFCContainer parent;
 			int nIndex;
 			if (implementation == null || selection == null
-				|| !FindPastePosition(implementation, selection.Elements.All(e => e is ISFCActionAssociation), bAfter, out parent, out nIndex))
+				|| !FindPastePosition(implementation, selection.Elements, bAfter, out parent, out nIndex))
 			{
 				return;
 			}
@@ -174,18 +175,10 @@ namespace PELTELOR.ElreVia.SFCEditor
 		private bool CanPasteAt(bool bAfter)
 		{
 			ISFCImplementationObject implementation = GetImplementationObject(false);
-			if (implementation == null || IsOnline())
-			{
-				return false;
-			}
-			bool bActions = Clipboard.ContainsData(Common.CLIPBOARDDATA_SFCACTIONLIST);
-			if (!bActions && !Clipboard.ContainsData(Common.CLIPBOARDDATA_SFCSEGMENT))
-			{
-				return false;
-			}
+			ClipboardSelection selection = implementation != null && !IsOnline() ? ReadClipboardSelection() : null;
 			ISFCContainer parent;
 			int nIndex;
-			return FindPastePosition(implementation, bActions, bAfter, out parent, out nIndex);
+			return selection != null && FindPastePosition(implementation, selection.Elements, bAfter, out parent, out nIndex);
 		}
 
 		/// <summary>
@@ -217,11 +210,12 @@ namespace PELTELOR.ElreVia.SFCEditor
 		/// <summary>
 		/// The container and index where pasted elements go: action associations into the focused
 		/// step (after or before the focused action), other elements into the segment of the
-		/// focused element (a focused action stands for its step). False where nothing is focused
-		/// or action associations have no step.
+		/// focused element (a focused action stands for its step). False where nothing is focused,
+		/// action associations have no step or the other elements do not fit there.
 		/// </summary>
-		private bool FindPastePosition(ISFCImplementationObject implementation, bool bActions, bool bAfter, out ISFCContainer parent, out int nIndex)
+		private bool FindPastePosition(ISFCImplementationObject implementation, ISFCElement[] elements, bool bAfter, out ISFCContainer parent, out int nIndex)
 		{
+			bool bActions = elements.All(e => e is ISFCActionAssociation);
 			parent = null;
 			nIndex = -1;
 			ISFCElement target = GetClipboardTarget(implementation);
@@ -251,11 +245,30 @@ namespace PELTELOR.ElreVia.SFCEditor
 			{
 				parent = (ISFCSegment)target;
 				nIndex = bAfter ? parent.Count : 0;
-				return true;
+				return FitsAt(implementation, (ISFCSegment)parent, nIndex, elements);
 			}
 			parent = target != null ? implementation.GetElement(target.IdParent) as ISFCSegment : null;
 			nIndex = parent != null ? parent.Find(target) + (bAfter ? 1 : 0) : -1;
-			return parent != null && nIndex >= 0;
+			return parent != null && nIndex >= 0 && FitsAt(implementation, (ISFCSegment)parent, nIndex, elements);
+		}
+
+		/// <summary>
+		/// True where the elements inserted at the index of the segment keep steps and transitions
+		/// taking turns: each takes the place the one before leaves (a step, macro, jump or
+		/// parallel branch that of a step), and the last leaves the place the index had.
+		/// </summary>
+		private static bool FitsAt(ISFCImplementationObject implementation, ISFCSegment segment, int nIndex, ISFCElement[] elements)
+		{
+			bool bStepPlace = IsStepPlace(implementation, segment, nIndex);
+			foreach (ISFCElement element in elements)
+			{
+				if ((element is ISFCJump || !IsStepPlaceAfter(element)) != bStepPlace)
+				{
+					return false;
+				}
+				bStepPlace = IsStepPlaceAfter(element);
+			}
+			return bStepPlace == IsStepPlace(implementation, segment, nIndex);
 		}
 
 		/// <summary>
@@ -269,12 +282,6 @@ namespace PELTELOR.ElreVia.SFCEditor
 				cell = _gfxEdControl.SelectedCells.OfType<SFCCell>().FirstOrDefault();
 			}
 			return cell != null ? implementation.GetElement(cell.ItemId) : null;
-		}
-
-		private bool IsElementSelected(ISFCElement element)
-		{
-			GfxCell cell = _adapter.GetCell(element.Id, 0);
-			return cell != null && cell.Selected;
 		}
 
 		#endregion

@@ -391,6 +391,48 @@ namespace PELTELOR.ElreVia.SFCEditor
 		}
 
 		/// <summary>
+		/// The ids of the entry and exit marks among the selected cells.
+		/// </summary>
+		private LList<long> SelectedMarks
+		{
+			get { return new LList<long>(_gfxEdControl.SelectedCells.OfType<SFCInternalActionCell>().Select(c => c.ItemId)); }
+		}
+
+		/// <summary>
+		/// The ids of the elements that Delete removes and Copy copies: the selected elements but a
+		/// step that only its selected entry or exit mark stands for. A lone step (transition)
+		/// takes the transition (step) beside it along, the one after it where there is one, as
+		/// the toolbox inserts them together, so that steps and transitions still take turns.
+		/// </summary>
+		private LList<long> SelectedElementIds
+		{
+			get
+			{
+				LList<long> llMarks = SelectedMarks;
+				LList<long> llElements = new LList<long>(SelectedElements.Where(e => !llMarks.Contains(e.Id) && !IsStepOfMarkOnly(e, llMarks)).Select(e => e.Id));
+				ISFCImplementationObject implementation = GetImplementationObject(false);
+				long[] selected = llElements.ToArray();
+				foreach (long id in selected)
+				{
+					ISFCElement element = implementation.GetElement(id);
+					ISFCSegment segment = implementation.GetElement(element.IdParent) as ISFCSegment;
+					if (segment == null || !(element is ISFCStep || element is ISFCTransition))
+					{
+						continue;
+					}
+					int nIndex = segment.Find(element);
+					ISFCElement[] partners = new ISFCElement[] { nIndex + 1 < segment.ElementCount ? segment.GetElement(nIndex + 1) : null, nIndex > 0 ? segment.GetElement(nIndex - 1) : null }
+						.Where(n => element is ISFCStep ? n is ISFCTransition : n is ISFCStep).ToArray();
+					if (partners.Length > 0 && !partners.Any(n => selected.Contains(n.Id)))
+					{
+						llElements.Add(partners[0].Id);
+					}
+				}
+				return llElements;
+			}
+		}
+
+		/// <summary>
 		/// The step that is the one selected element, or null.
 		/// </summary>
 		private ISFCStep SelectedStep
@@ -415,9 +457,10 @@ namespace PELTELOR.ElreVia.SFCEditor
 		}
 
 		/// <summary>
-		/// Removes the selected elements in one undo step; a selected entry or exit mark clears the
-		/// step's entry or exit action (an embedded action object goes with it). Then the chart is
-		/// tidied: no empty or one-armed branch stays.
+		/// Removes the selected elements (see <see cref="SelectedElementIds"/>) in one undo step,
+		/// with the embedded action and transition objects they name; a selected entry or exit mark
+		/// clears the step's entry or exit action (an embedded action object goes with it). Then the
+		/// chart is tidied: no empty or one-armed branch stays.
 		/// </summary>
 		public void Delete()
 		{
@@ -426,15 +469,8 @@ namespace PELTELOR.ElreVia.SFCEditor
 				return;
 			}
 			_adapter.EndEdit(true);
-			LList<long> llMarks = new LList<long>();
-			foreach (GfxCell cell in _gfxEdControl.SelectedCells)
-			{
-				if (cell is SFCInternalActionCell)
-				{
-					llMarks.Add(((SFCInternalActionCell)cell).ItemId);
-				}
-			}
-			LList<long> llElements = new LList<long>(SelectedElements.Where(e => !llMarks.Contains(e.Id) && !IsStepOfMarkOnly(e, llMarks)).Select(e => e.Id));
+			LList<long> llMarks = SelectedMarks;
+			LList<long> llElements = SelectedElementIds;
 			BeginCompoundAction();
 			try
 			{
@@ -455,6 +491,21 @@ namespace PELTELOR.ElreVia.SFCEditor
 					{
 						PerformAction(new ChangeAttributeAction(this, idMark, string.Empty, false));
 					}
+				}
+				IEmbeddedObjectsReferenceCollector collector = APEnvironment.CreateSFCEmbeddedObjectsReferenceCollector();
+				collector.Initialize(ProjectHandle, ObjectGuid, ObjectsCollectorModes.All, true);
+				foreach (long id in llElements)
+				{
+					implementation.GetElement(id).Accept(collector);
+				}
+				// The embedded objects go with the elements as the clipboard carries them: the main,
+				// entry and exit actions of steps and the transition objects.
+				foreach (ISFCObjectReference reference in collector.References.Where(r => r.Step != null || r.Transition != null).Distinct(new RefGuidComparer()))
+				{
+					ISFCAttribute attribute = reference.Transition != null ? reference.Transition.Name
+						: reference.RefType == SFCReferencedObjectType.Main ? reference.Step.MainAction
+						: reference.RefType == SFCReferencedObjectType.Entry ? reference.Step.EntryAction : reference.Step.ExitAction;
+					PerformAction(new RemoveEmbeddedObjectAction(this, attribute.Id, APEnvironment.ObjectMgr.GetMetaObjectStub(ProjectHandle, reference.ObjectGuid), false));
 				}
 				foreach (long id in llElements)
 				{
@@ -704,16 +755,24 @@ namespace PELTELOR.ElreVia.SFCEditor
 		{
 			if (nIndex > 0)
 			{
-				ISFCElement previous = segment.GetElement(nIndex - 1);
-				// An alternative branch ends in transitions, a parallel one in steps.
-				if (previous is ISFCBranch)
-				{
-					return !((ISFCBranch)previous).Parallel;
-				}
-				return !(previous is ISFCStep || previous is ISFCMacro);
+				return IsStepPlaceAfter(segment.GetElement(nIndex - 1));
 			}
 			ISFCBranch branch = implementation.GetElement(segment.IdParent) as ISFCBranch;
 			return branch == null || branch.Parallel;
+		}
+
+		/// <summary>
+		/// True where the place after the element is that of a step, false where it is that of a
+		/// transition.
+		/// </summary>
+		private static bool IsStepPlaceAfter(ISFCElement previous)
+		{
+			// An alternative branch ends in transitions, a parallel one in steps.
+			if (previous is ISFCBranch)
+			{
+				return !((ISFCBranch)previous).Parallel;
+			}
+			return !(previous is ISFCStep || previous is ISFCMacro);
 		}
 
 		/// <summary>

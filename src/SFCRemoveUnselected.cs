@@ -3,17 +3,20 @@ using System.Collections.Generic;
 using PELTELOR.ElreVia;
 using PELTELOR.ElreVia.SFCObject;
 using PELTELOR.ElreVia.SFCEditor;
-using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Utilities;
 
 namespace PELTELOR.ElreVia.SFCEditor
 {	internal class SFCRemoveUnselected : ISFCElementVisitor
 	{
-		private SFCGfxAdapter _adapter;
+		private LList<long> _llSelected;
 		private ISFCContainer _parent;
 
-		public SFCRemoveUnselected(SFCGfxAdapter adapter)
+		/// <summary>
+		/// Keeps the elements of the ids given (those the editor's Delete counts as selected).
+		/// </summary>
+		public SFCRemoveUnselected(LList<long> llSelected)
 		{
-			_adapter = adapter;
+			_llSelected = llSelected;
 		}
 
 		public void VisitSegment(ISFCSegment sfcsegment)
@@ -33,8 +36,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 		{
 			ISFCContainer parentTemp = _parent;			
 			_parent = sfcbranch;
-			GfxCell cell = _adapter.GetCell(sfcbranch.Id, 0);
-			if (cell == null || !cell.Selected)
+			if (!_llSelected.Contains(sfcbranch.Id))
 			{				
 				for(int i = sfcbranch.SegmentCount-1; i >= 0; i--)
 					sfcbranch.GetSegment(i).Accept(this);
@@ -47,16 +49,14 @@ namespace PELTELOR.ElreVia.SFCEditor
 		/// </summary>
 		public void VisitTransition(ISFCTransition sfctrans)
 		{
-			GfxCell cell = _adapter.GetCell(sfctrans.Id, 0);
-			if (cell == null || !cell.Selected)
+			if (!_llSelected.Contains(sfctrans.Id))
 				if (_parent != null)
 					_parent.Remove(sfctrans);			
 		}
 
 		public void VisitJump(ISFCJump sfcjump)
 		{
-			GfxCell cell = _adapter.GetCell(sfcjump.Id, 0);
-			if (cell == null || !cell.Selected)
+			if (!_llSelected.Contains(sfcjump.Id))
 				if (_parent != null)
 					_parent.Remove(sfcjump);
 		}
@@ -67,8 +67,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 		/// </summary>
 		public void VisitStep(ISFCStep sfcstep)
 		{
-			GfxCell cell = _adapter.GetCell(sfcstep.Id, 0);
-			if (cell == null || !cell.Selected)
+			if (!_llSelected.Contains(sfcstep.Id))
 			{
 				if (_parent != null)
 					_parent.Remove(sfcstep);
@@ -85,16 +84,14 @@ namespace PELTELOR.ElreVia.SFCEditor
 
 		public void VisitActionAssociation(ISFCActionAssociation sfcaa)
 		{
-			GfxCell cell = _adapter.GetCell(sfcaa.Id, 0);
-			if (cell == null || !cell.Selected)
+			if (!_llSelected.Contains(sfcaa.Id))
 				if (_parent != null)
 					_parent.Remove(sfcaa);
 		}
 
 		public void VisitMacro(ISFCMacro sfcmacro)
 		{
-			GfxCell cell = _adapter.GetCell(sfcmacro.Id, 0);
-			if (cell == null || !cell.Selected)
+			if (!_llSelected.Contains(sfcmacro.Id))
 				if (_parent != null)
 					_parent.Remove(sfcmacro);
 		}

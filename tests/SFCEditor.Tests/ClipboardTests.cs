@@ -169,6 +169,34 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 		}
 
 		[Fact]
+		public void J6_APasteIsRefusedWhereTheElementsDoNotFit()
+		{
+			Select(_t1, _s1);
+			_view.ExecuteEditCommand(EditCommand.Copy);
+			// A transition with a step fits before a transition or after a step only.
+			Select(_s1);
+			Assert.False(_view.CanExecuteEditCommand(EditCommand.Paste));
+			Select(_t1);
+			Assert.False(_editor.CanPasteAfter);
+			_editor.Paste(true);
+			Assert.Equal(5, Root.ElementCount);
+		}
+
+		[Fact]
+		public void J6_ADeletedStepTakesItsEmbeddedActionAlong_AndUndoBringsItBack()
+		{
+			_editor.ChangeObjectDuplicationMode(true);
+			// A lone step goes with its transition.
+			Select(_s1);
+			_view.ExecuteEditCommand(EditCommand.Delete);
+			Assert.Equal(new string[] { "Init", "T1", "Init" }, Enumerable.Range(0, Root.ElementCount).Select(i => Root.GetElement(i).Name.Value.Value));
+			Assert.Null(Child("ACT"));
+			_view.ExecuteEditCommand(EditCommand.Undo);
+			Assert.Equal("ACT", ((ISFCStep)Root.GetElement(2)).MainAction.Value.Value);
+			Assert.True(IsDeep("ACT"));
+		}
+
+		[Fact]
 		public void J9_EntryAndExitActionsAreAddedEmbeddedOrLinked_AsChosenOrStoredAsDefault()
 		{
 			OptionsHelper.StepActionsDefaultInsertionMethod = (int)StepActionsInsertionMethod.InCallDefaultQualifier;

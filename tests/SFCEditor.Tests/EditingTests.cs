@@ -296,6 +296,33 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 		}
 
 		[Fact]
+		public void RenameAfterAnEntryActionsCreationIsUndoneAndRedoneTwice()
+		{
+			using (Frame frame = Open())
+			{
+				// Init gets a new entry action object Init_entry, as SFC > Add entry action makes it.
+				ISFCStep init = (ISFCStep)frame.Element("Init");
+				CompoundAction add = new CompoundAction(frame.Editor, true);
+				add.AddAction(new CreateEmbeddedObjectAction(frame.Editor, frame.Handle, frame.Pou, new DefaultActionObject(new STImplementationObject()), null, "Init_entry", false));
+				add.AddAction(new ChangeAttributeAction(frame.Editor, init.EntryAction.Id, "Init_entry", true));
+				frame.Editor.PerformAction(add);
+				frame.Gfx.GetCellByTag(init.Name.Id, 0).Text = "Start";
+
+				for (int i = 0; i < 2; i++)
+				{
+					frame.Form.ExecuteEditCommand(EditCommand.Undo);
+					frame.Form.ExecuteEditCommand(EditCommand.Undo);
+					Assert.Equal("[*Init TRUE ->Init]", frame.Stored);
+					Assert.Null(TestEnvironment.FindNode(frame.Form.Navigator.Tree.Nodes, "Init_entry"));
+					frame.Form.ExecuteEditCommand(EditCommand.Redo);
+					frame.Form.ExecuteEditCommand(EditCommand.Redo);
+					Assert.Equal("[*Start E=Start_entry TRUE ->Init]", frame.Stored);
+					Assert.NotNull(TestEnvironment.FindNode(frame.Form.Navigator.Tree.Nodes, "Start_entry"));
+				}
+			}
+		}
+
+		[Fact]
 		public void AnotherStepIsMadeInitialFromTheSfcMenu()
 		{
 			using (Frame frame = Open())

@@ -974,6 +974,15 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		}
 
 		/// <summary>
+		/// Every character is handled by the control (typing on a cell edits it), so none opens a
+		/// menu as its mnemonic.
+		/// </summary>
+		protected override bool IsInputChar(char charCode)
+		{
+			return true;
+		}
+
+		/// <summary>
 		/// True for an arrow key, with any modifier.
 		/// </summary>
 		internal static bool IsArrowKey(Keys keyData)
