@@ -468,7 +468,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 
             // Single accept toggles the anchor's state: Unknown becomes Accept, anything else
             // becomes Unknown. The same state is then applied to the whole range. Only Accept
-            // cascades to children and parents, so revoking resets just the range itself.
+            // cascades to children; both states go up to the parents.
             AcceptState state = (_sfcDiff.GetAcceptState(anchorVirtualElement) == AcceptState.Unknown) ? AcceptState.Accept : AcceptState.Unknown;
 
             for (int i = startVirtualElement; i <= endVirtualElement; i++)
@@ -774,19 +774,34 @@ namespace PELTELOR.ElreVia.SFCEditor
 
                 DiffState evState = item.DiffState;
 
-                // Accepting a deleted element (one only the right side holds) does two things: it
-                // accepts its children (unless bRecursive is set), and it walks up to the enclosing
-                // element and accepts that too if it is itself Deleted. The recursive call passes
-                // bRecursive = true, so ancestors are accepted without their other children. The
-                // walk ends at a segment whose parent is IDVOID, the top level.
-                if ((evState == DiffState.Deleted) && (acceptState == AcceptState.Accept))
+                // A deleted element (one only the right side holds) does two things: when accepted
+                // it accepts its children (unless bRecursive is set), and it walks up to the
+                // enclosing element and gives that its state too if it is itself Deleted. The
+                // recursive call passes bRecursive = true, so ancestors are set without their other
+                // children. The walk ends at a segment whose parent is IDVOID, the top level.
+                if (evState == DiffState.Deleted)
                 {
                     if (!bRecursive)
                     {
-                        if (e2 is ISFCBranch || e2 is ISFCMacro)
+                        if ((acceptState == AcceptState.Accept) && (e2 is ISFCBranch || e2 is ISFCMacro))
                         {
                             this.ApplyAcceptForSubelements(e2, evState);
                         }
+                    }
+                    else if (e2 is ISFCMacro)
+                    {
+                        // The merge opens the macro at its start row and closes it at its end row,
+                        // so both take one state: accepted while any row inside is accepted.
+                        int nEndIndex = nVirtualElement;
+                        while ((this._sfcDiff.GetDiffItem(++nEndIndex).RightItem as SFCTag)?.Element != e2)
+                        {
+                            if (this._sfcDiff.GetAcceptState(nEndIndex) == AcceptState.Accept)
+                            {
+                                acceptState = AcceptState.Accept;
+                            }
+                        }
+                        this._sfcDiff.SetAcceptState(nVirtualElement, acceptState);
+                        this._sfcDiff.SetAcceptState(nEndIndex, acceptState);
                     }
                     ISFCElement parent = rightViewerObj.GetElement(e2.IdParent);
                     // A segment is not a diff item of its own. The walk continues with the element
@@ -811,7 +826,7 @@ namespace PELTELOR.ElreVia.SFCEditor
                     Debug.Assert(nParentDiffIndex != -1);
                     if (this._sfcDiff.GetDiffItem(nParentDiffIndex).DiffState == DiffState.Deleted)
                     {
-                        SetAcceptState(nParentDiffIndex, AcceptState.Accept, true);
+                        SetAcceptState(nParentDiffIndex, acceptState, true);
                     }
                 }
                 else if ((evState == DiffState.Added) && (acceptState == AcceptState.Accept))

@@ -209,7 +209,13 @@ namespace PELTELOR.ElreVia.Frame
 		{
 			base.OnShown(e);
 			_viewer.UpdateContents(true);
-			RunInViewer(_viewer.NextDiff);
+			// The viewer works on the selection of the pane that has the focus: the left pane gets it
+			// first, after showing the dialog has focused the dialog's first control.
+			BeginInvoke((Action)delegate
+			{
+				_viewer.Panes[0].Focus();
+				RunInViewer(_viewer.NextDiff);
+			});
 		}
 
 		/// <summary>

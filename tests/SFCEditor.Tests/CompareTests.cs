@@ -135,6 +135,50 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 			}
 		}
 
+		[Fact]
+		public void AcceptingAStepInAMacroOnlyTheFileHoldsMergesTheMacroAtItsPlaceAndTakingItBackLeavesTheChart()
+		{
+			IObjectManager om = TestEnvironment.Start().ObjectManager;
+			int nLeft = FrameProject.CreateSample(om);
+			Guid guidPou = om.GetRootObjectGuids(nLeft).Single(g => om.GetMetaObjectStub(nLeft, g).Name == "SFC_PRG");
+			ModifyChart(om, nLeft, guidPou, root =>
+			{
+				ISFCMacro macro = s_factory.CreateMacro("Macro1");
+				macro.GetSegment().AppendElement(s_factory.CreateStep("Step5"));
+				root.InsertElement(2, macro);
+				root.InsertElement(3, s_factory.CreateTransition("Trans4"));
+			});
+			string stPath = Path.Combine(Path.GetTempPath(), "sfceditor-compare-" + Guid.NewGuid() + ".sfcproj");
+			om.SaveProject(nLeft, stPath);
+			ModifyChart(om, nLeft, guidPou, root => { root.RemoveElement(2); root.RemoveElement(2); });
+			int nRight = om.LoadProject(stPath);
+			try
+			{
+				foreach (bool bTakeBack in new[] { true, false })
+				{
+					IEmbeddedDiffViewer viewer = CompareDialog.CreateViewer(om, nLeft, guidPou, nRight, "Project", "File");
+					using (CompareDialog dialog = new CompareDialog(viewer, "SFC_PRG"))
+					{
+						dialog.Show();
+						Application.DoEvents();
+						// Rows: 0 Init, 1 TRUE, 2-4 Macro1 with Step5, 5 Trans4, 6 the jump.
+						((SFCViewer)viewer.Panes[0]).SelectedElement = 3;
+						viewer.AcceptSingle();
+						if (bTakeBack)
+							viewer.AcceptSingle();
+						dialog.FinishCompare(true);
+					}
+					Assert.Equal(bTakeBack ? "[S:Init T:TRUE J:Init]" : "[S:Init T:TRUE M:Macro1[S:Step5] J:Init]", ChartText(om, nLeft, guidPou));
+				}
+			}
+			finally
+			{
+				om.CloseProject(nRight);
+				om.CloseProject(nLeft);
+				File.Delete(stPath);
+			}
+		}
+
 		/// <summary>
 		/// Saved: Init, TRUE, S1, bDone, S2, x, jump. Now: S1 renamed, S2 and x deleted, a branch
 		/// and a macro added, y in place of x.

@@ -108,6 +108,14 @@ namespace PELTELOR.ElreVia.ProjectCompare
 		}
 
 		/// <summary>
+		/// The panes of the implementation's viewer.
+		/// </summary>
+		public Control[] Panes
+		{
+			get { return _embeddedViewer.Panes; }
+		}
+
+		/// <summary>
 		/// True where the implementation's viewer has a next difference.
 		/// </summary>
 		public bool CanNextDiff

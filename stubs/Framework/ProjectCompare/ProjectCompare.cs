@@ -175,6 +175,11 @@ namespace PELTELOR.ElreVia.ProjectCompare
 		Control EmbeddedControl { get; }
 
 		/// <summary>
+		/// The controls that show the left and the right side of the diff.
+		/// </summary>
+		Control[] Panes { get; }
+
+		/// <summary>
 		/// True where a difference follows the selection.
 		/// </summary>
 		bool CanNextDiff { get; }

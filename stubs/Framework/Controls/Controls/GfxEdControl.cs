@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Reflection;
 using System.Windows.Forms;
 
 namespace PELTELOR.ElreVia.Controls.Controls
@@ -53,6 +54,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
 			_cells = new GfxCellCollection(this, null);
 			AutoScroll = true;
 			BackColor = SystemColors.Window;
+			PassScrollBarsOnWithOrientation();
 		}
 
 		#endregion
@@ -654,6 +656,29 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		{
 			Invalidate();
 			base.OnScroll(se);
+		}
+
+		/// <summary>
+		/// Mono's ScrollableControl passes the Scroll of either of its scroll bars on as
+		/// HorizontalScroll; each bar's Scroll is passed on here with the orientation of that bar
+		/// instead, as the framework's control does.
+		/// </summary>
+		private void PassScrollBarsOnWithOrientation()
+		{
+			BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+			MethodInfo passOn = typeof(ScrollableControl).GetMethod("HandleScrollEvent", flags);
+			foreach (string stBar in new[] { "vscrollbar", "hscrollbar" })
+			{
+				ScrollBar bar = typeof(ScrollableControl).GetField(stBar, flags)?.GetValue(this) as ScrollBar;
+				if (bar != null && passOn != null)
+				{
+					bar.Scroll -= (ScrollEventHandler)Delegate.CreateDelegate(typeof(ScrollEventHandler), this, passOn);
+					bar.Scroll += delegate(object sender, ScrollEventArgs e)
+					{
+						OnScroll(new ScrollEventArgs(e.Type, e.OldValue, e.NewValue, sender is VScrollBar ? ScrollOrientation.VerticalScroll : ScrollOrientation.HorizontalScroll));
+					};
+				}
+			}
 		}
 
 		internal void OnCellGeometryChanged()
