@@ -467,8 +467,9 @@ namespace PELTELOR.ElreVia.SFCEditor
             }
 
             // Single accept toggles the anchor's state: Unknown becomes Accept, anything else
-            // becomes Unknown. The same state is then applied to the whole range. Only Accept
-            // cascades to children; both states go up to the parents.
+            // becomes Unknown. The same state is then applied to the whole range. Both states
+            // cascade to a deleted element's children and go up to the parents; only Accept
+            // cascades to an added element's children.
             AcceptState state = (_sfcDiff.GetAcceptState(anchorVirtualElement) == AcceptState.Unknown) ? AcceptState.Accept : AcceptState.Unknown;
 
             for (int i = startVirtualElement; i <= endVirtualElement; i++)
@@ -774,8 +775,8 @@ namespace PELTELOR.ElreVia.SFCEditor
 
                 DiffState evState = item.DiffState;
 
-                // A deleted element (one only the right side holds) does two things: when accepted
-                // it accepts its children (unless bRecursive is set), and it walks up to the
+                // A deleted element (one only the right side holds) does two things: it gives its
+                // children its state (unless bRecursive is set), and it walks up to the
                 // enclosing element and gives that its state too if it is itself Deleted. The
                 // recursive call passes bRecursive = true, so ancestors are set without their other
                 // children. The walk ends at a segment whose parent is IDVOID, the top level.
@@ -783,9 +784,9 @@ namespace PELTELOR.ElreVia.SFCEditor
                 {
                     if (!bRecursive)
                     {
-                        if ((acceptState == AcceptState.Accept) && (e2 is ISFCBranch || e2 is ISFCMacro))
+                        if (e2 is ISFCBranch || e2 is ISFCMacro)
                         {
-                            this.ApplyAcceptForSubelements(e2, evState);
+                            this.ApplyAcceptForSubelements(e2, evState, acceptState);
                         }
                     }
                     else if (e2 is ISFCMacro)
@@ -835,7 +836,7 @@ namespace PELTELOR.ElreVia.SFCEditor
                     {
                         if (e1 is ISFCBranch || e1 is ISFCMacro)
                         {
-                            this.ApplyAcceptForSubelements(e1, evState);
+                            this.ApplyAcceptForSubelements(e1, evState, acceptState);
                         }
                     }
                 }
@@ -847,7 +848,8 @@ namespace PELTELOR.ElreVia.SFCEditor
         /// </summary>
         /// <param name="sfcElement">sfc-element for which the subelement had to be set</param>
         /// <param name="diffState">the diff-state of the item which is requestet to be accepted</param>
-        private int ApplyAcceptForSubelements(ISFCElement sfcElement, DiffState diffState)
+        /// <param name="acceptState">the accept state which has to be applied</param>
+        private int ApplyAcceptForSubelements(ISFCElement sfcElement, DiffState diffState, AcceptState acceptState)
         {
             if (sfcElement == null)
             {
@@ -868,11 +870,11 @@ namespace PELTELOR.ElreVia.SFCEditor
                     iRefIndex = this._sfcDiff.GetRightDiffIndex(sfcStep.Id, true);
                 }
                 Debug.Assert(iRefIndex != -1);
-                this.SetAcceptState(iRefIndex, AcceptState.Accept);
+                this.SetAcceptState(iRefIndex, acceptState);
                 iLastIndex = iRefIndex;
                 for (int i = 0; i < sfcStep.ActionCount; i++)
                 {
-                    iLastIndex = this.ApplyAcceptForSubelements(sfcStep.GetActionAssociation(i), diffState);
+                    iLastIndex = this.ApplyAcceptForSubelements(sfcStep.GetActionAssociation(i), diffState, acceptState);
                 }
             }
             else if (sfcElement is ISFCMacro)
@@ -887,8 +889,8 @@ namespace PELTELOR.ElreVia.SFCEditor
                     iRefIndex = this._sfcDiff.GetRightDiffIndex(sfcMacro.Id, true);
                 }
                 Debug.Assert(iRefIndex != -1);
-                this.SetAcceptState(iRefIndex, AcceptState.Accept);
-                iLastIndex = this.ApplyAcceptForSubelements(sfcMacro.GetSegment(), diffState);
+                this.SetAcceptState(iRefIndex, acceptState);
+                iLastIndex = this.ApplyAcceptForSubelements(sfcMacro.GetSegment(), diffState, acceptState);
                 // An empty macro records no inner index, so the closing element follows the macro
                 // itself. For example, a macro at 10 with inner elements at 11 and 12 returns 12
                 // and accepts 13. An empty macro at 10 accepts 11.
@@ -897,7 +899,7 @@ namespace PELTELOR.ElreVia.SFCEditor
                     iLastIndex = iRefIndex;
                 }
 
-                this.SetAcceptState(++iLastIndex, AcceptState.Accept);
+                this.SetAcceptState(++iLastIndex, acceptState);
             }
             else if (sfcElement is ISFCBranch)
             {
@@ -911,27 +913,27 @@ namespace PELTELOR.ElreVia.SFCEditor
                     iRefIndex = this._sfcDiff.GetRightDiffIndex(sfcBranch.Id, true);
                 }
                 Debug.Assert(iRefIndex != -1);
-                this.SetAcceptState(iRefIndex, AcceptState.Accept);
+                this.SetAcceptState(iRefIndex, acceptState);
                 iLastIndex = iRefIndex;
                 for (int i = 0; i < sfcBranch.Count; i++)
                 {
                     // Each segment's elements lie between its start and end tag rows, which are
                     // accepted with them; an empty segment records no inner index.
-                    this.SetAcceptState(++iLastIndex, AcceptState.Accept);
-                    int iSegmentLastIndex = this.ApplyAcceptForSubelements(sfcBranch.GetSegment(i), diffState);
+                    this.SetAcceptState(++iLastIndex, acceptState);
+                    int iSegmentLastIndex = this.ApplyAcceptForSubelements(sfcBranch.GetSegment(i), diffState, acceptState);
                     iLastIndex = (iSegmentLastIndex == 0) ? iLastIndex : iSegmentLastIndex;
-                    this.SetAcceptState(++iLastIndex, AcceptState.Accept);
+                    this.SetAcceptState(++iLastIndex, acceptState);
                 }
                 // The element after the last segment's end tag closes the branch and is accepted
                 // with it.
-                this.SetAcceptState(++iLastIndex, AcceptState.Accept);
+                this.SetAcceptState(++iLastIndex, acceptState);
             }
             else if (sfcElement is ISFCSegment)
             {
                 ISFCSegment sfcSegment = sfcElement as ISFCSegment;
                 for (int i = 0; i < sfcSegment.ElementCount; i++)
                 {
-                    iLastIndex = this.ApplyAcceptForSubelements(sfcSegment.GetElement(i), diffState);
+                    iLastIndex = this.ApplyAcceptForSubelements(sfcSegment.GetElement(i), diffState, acceptState);
                 }
             }
             else // transition or paralle connection
@@ -945,7 +947,7 @@ namespace PELTELOR.ElreVia.SFCEditor
                     iRefIndex = this._sfcDiff.GetRightDiffIndex(sfcElement.Id, true);
                 }
                 Debug.Assert(iRefIndex != -1);
-                this.SetAcceptState(iRefIndex, AcceptState.Accept);
+                this.SetAcceptState(iRefIndex, acceptState);
                 // calculate the right index to set correctly the focus to the next cell
                 iLastIndex = iRefIndex;
             }

@@ -136,7 +136,7 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 		}
 
 		[Fact]
-		public void AcceptingAStepInAMacroOnlyTheFileHoldsMergesTheMacroAtItsPlaceAndTakingItBackLeavesTheChart()
+		public void AcceptingAMacroOnlyTheFileHoldsOrAStepInItMergesTheMacroAtItsPlaceAndTakingItBackLeavesTheChart()
 		{
 			IObjectManager om = TestEnvironment.Start().ObjectManager;
 			int nLeft = FrameProject.CreateSample(om);
@@ -154,21 +154,22 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 			int nRight = om.LoadProject(stPath);
 			try
 			{
-				foreach (bool bTakeBack in new[] { true, false })
+				// Rows: 0 Init, 1 TRUE, 2-4 Macro1 with Step5, 5 Trans4, 6 the jump. Step5 or the
+				// macro row itself is accepted; the last run merges.
+				foreach (var run in new[] { new { nRow = 3, bTakeBack = true }, new { nRow = 2, bTakeBack = true }, new { nRow = 3, bTakeBack = false } })
 				{
 					IEmbeddedDiffViewer viewer = CompareDialog.CreateViewer(om, nLeft, guidPou, nRight, "Project", "File");
 					using (CompareDialog dialog = new CompareDialog(viewer, "SFC_PRG"))
 					{
 						dialog.Show();
 						Application.DoEvents();
-						// Rows: 0 Init, 1 TRUE, 2-4 Macro1 with Step5, 5 Trans4, 6 the jump.
-						((SFCViewer)viewer.Panes[0]).SelectedElement = 3;
+						((SFCViewer)viewer.Panes[0]).SelectedElement = run.nRow;
 						viewer.AcceptSingle();
-						if (bTakeBack)
+						if (run.bTakeBack)
 							viewer.AcceptSingle();
 						dialog.FinishCompare(true);
 					}
-					Assert.Equal(bTakeBack ? "[S:Init T:TRUE J:Init]" : "[S:Init T:TRUE M:Macro1[S:Step5] J:Init]", ChartText(om, nLeft, guidPou));
+					Assert.Equal(run.bTakeBack ? "[S:Init T:TRUE J:Init]" : "[S:Init T:TRUE M:Macro1[S:Step5] J:Init]", ChartText(om, nLeft, guidPou));
 				}
 			}
 			finally
