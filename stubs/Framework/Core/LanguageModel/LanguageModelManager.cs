@@ -253,7 +253,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 	[TypeGuid("{6A1B0B7E-3C55-4E0B-9A43-7C2E51D0F1A9}")]
 	internal class LanguageModelManager : ILanguageModelManager9
 	{
-		private Dictionary<Guid, Signature> _signatures = new Dictionary<Guid, Signature>();
+		private Dictionary<Tuple<int, Guid>, Signature> _signatures = new Dictionary<Tuple<int, Guid>, Signature>();
 		private IObjectManager _objectManager;
 
 		/// <summary>
@@ -417,7 +417,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 		}
 
 		/// <summary>
-		/// The signature of a POU, action or transition object (built once until a change); a
+		/// The signature of a POU, action or transition object (built once for its project until a change); a
 		/// handle of -1 searches all projects; null for other objects.
 		/// </summary>
 		internal Signature GetSignature(int nProjectHandle, Guid objectGuid)
@@ -429,12 +429,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 			lock (_signatures)
 			{
 				Signature signature;
-				if (_signatures.TryGetValue(objectGuid, out signature))
+				if (_signatures.TryGetValue(Tuple.Create(nProjectHandle, objectGuid), out signature))
 					return signature;
 			}
 			Signature built = BuildSignature(nProjectHandle, objectGuid);
 			lock (_signatures)
-				_signatures[objectGuid] = built;
+				_signatures[Tuple.Create(nProjectHandle, objectGuid)] = built;
 			return built;
 		}
 
