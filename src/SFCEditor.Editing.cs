@@ -400,8 +400,8 @@ namespace PELTELOR.ElreVia.SFCEditor
 
 		/// <summary>
 		/// The ids of the elements that Delete removes and Copy copies: the selected elements but a
-		/// step that only its selected entry or exit mark stands for. A lone step (transition)
-		/// takes the transition (step) beside it along, the one after it where there is one, as
+		/// step that only its selected entry or exit mark stands for. A lone step or macro
+		/// (transition) takes the transition (step or macro) beside it along, the one after it where there is one, as
 		/// the toolbox inserts them together, so that steps and transitions still take turns.
 		/// </summary>
 		private LList<long> SelectedElementIds
@@ -416,13 +416,13 @@ namespace PELTELOR.ElreVia.SFCEditor
 				{
 					ISFCElement element = implementation.GetElement(id);
 					ISFCSegment segment = implementation.GetElement(element.IdParent) as ISFCSegment;
-					if (segment == null || !(element is ISFCStep || element is ISFCTransition))
+					if (segment == null || !(element is ISFCStep || element is ISFCMacro || element is ISFCTransition))
 					{
 						continue;
 					}
 					int nIndex = segment.Find(element);
 					ISFCElement[] partners = new ISFCElement[] { nIndex + 1 < segment.ElementCount ? segment.GetElement(nIndex + 1) : null, nIndex > 0 ? segment.GetElement(nIndex - 1) : null }
-						.Where(n => element is ISFCStep ? n is ISFCTransition : n is ISFCStep).ToArray();
+						.Where(n => element is ISFCTransition ? n is ISFCStep || n is ISFCMacro : n is ISFCTransition).ToArray();
 					if (partners.Length > 0 && !partners.Any(n => selected.Contains(n.Id)))
 					{
 						llElements.Add(partners[0].Id);
