@@ -603,8 +603,9 @@ namespace PELTELOR.ElreVia.SFCEditor
 		}
 
 		/// <summary>
-		/// Lets the chart take toolbox items dropped on it, and starts in-place edits on a double
-		/// click, on typing and on F2; the Edit keys run the Edit commands.
+		/// Lets the chart take toolbox items dropped on it, starts in-place edits on a double click,
+		/// on typing and on F2, and offers the context menu on a right click; the Edit keys run the
+		/// Edit commands.
 		/// </summary>
 		private void InitializeEditing()
 		{
@@ -614,6 +615,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 			_gfxEdControl.DragLeave += new EventHandler(OnChartDragLeave);
 			_gfxEdControl.DragDrop += new DragEventHandler(OnChartDragDrop);
 			_gfxEdControl.MouseDoubleClick += new MouseEventHandler(OnChartMouseDoubleClick);
+			_gfxEdControl.MouseDown += new MouseEventHandler(OnChartMouseDown);
 			_gfxEdControl.KeyDown += new KeyEventHandler(OnChartEditKeyDown);
 			_gfxEdControl.KeyPress += new KeyPressEventHandler(OnChartKeyPress);
 		}
@@ -958,6 +960,17 @@ namespace PELTELOR.ElreVia.SFCEditor
 				}
 			}
 			PerformAction(compound);
+		}
+
+		/// <summary>
+		/// A right click offers the frame's context menu.
+		/// </summary>
+		private void OnChartMouseDown(object sender, MouseEventArgs e)
+		{
+			if (e.Button == MouseButtons.Right)
+			{
+				APEnvironment.Engine.Frame.DisplayContextMenu(Guid.Empty, null, null, _gfxEdControl, new Point(e.X, e.Y));
+			}
 		}
 
 		/// <summary>

@@ -24,13 +24,21 @@ namespace PELTELOR.ElreVia.Frame
 		{
 			_host = host;
 			_tabs = tabs;
+			// The tab strip alone has the menu; it closes the tab right-clicked.
+			TabPage clicked = null;
 			ContextMenuStrip menu = new ContextMenuStrip();
-			menu.Items.Add("Close", null, delegate
+			menu.Items.Add("Close", null, delegate { Close(clicked); });
+			_tabs.MouseUp += delegate(object sender, MouseEventArgs e)
 			{
-				if (_tabs.SelectedTab != null)
-					Close(_tabs.SelectedTab);
-			});
-			_tabs.ContextMenuStrip = menu;
+				for (int i = 0; i < _tabs.TabCount; i++)
+				{
+					if (e.Button == MouseButtons.Right && _tabs.GetTabRect(i).Contains(e.Location))
+					{
+						clicked = _tabs.TabPages[i];
+						menu.Show(_tabs, e.Location);
+					}
+				}
+			};
 		}
 
 		/// <summary>
