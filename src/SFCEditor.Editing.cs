@@ -401,8 +401,9 @@ namespace PELTELOR.ElreVia.SFCEditor
 		/// <summary>
 		/// The ids of the elements that Delete removes and Copy copies: the selected elements but a
 		/// step that only its selected entry or exit mark stands for. A lone step or macro
-		/// (transition) takes the transition (step or macro) beside it along, the one after it where there is one, as
-		/// the toolbox inserts them together, so that steps and transitions still take turns.
+		/// (transition) takes the transition (step or macro) beside it along, the one after it
+		/// where there is one, as the toolbox inserts them together, so that steps and transitions
+		/// still take turns.
 		/// </summary>
 		private LList<long> SelectedElementIds
 		{

@@ -417,8 +417,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 		}
 
 		/// <summary>
-		/// The signature of a POU, action or transition object (built once for its project until a change); a
-		/// handle of -1 searches all projects; null for other objects.
+		/// The signature of a POU, action or transition object (built once for its project until a
+		/// change); a handle of -1 searches all projects; null for other objects.
 		/// </summary>
 		internal Signature GetSignature(int nProjectHandle, Guid objectGuid)
 		{
