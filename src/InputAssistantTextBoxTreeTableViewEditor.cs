@@ -101,8 +101,9 @@ namespace PELTELOR.ElreVia.SFCEditor
 
 			//button dimensions according to width of text in button
 			Button btnInputAssist = new Button();
-			// The width set above is always overwritten by this measurement, so the space kept for
-			// the button, and the text editor's width, do not depend on bHasButton.
+			// A shown button's width set above is overwritten by this measurement; a hidden one
+			// keeps no space, so the text editor takes the whole width.
+			if (bHasButton)
 			using (Graphics btnAssistGraphics = btnInputAssist.CreateGraphics())
 			{
 				// Ten pixels of margin are added to the width of the ellipsis in the node's font,
@@ -118,8 +119,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 			btnInputAssist.Location = new Point(pan.Bounds.Width - btnInputAssist.Bounds.Width - 2, 0);
 			btnInputAssist.Font = nodeDescription.Font;
 			btnInputAssist.Click += new System.EventHandler(this.OnButtonClick);
-			// The button still takes up layout space when hidden, so the text editor is always
-			// narrower by button width plus 2 px.
+			// The text editor is narrower by the button width (none when hidden) plus 2 px.
 			btnInputAssist.Visible = bHasButton;				//only if categories were provided
 
 			//input assist enabled text box with text margins so text is never superimposed by button

@@ -111,7 +111,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 
 			int nPreferredWidth = base.GetPreferredWidth(node,nColumnIndex,g);
 			if(data != null && data.Image != null)
-				nPreferredWidth = nPreferredWidth + SystemInformation.SmallIconSize.Width + 4;
+				nPreferredWidth = nPreferredWidth + SystemInformation.SmallIconSize.Width + 6;
 
 			return nPreferredWidth;
 		}

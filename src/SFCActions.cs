@@ -326,7 +326,6 @@ namespace PELTELOR.ElreVia.SFCEditor
                     SetValue(sfcAttr, _stOldText);
                 }
             }
-            catch { }
             finally
             {
                 if (meta != null)
@@ -352,7 +351,6 @@ namespace PELTELOR.ElreVia.SFCEditor
                     SetValue(sfcAttr, _stText);
                 }
             }
-            catch { }
             finally
             {
                 if (meta != null)

@@ -122,6 +122,8 @@ namespace PELTELOR.ElreVia.SFCEditor
                                 bool bReadOnly )
 		{
 			_adapter = adapter;
+            _nProjectHandle = nProjectHandle;
+            _objGuid = objGuid;
             _onlineState = new OnlineState();
 			// The print layout starts near the page edge with no segment paint offset, unlike the
 			// screen layout.
@@ -977,9 +979,9 @@ namespace PELTELOR.ElreVia.SFCEditor
 			rectNew.Height = Math.Max( nActionHeight, nPropHeight );
 			rectNew.Height = Math.Max( rectNew.Height, cell.Size.Height );
 			
-            // Adds the top pin shift and the lower pin; the nYOffset page-break shift is taken out
-            // because pOrigPoint already holds the position before that shift.
-            rectNew.Height += cell.YOffset + GridSize - nYOffset;
+            // Adds the top pin shift, which holds the nYOffset page-break shift, and the lower pin;
+            // the rectangle starts at pOrigPoint, before that shift.
+            rectNew.Height += cell.YOffset + GridSize;
 
             rectNew.Height = Math.Max(rectNew.Height, cell.LayoutRectangle.Height);
             rectNew.Width = Math.Max(rectNew.Width, cell.LayoutRectangle.Width);

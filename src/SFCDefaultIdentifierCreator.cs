@@ -119,11 +119,11 @@ namespace PELTELOR.ElreVia.SFCEditor
 				if (j >= stSuffix.Length)
 				{
 					
-					// Only digits get here, but a very long run of digits can still overflow
-					// int.Parse.
-					int k = int.Parse(stSuffix, NumberStyles.None);
+					// Only digits get here, but a run of digits too long for an int, or of
+					// non-ASCII digits, is no number of ours and is skipped.
+					int k;
 					// ...one of the numbered
-					if (k >= _iIdentifierNumber)
+					if (int.TryParse(stSuffix, NumberStyles.None, CultureInfo.InvariantCulture, out k) && k >= _iIdentifierNumber)
 						_iIdentifierNumber = k + 1;
 				}
 			}

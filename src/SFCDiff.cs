@@ -455,15 +455,11 @@ namespace PELTELOR.ElreVia.SFCEditor
 				nIndex++;
 			}
 
-			// With an empty result _diffItems and _acceptStates stay as before (null on the first
-			// call), and callers that index them would fail.
-			if (diffItems.Count > 0)
-			{
-				_diffItems = diffItems.ToArray();
-				// Accept states start at the enum default for every line; callers set them per
-				// line afterwards via SetAcceptState.
-				_acceptStates = new AcceptState[_diffItems.Length];
-			}
+			// Replaced on every calculation, also by an empty result, so no earlier lines stay.
+			_diffItems = diffItems.ToArray();
+			// Accept states start at the enum default for every line; callers set them per
+			// line afterwards via SetAcceptState.
+			_acceptStates = new AcceptState[_diffItems.Length];
 
 			// count left-exclusive, right exclusive and changes
 			if (null != _diffItems)
@@ -1222,7 +1218,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 						ISFCStep sfcStep = sfcSegment.GetElement(sfcSegment.ElementCount - 1) as ISFCStep;
 						Debug.Assert(null != sfcStep);
 
-						AppendActionAssociation(sfcStep, sfcToAdd as ISFCActionAssociation, nIndex, true);
+						AppendActionAssociation(sfcStep, sfcToAdd.Clone() as ISFCActionAssociation, nIndex, true);
 					}
 					else
 					{

@@ -108,7 +108,7 @@ namespace PELTELOR.ElreVia.SFCEditor
         
         /// <summary>
         /// Handlers are attached when the window handle is created rather than in the constructor.
-        /// OnHandleDestroyed removes the macro navigation and wheel handlers again.
+        /// OnHandleDestroyed removes them again.
         /// </summary>
         protected override void OnHandleCreated(EventArgs e)
         {
@@ -126,6 +126,8 @@ namespace PELTELOR.ElreVia.SFCEditor
             base.OnHandleDestroyed(e);
             this._leftSFCViewer.MacroNavigation -= new MacroNavigationEventHandler(this.OnMacroNavigation);
             this._rightSFCViewer.MacroNavigation -= new MacroNavigationEventHandler(this.OnMacroNavigation);
+            _leftSFCViewer.VertScroll -= OnScroll;
+            _rightSFCViewer.VertScroll -= OnScroll;
             _leftSFCViewer.Wheeled -= OnWheeled;
             _rightSFCViewer.Wheeled -= OnWheeled;
 
@@ -972,9 +974,11 @@ namespace PELTELOR.ElreVia.SFCEditor
             //create a new properties compare view for current element
             if (attributes != null && attributes.Length > 0)
             {
-                PropertiesComparisonView propCompView = new PropertiesComparisonView();
-                propCompView.Initialize(attributes, this._leftSFCViewer.SFCImplementationObject, this._rightSFCViewer.SFCImplementationObject, this._stLeftLabel, this._stRightLabel);
-                propCompView.ShowDialog();
+                using (PropertiesComparisonView propCompView = new PropertiesComparisonView())
+                {
+                    propCompView.Initialize(attributes, this._leftSFCViewer.SFCImplementationObject, this._rightSFCViewer.SFCImplementationObject, this._stLeftLabel, this._stRightLabel);
+                    propCompView.ShowDialog();
+                }
             }
         }
 

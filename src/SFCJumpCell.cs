@@ -447,7 +447,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 					r.Location = new Point(bounds.Location.X + this.LineX - Adapter.GridSize / 2, bounds.Location.Y);
 					// The Before area runs from the top of the cell down to the horizontal line at
 					// YOffset, one grid wide and centred on the line.
-					r.Height = this.LineHeight - this.YOffset;
+					r.Height = this.YOffset;
 					r.Width = Adapter.GridSize;
 
 					r = ExtentToPredecesssor(r);

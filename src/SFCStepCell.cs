@@ -615,7 +615,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 					r = actionExitCell.AbsoluteBounds;
 					// The block sits 4 pixels right of the exit cell and is centred vertically on
 					// the step.
-					r.Offset(r.Width + 4, this.Top + this.Height / 2 - (r.Top + r.Height / 2));
+					r.Offset(r.Width + 4, this.AbsoluteBounds.Top + this.Height / 2 - (r.Top + r.Height / 2));
 					break;
 				case Pos.BeforeElement:
 					Rectangle bounds = base.AbsoluteBounds;

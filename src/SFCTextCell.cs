@@ -287,8 +287,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 		public SFCInternalActionCell(SFCGfxAdapter adapter, bool bEntry) : base(adapter)
 		{
 			_bEntry = bEntry;
-			// _format is an instance field that is still null at this point, so this block runs
-			// for every new cell and each cell builds its own format.
+			// _format is shared by all cells, so only the first cell builds it.
 			if (_format == null)
 			{
 				_format = new StringFormat(StringFormat.GenericDefault);
@@ -423,7 +422,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 			color = Selected ? OnlineActive ? ActiveSelectionColor : SelectionFaceColor : OnlineActive ? OnlineActiveColor : SFCGfxAdapter.FaceColor;
 			using (Pen pen = new Pen(ControlPaint.Dark(color)))
 			{
-				if (Selected)
+				if (Selected || OnlineActive)
 				{
 					using (Brush faceBrush = new SolidBrush(color))
 						// color fill
@@ -458,7 +457,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 		#region Members --------------------------------------------------------
 		protected static readonly int TRANS_Y_OFFSET = 2;
 		private bool _bEntry;
-		private StringFormat _format;
+		private static StringFormat _format;
 		#endregion
 	}
 
@@ -616,11 +615,12 @@ namespace PELTELOR.ElreVia.SFCEditor
 					if (bAlternative)
 					{
 						ISFCElement parent = FindParent(Item); // use FindParent(Item): if transition is terminal element BranchSeriesMerge is the acceptable fall back level
+						if (parent != null)
+							item = parent;
 					}
 					// look for a transition as child
 					bool bSuccAlternative;
-                    // Item is not replaced by the parent here, so the alternative Right move looks
-                    // up the same successor as the normal one.
+                    // The alternative Right move looks up the successor of the parent.
                     sucessor = FindSuccessor(item, out bSuccAlternative);
 					if (sucessor != null)
 						return Adapter.GetCell(sucessor.Id, bSuccAlternative ? 0 : 1);

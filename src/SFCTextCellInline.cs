@@ -476,14 +476,20 @@ namespace PELTELOR.ElreVia.SFCEditor
 				control.Controls.Remove(_panel);
 				control.Focus(); // remove focus from the _panel
 
+				Font fontEdit = null;
 				if (InlineEditor != null)
 				{
                     stNewText = InlineEditor.Text;
+					fontEdit = InlineEditor.Font;
 				}
 				if (_panel.Tag is IDisposable)
 				{
 					((IDisposable)_panel.Tag).Dispose();
 				}
+				// The panel takes its button along; a font scaled for the zoom is the edit's own.
+				_panel.Dispose();
+				if (fontEdit != null && fontEdit != Font)
+					fontEdit.Dispose();
 				// _panel is cleared before AfterEdit is raised, so that the BeginEdit call below
 				// can open a fresh editor.
 				_panel = null;

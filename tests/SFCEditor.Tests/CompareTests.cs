@@ -89,6 +89,9 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 			int nRight = om.LoadProject(stPath);
 			try
 			{
+				// A pane given no object yet shows nothing.
+				using (SFCViewer empty = new SFCViewer())
+					empty.UpdateContent(null);
 				IEmbeddedDiffViewer viewer = CompareDialog.CreateViewer(om, nLeft, guidPou, nRight, "Project", "File");
 				Assert.IsAssignableFrom<PELTELOR.ElreVia.POUEditor.IPOUEmbeddedDiffViewer>(viewer);
 				using (CompareDialog dialog = new CompareDialog(viewer, "SFC_PRG"))
@@ -182,15 +185,17 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 
 		/// <summary>
 		/// Saved: Init, TRUE, S1, bDone, S2, x, jump. Now: S1 renamed, S2 and x deleted, a branch
-		/// and a macro added, y in place of x.
+		/// and a macro added, y in place of x. With an action name, S1 of both names that action.
 		/// </summary>
-		private static SFCDiff CreateDiff(out ISFCImplementationObject left)
+		private static SFCDiff CreateDiff(out ISFCImplementationObject left, string stAction = null)
 		{
 			TestEnvironment.Start();
 			ISFCImplementationObject right = (ISFCImplementationObject)new SFCImplementationObjectFactory().Create();
 			right.Root.RemoveElement(2);
 			foreach (ISFCSegmentElement element in new ISFCSegmentElement[] { s_factory.CreateStep("S1"), s_factory.CreateTransition("bDone"), s_factory.CreateStep("S2"), s_factory.CreateTransition("x"), s_factory.CreateJump("Init") })
 				right.Root.AppendElement(element);
+			if (stAction != null)
+				((ISFCStep)right.Root.GetElement(2)).AppendActionAssociation(s_factory.CreateActionAssociation("N", stAction));
 			left = (ISFCImplementationObject)right.Clone();
 			ISFCSegment root = left.Root;
 			root.GetElement(2).Name.Value.Value = "S1x";
@@ -248,13 +253,16 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 		public void AcceptedRowsTakeTheSavedSideInTheMergedChart()
 		{
 			ISFCImplementationObject left;
-			SFCDiff diff = CreateDiff(out left);
-			// The renamed step, the deleted step, the macro with its content.
-			foreach (int nRow in new[] { 2, 13, 14, 15, 16 })
+			SFCDiff diff = CreateDiff(out left, "A1");
+			// The renamed step (its action row follows it), the deleted step, the macro with its content.
+			foreach (int nRow in new[] { 2, 14, 15, 16, 17 })
 				diff.SetAcceptState(nRow, AcceptState.Accept);
 			ISFCImplementationObject merged = (ISFCImplementationObject)left.Clone();
 			diff.ResultingObject(merged);
 			Assert.Equal("[S:Init T:TRUE S:S1 T:bDone B{[T:a S:Sa]|[T:b]} S:S2 T:y J:Init]", Text(merged.Root));
+			// The merged step holds an action of its own: renaming it leaves the compared chart's.
+			((ISFCStep)merged.Root.GetElement(2)).GetActionAssociation(0).Name.Value.Value = "A2";
+			Assert.Equal("A1", ((ISFCStep)left.Root.GetElement(2)).GetActionAssociation(0).Name.Value.Value);
 		}
 	}
 }

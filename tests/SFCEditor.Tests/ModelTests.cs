@@ -19,6 +19,8 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 			chart.Root.AppendElement(factory.CreateStep("step7"));
 			chart.Root.AppendElement(factory.CreateTransition("TRUE"));
 			chart.Root.AppendElement(factory.CreateStep("Step2x"));
+			chart.Root.AppendElement(factory.CreateTransition("TRUE"));
+			chart.Root.AppendElement(factory.CreateStep("Step99999999999"));
 			SFCDefaultIdentifierCreator creator = new SFCDefaultIdentifierCreator(DefaultIdentifierType.Step);
 			chart.Root.Accept(creator);
 			Assert.Equal("Step8", creator.DefaultIdentifier);

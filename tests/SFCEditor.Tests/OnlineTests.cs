@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Compiler;
 using PELTELOR.ElreVia.Controls.Controls;
@@ -10,9 +11,11 @@ using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core.Printing;
 using PELTELOR.ElreVia.Frame;
+using PELTELOR.ElreVia.ImplementationObject;
 using PELTELOR.ElreVia.Online;
 using PELTELOR.ElreVia.OnlineWin;
 using PELTELOR.ElreVia.SFCObject;
+using PELTELOR.ElreVia.TransitionObject;
 using PELTELOR.ElreVia.Utilities;
 using Xunit;
 using CM = PELTELOR.ElreVia.Core.ComponentModel.ComponentModel;
@@ -277,12 +280,18 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 		[Fact]
 		public void PrintPreviewShowsTheChartWithTheMacroOnAPageOfItsOwn()
 		{
-			Open("bDone");
+			Open("TR_Go");
+			// The condition names a transition object of the POU.
+			_host.ObjectManager.AddObject(_nHandle, _guidPou, Guid.Empty, new DefaultTransitionObject(new STImplementationObject() { Text = "bStart" }), "TR_Go", -1);
 			int nScreenCells = _editor.GfxEdControl.Cells.Count;
 			IPrintableEditor printable = _editor;
-			List<Bitmap> pages = BitmapPrintContext.PrintPages(printable.CreatePrintPainter());
+			IPrintPainterEx painter = printable.CreatePrintPainter();
+			List<Bitmap> pages = BitmapPrintContext.PrintPages(painter);
 			try
 			{
+				// It is printed as an object transition.
+				SFCGfxAdapter printAdapter = (SFCGfxAdapter)typeof(SFCPrintPainter).GetField("_adapter", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(painter);
+				Assert.True(((SFCTransitionCell)printAdapter.GetCell(_t2.Id, 0)).Object);
 				Assert.Equal(2, pages.Count);
 				Assert.All(pages, page => Assert.True(DarkPixels(page) > 100));
 				// The body of the macro (one step) is smaller than the chart.

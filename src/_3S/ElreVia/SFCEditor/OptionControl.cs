@@ -266,7 +266,9 @@ namespace PELTELOR.ElreVia.SFCEditor
 										 ISFCAttributeDescription desc)
 		{
 			ISFCAttributeCategory category = impl.GetCategory(desc.ParentCategory);
-			InsertCategoryNodes(impl, parent, dictCategories, category);
+			// An attribute without a category (empty id) hangs under the class node alone.
+			if (category != null)
+				InsertCategoryNodes(impl, parent, dictCategories, category);
 		}
 
 
@@ -281,16 +283,16 @@ namespace PELTELOR.ElreVia.SFCEditor
 			// reuse it.
 			if (!dictCategories.TryGetValue(category.Id, out categoryNode))
 			{
-				categoryNode = new CategoryNode(this, parent, category.Title);
-				dictCategories[category.Id] = categoryNode;
-
 				if (category.ParentCategory != Guid.Empty)
 				{
 					ISFCAttributeCategory parentCategory = impl.GetCategory(category.ParentCategory);
-					// Parent categories are inserted first, so the new node is added below its
-					// nearest parent category instead of the class node.
+					// Parent categories are inserted first, so the new node is made and added below
+					// its nearest parent category instead of the class node.
 					parent = InsertCategoryNodes(impl, parent, dictCategories, parentCategory);
 				}
+
+				categoryNode = new CategoryNode(this, parent, category.Title);
+				dictCategories[category.Id] = categoryNode;
 
 				parent.AddChild(categoryNode);
 			}

@@ -148,6 +148,7 @@ namespace PELTELOR.ElreVia.SFCEditor
                 propertyView.UpdateModel();
             }
 
+            _adapter.Control.Scroll -= new ScrollEventHandler(this.OnScroll);
             _adapter.Control.MouseWheel -= new MouseEventHandler(this.OnControlMouseWheel);
         }
 
@@ -175,7 +176,8 @@ namespace PELTELOR.ElreVia.SFCEditor
             }
             else
             {
-                _lCurrentSegment = _implObj.IDVOID;
+                // No object to ask for its void id: the field's initial -1 stands for it.
+                _lCurrentSegment = -1;
             }
             _sfcDiff = sfcDiff;
             RefreshEditorContent(true);
