@@ -15,7 +15,7 @@ using MessageServiceStandIn = PELTELOR.ElreVia.MessageService.MessageService;
 namespace PELTELOR.ElreVia.SFCEditor.Tests
 {
 	/// <summary>
-	/// J6, J9, J10: the clipboard, entry and exit actions and deep duplication, in a POU opened in
+	/// The clipboard, entry and exit actions and deep duplication, in a POU opened in
 	/// the frame; prompts are answered through the message service's answer hook, the language
 	/// dialog by a timer once it shows. The SFC commands find the editor through the active form,
 	/// which xvfb without a window manager never sets, so the editor members they call are called.
@@ -131,7 +131,7 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 		}
 
 		[Fact]
-		public void J6_AStepAndATransitionWithEmbeddedObjectsAreCopiedAndPastedWithRenamedCopiesOfThem_AndUndoTakesThemBack()
+		public void AStepAndATransitionWithEmbeddedObjectsAreCopiedAndPastedWithRenamedCopiesOfThem_AndUndoTakesThemBack()
 		{
 			_editor.ChangeObjectDuplicationMode(true);
 
@@ -169,7 +169,7 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 		}
 
 		[Fact]
-		public void J6_APasteIsRefusedWhereTheElementsDoNotFit()
+		public void APasteIsRefusedWhereTheElementsDoNotFit()
 		{
 			Select(_t1, _s1);
 			_view.ExecuteEditCommand(EditCommand.Copy);
@@ -183,7 +183,7 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 		}
 
 		[Fact]
-		public void J6_ADeletedStepTakesItsEmbeddedActionAlong_AndUndoBringsItBack()
+		public void ADeletedStepTakesItsEmbeddedActionAlong_AndUndoBringsItBack()
 		{
 			_editor.ChangeObjectDuplicationMode(true);
 			// A lone step goes with its transition.
@@ -197,7 +197,7 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 		}
 
 		[Fact]
-		public void J9_EntryAndExitActionsAreAddedEmbeddedOrLinked_AsChosenOrStoredAsDefault()
+		public void EntryAndExitActionsAreAddedEmbeddedOrLinked_AsChosenOrStoredAsDefault()
 		{
 			OptionsHelper.StepActionsDefaultInsertionMethod = (int)StepActionsInsertionMethod.InCallDefaultQualifier;
 			int nPrompts = 0;
@@ -248,7 +248,7 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 		}
 
 		[Fact]
-		public void J10_DeepDuplicationIsSetAndRemovedOnActionsAndTransitions_AndTheTreeFollows()
+		public void DeepDuplicationIsSetAndRemovedOnActionsAndTransitions_AndTheTreeFollows()
 		{
 			bool bShown = OptionsHelper.ShowEmbeddedObjects;
 			OptionsHelper.ShowEmbeddedObjects = false;

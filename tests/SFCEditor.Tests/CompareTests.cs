@@ -12,7 +12,7 @@ using Xunit;
 namespace PELTELOR.ElreVia.SFCEditor.Tests
 {
 	/// <summary>
-	/// J14: an SFC POU compared with the one of a saved project, as Project > Compare with project
+	/// Comparing: an SFC POU compared with the one of a saved project, as Project > Compare with project
 	/// file... does it; and the rules of the chart diff.
 	/// </summary>
 	public class CompareTests

@@ -14,7 +14,7 @@ using Xunit;
 namespace PELTELOR.ElreVia.SFCEditor.Tests
 {
 	/// <summary>
-	/// J1, J2, J3, J12: charts opened as the frame opens them (the factory that accepts the object,
+	/// Opening, selecting and macro navigation: charts opened as the frame opens them (the factory that accepts the object,
 	/// Create, SetObject), shown, walked with the keys and stepped into and out of macros.
 	/// </summary>
 	public class DisplayTests
@@ -278,7 +278,7 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 		}
 
 		[Fact]
-		public void J1_APOUOpensWithItsDeclarationAboveAndEachElementOfItsChartDrawnBelowItsPredecessor()
+		public void APOUOpensWithItsDeclarationAboveAndEachElementOfItsChartDrawnBelowItsPredecessor()
 		{
 			FrameHost host = TestEnvironment.Start();
 			Chart chart = new Chart();
@@ -298,7 +298,7 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 		}
 
 		[Fact]
-		public void J2_AnActionOpensWithItsChart()
+		public void AnActionOpensWithItsChart()
 		{
 			FrameHost host = TestEnvironment.Start();
 			Chart chart = new Chart();
@@ -317,7 +317,7 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 		#region moves and zoom
 
 		[Fact]
-		public void J3_ClicksAndArrowKeysMoveFocusAndSelectionAsTheCellsSay_AndTheZoomIsKeptPerObject()
+		public void ClicksAndArrowKeysMoveFocusAndSelectionAsTheCellsSay_AndTheZoomIsKeptPerObject()
 		{
 			FrameHost host = TestEnvironment.Start();
 			Chart chart = new Chart();
@@ -373,7 +373,7 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 		#region macros
 
 		[Fact]
-		public void J12_ADoubleClickOnAMacroShowsItsBodyAndBackspaceTheParentChartWithTheMacroSelected()
+		public void ADoubleClickOnAMacroShowsItsBodyAndBackspaceTheParentChartWithTheMacroSelected()
 		{
 			FrameHost host = TestEnvironment.Start();
 			Chart chart = new Chart();

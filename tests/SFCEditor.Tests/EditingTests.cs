@@ -16,7 +16,7 @@ using Xunit;
 namespace PELTELOR.ElreVia.SFCEditor.Tests
 {
 	/// <summary>
-	/// J4, J5, J7, J8 on the sample POU's chart (Init, TRUE, jump to Init) in the frame, and the
+	/// Inserting, editing texts, undo/redo and the initial step on the sample POU's chart (Init, TRUE, jump to Init) in the frame, and the
 	/// rules they rest on.
 	/// </summary>
 	public class EditingTests

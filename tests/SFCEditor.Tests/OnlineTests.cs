@@ -23,7 +23,7 @@ using CM = PELTELOR.ElreVia.Core.ComponentModel.ComponentModel;
 namespace PELTELOR.ElreVia.SFCEditor.Tests
 {
 	/// <summary>
-	/// J15, J16, J17: online monitoring, messages marked in the chart and printing, in a POU opened
+	/// Online monitoring, messages marked in the chart and printing, in a POU opened
 	/// in the frame.
 	/// </summary>
 	public class OnlineTests : IDisposable

@@ -9,7 +9,7 @@ using Xunit;
 namespace PELTELOR.ElreVia.SFCEditor.Tests
 {
 	/// <summary>
-	/// J13: the options page, reached as the frame's Tools > Options dialog reaches it.
+	/// The options page, reached as the frame's Tools > Options dialog reaches it.
 	/// </summary>
 	public class OptionsTests
 	{

@@ -10,7 +10,7 @@ using Xunit;
 namespace PELTELOR.ElreVia.SFCEditor.Tests
 {
 	/// <summary>
-	/// J11 and the project tree of the frame.
+	/// Showing and hiding embedded objects, and the project tree of the frame.
 	/// </summary>
 	public class ProjectTreeTests
 	{

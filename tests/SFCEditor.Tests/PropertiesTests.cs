@@ -15,7 +15,7 @@ using Xunit;
 namespace PELTELOR.ElreVia.SFCEditor.Tests
 {
 	/// <summary>
-	/// J18 and the input assistant of J5: the frame's Properties pane on the sample POU's chart,
+	/// Properties and the input assistant of text editing: the frame's Properties pane on the sample POU's chart,
 	/// and the rules of the property editor.
 	/// </summary>
 	public class PropertiesTests
