@@ -5,8 +5,6 @@ using System.Windows.Forms;
 
 #region type aliasing
 
-using GControlId = System.Int32;
-
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Engine;
@@ -122,7 +120,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 
         internal SFCCell GetCell(long id)
         {
-            return this._adapter.GetCell(id, (GControlId)0) as SFCCell;
+            return this._adapter.GetCell(id, 0) as SFCCell;
         }
 
         protected override void OnHandleCreated(EventArgs e)
@@ -308,7 +306,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 
                             if (macro != null)
                             {
-                                GfxCell macroCell = _adapter.GetCell(macro.Id, (GControlId)0);
+                                GfxCell macroCell = _adapter.GetCell(macro.Id, 0);
                                 if (macroCell != null)
                                 {
                                     macroCell.Selected = true;
@@ -376,7 +374,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 
                             if (macro != null)
                             {
-                                GfxCell macroCell = _adapter.GetCell(macro.Id, (GControlId)0);
+                                GfxCell macroCell = _adapter.GetCell(macro.Id, 0);
                                 if (macroCell != null)
                                 {
                                     macroCell.Selected = true;
@@ -610,11 +608,11 @@ namespace PELTELOR.ElreVia.SFCEditor
                         }
                     }
 
-                    iCell = _adapter.GetCell(lElementId, (GControlId)0);
+                    iCell = _adapter.GetCell(lElementId, 0);
 
                     // A missing or hidden cell falls back to the cell of the element itself.
                     if (iCell == null || !iCell.Visible)
-                        iCell = _adapter.GetCell(element.Id, (GControlId)0);
+                        iCell = _adapter.GetCell(element.Id, 0);
 
 
                     if (iCell != null)
@@ -854,7 +852,7 @@ namespace PELTELOR.ElreVia.SFCEditor
                 int nFlatIndex;
                 DiffState diffState = _sfcDiff.GetDiffItem(sfcElement, _bLeft, out acceptState, out nFlatIndex).DiffState;
 
-                SFCCell sfcCell = (_adapter.GetCell(sfcElement.Id, (GControlId)0) as SFCCell);
+                SFCCell sfcCell = (_adapter.GetCell(sfcElement.Id, 0) as SFCCell);
                 System.Diagnostics.Debug.Assert(sfcCell != null);
                 HeightInfo heightInfo;
                 // Elements whose flat index has no recorded height keep the layouter's own
@@ -880,7 +878,7 @@ namespace PELTELOR.ElreVia.SFCEditor
             int nFlatIndex;
             IDiffItem diffItem = this._sfcDiff.GetDiffItem(sfcElement, _bLeft, out acceptState, out nFlatIndex);
             DiffState diffState = diffItem.DiffState;
-            SFCCell sfcCell = (_adapter.GetCell(sfcElement.Id, (GControlId)0) as SFCCell);
+            SFCCell sfcCell = (_adapter.GetCell(sfcElement.Id, 0) as SFCCell);
             System.Diagnostics.Debug.Assert(sfcCell != null);
             if (_heightInfos == null)
             {
