@@ -234,14 +234,14 @@ namespace PELTELOR.ElreVia.SFCEditor
             }
             // The top-level flag is true only while the root segment is shown. The layout is
             // always read-only.
-            SFCComparisingCellLayouter l = new SFCComparisingCellLayouter(_nProjectHandle, _objectGuid, _adapter, new PELTELOR.ElreVia.OnlineUI.OnlineState(),
+            SFCComparisingCellLayouter layouter = new SFCComparisingCellLayouter(_nProjectHandle, _objectGuid, _adapter, new PELTELOR.ElreVia.OnlineUI.OnlineState(),
                 (segment == this.RootSegment), bActive, true, _sfcDiff, _bLeft, maxHeights);
 
             if (this.CurrentSegment != null)
             {
-                this.CurrentSegment.Accept(l);
+                this.CurrentSegment.Accept(layouter);
             }
-            _heights = l.Heights;
+            _heights = layouter.Heights;
         }
 
         /// <summary>
@@ -786,11 +786,11 @@ namespace PELTELOR.ElreVia.SFCEditor
     public class HeightInfo
     {
         private Rectangle _rect;
-        private Point _p;
-        public HeightInfo(Rectangle rect, Point p)
+        private Point _point;
+        public HeightInfo(Rectangle rect, Point point)
         {
             this._rect = rect;
-            this._p = p;
+            this._point = point;
         }
         public Rectangle Rectangle
         {
@@ -803,7 +803,7 @@ namespace PELTELOR.ElreVia.SFCEditor
         {
             get
             {
-                return this._p;
+                return this._point;
             }
         }
     }
