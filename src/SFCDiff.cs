@@ -147,8 +147,8 @@ namespace PELTELOR.ElreVia.SFCEditor
 					Guid tagBranchStart = Guid.NewGuid();
 					Guid tagBranchEnd = Guid.NewGuid();
 
-					SFCTag tagLeftBranchStart = new SFCTag(SFCTagType.BranchStart, tagBranchStart, sfcElementLeft as ISFCElement);
-					SFCTag tagRightBranchStart = new SFCTag(SFCTagType.BranchStart, tagBranchEnd, sfcElementRight as ISFCElement);
+					SFCTag tagLeftBranchStart = new SFCTag(SFCTagType.BranchStart, tagBranchStart, sfcElementLeft);
+					SFCTag tagRightBranchStart = new SFCTag(SFCTagType.BranchStart, tagBranchEnd, sfcElementRight);
 					IDiffItem diffItemBranchStart = new SFCDiffItem(tagLeftBranchStart, tagRightBranchStart,
 					                                                diffItem.DiffState);
 
@@ -171,25 +171,25 @@ namespace PELTELOR.ElreVia.SFCEditor
 
 						ISFCSegment sfcLeftBranchSegment = (nSegmentIndex >= nLeftSegmentCount)
 						                                   	? null
-						                                   	: ((sfcElementLeft as ISFCBranch).GetSegment(nSegmentIndex) as ISFCSegment);
+						                                   	: (sfcElementLeft as ISFCBranch).GetSegment(nSegmentIndex);
 						ISFCSegment sfcRightBranchSegment = (nSegmentIndex >= nRightSegmentCount)
 						                                    	? null
-						                                    	: ((sfcElementRight as ISFCBranch).GetSegment(nSegmentIndex) as ISFCSegment);
+						                                    	: (sfcElementRight as ISFCBranch).GetSegment(nSegmentIndex);
 
 						var tagLeftBranchSegmentStart = new SFCTag(SFCTagType.BranchSegmentStart, tagBranchSegmentStart,
-						                                                                   sfcLeftBranchSegment as ISFCElement);
+						                                                                   sfcLeftBranchSegment);
 						var tagRightBranchSegmentStart = new SFCTag(SFCTagType.BranchSegmentStart, tagBranchSegmentEnd,
-						                                                                    sfcRightBranchSegment as ISFCElement);
+						                                                                    sfcRightBranchSegment);
 						// attention: look carefully which tag is index - it's the index of the segment in the branch.
 						// you can see index of the ISFCelements of the segment in the navigator for example!
 						tagLeftBranchSegmentStart.Index = tagRightBranchSegmentStart.Index = nSegmentIndex;
 
 						var branchSegmentDiffState = DiffState.Unchanged;
-						if ((object) sfcLeftBranchSegment == null && (object) sfcRightBranchSegment != null)
+						if (sfcLeftBranchSegment == null && sfcRightBranchSegment != null)
 						{
 							branchSegmentDiffState = DiffState.LeftExclusive;
 						}
-						else if ((object) sfcLeftBranchSegment != null && (object) sfcRightBranchSegment == null)
+						else if (sfcLeftBranchSegment != null && sfcRightBranchSegment == null)
 						{
 							branchSegmentDiffState = DiffState.RightExclusive;
 						}
@@ -209,9 +209,9 @@ namespace PELTELOR.ElreVia.SFCEditor
 						// segment-end-tag insertion:
 
 						var tagLeftBranchSegmentEnd = new SFCTag(SFCTagType.BranchSegmentEnd, tagBranchSegmentStart,
-						                                                                 sfcLeftBranchSegment as ISFCElement);
+						                                                                 sfcLeftBranchSegment);
 						var tagRightBranchSegmentEnd = new SFCTag(SFCTagType.BranchSegmentEnd, tagBranchSegmentEnd,
-						                                                                  sfcRightBranchSegment as ISFCElement);
+						                                                                  sfcRightBranchSegment);
 
 						IDiffItem diffItemBranchSegmentEnd = new SFCDiffItem(tagLeftBranchSegmentEnd, tagRightBranchSegmentEnd,
 						                                                     branchSegmentDiffState);
@@ -222,8 +222,8 @@ namespace PELTELOR.ElreVia.SFCEditor
 					// tag.
 					nInsertPos++;
 
-					SFCTag tagLeftBranchEnd = new SFCTag(SFCTagType.BranchEnd, tagBranchStart, sfcElementLeft as ISFCElement);
-					SFCTag tagRightBranchEnd = new SFCTag(SFCTagType.BranchEnd, tagBranchEnd, sfcElementRight as ISFCElement);
+					SFCTag tagLeftBranchEnd = new SFCTag(SFCTagType.BranchEnd, tagBranchStart, sfcElementLeft);
+					SFCTag tagRightBranchEnd = new SFCTag(SFCTagType.BranchEnd, tagBranchEnd, sfcElementRight);
 					IDiffItem diffItemBranchEnd = new SFCDiffItem(tagLeftBranchEnd, tagRightBranchEnd, diffItem.DiffState);
 
 					// The outer loop will next visit the segment-start tags and nested items
@@ -393,7 +393,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 					// inserted between them at nIndex + 1.
 					diffItems.Insert(nIndex + 1, diffItemMacroEnd);
 
-					ISFCSegment sfcSegment = ((sfcElementLeft as ISFCMacro).GetSegment() as ISFCSegment);
+					ISFCSegment sfcSegment = (sfcElementLeft as ISFCMacro).GetSegment();
 					CompareSegments(sfcSegment, null, diffItems, nIndex + 1);
 				}
 				else if (!(sfcElementLeft is ISFCMacro) && sfcElementRight is ISFCMacro)
@@ -424,7 +424,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 
 					diffItems.Insert(nIndex + 1, diffItemMacroEnd);
 
-					ISFCSegment sfcSegment = ((sfcElementRight as ISFCMacro).GetSegment() as ISFCSegment);
+					ISFCSegment sfcSegment = (sfcElementRight as ISFCMacro).GetSegment();
 					CompareSegments(null, sfcSegment, diffItems, nIndex + 1);
 				}
 				else if (sfcElementLeft is ISFCMacro && sfcElementRight is ISFCMacro)
@@ -604,7 +604,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 			if (null != sfcSegment)
 			{
 				SFCElementSeparator separator = new SFCElementSeparator(sfcSegment);
-				((ISFCElement) sfcSegment).Accept(separator);
+				sfcSegment.Accept(separator);
 				elementList.AddRange(separator.Elements);
 			}
 			return elementList.AsReadOnly();
@@ -717,7 +717,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 							// re-added from the following diff lines until the matching end tag
 							// pops them.
 							ISFCMacro sfcMacro = (sfcTag.Element as ISFCMacro).Clone() as ISFCMacro;
-							ISFCSegment sfcChildSegment = sfcMacro.GetSegment() as ISFCSegment;
+							ISFCSegment sfcChildSegment = sfcMacro.GetSegment();
 							Debug.Assert(null != sfcChildSegment);
 							RemoveSegmentContent(sfcChildSegment);
 							AppendElement(stackElements.Peek() as ISFCSegment, sfcMacro, nIndex, bLeft);
@@ -1142,7 +1142,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 								// for removal once the build is done.
 								if (sfcToAdd is SFCTag && (sfcToAdd as SFCTag).TagType == SFCTagType.MacroStart)
 								{
-									externalMacrosToRemove.Add((((sfcToAdd as SFCTag).Element) as ISFCItem).Id);
+									externalMacrosToRemove.Add((sfcToAdd as SFCTag).Element.Id);
 								}
 								else if (!(sfcToAdd is SFCTag && (sfcToAdd as SFCTag).TagType == SFCTagType.MacroEnd))
 								{
@@ -1167,7 +1167,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 						if (sfcTag.TagType == SFCTagType.MacroStart)
 						{
 							ISFCMacro sfcMacro = (sfcTag.Element as ISFCMacro).Clone() as ISFCMacro;
-							ISFCSegment sfcChildSegment = sfcMacro.GetSegment() as ISFCSegment;
+							ISFCSegment sfcChildSegment = sfcMacro.GetSegment();
 							Debug.Assert(null != sfcChildSegment);
 							RemoveSegmentContent(sfcChildSegment);
 							AppendElement(stackElements.Peek() as ISFCSegment, sfcMacro, nIndex, true);
@@ -1233,7 +1233,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 			{
 				long id = externalMacrosToRemove[i];
 				ISFCMacro sfcMacro = implObj.FindItem(id) as ISFCMacro;
-				((ISFCContainer)(implObj.FindItem((sfcMacro as ISFCItem).IdParent) as ISFCSegment)).Remove(sfcMacro);
+				(implObj.FindItem(sfcMacro.IdParent) as ISFCSegment).Remove(sfcMacro);
 			}
 
 			// often sfc-elements with the segmentstart/segmentend tag flags are obsolete,
