@@ -144,11 +144,11 @@ namespace PELTELOR.ElreVia.SFCEditor
 					int nInsertPos = nIndex;
 					// Each branch side gets its own GUID, and the end tag reuses the start tag's
 					// GUID, so a start/end pair of the same side can be matched by identity.
-					Guid tagBranchStart = Guid.NewGuid();
-					Guid tagBranchEnd = Guid.NewGuid();
+					Guid guidLeftBranch = Guid.NewGuid();
+					Guid guidRightBranch = Guid.NewGuid();
 
-					SFCTag tagLeftBranchStart = new SFCTag(SFCTagType.BranchStart, tagBranchStart, sfcElementLeft);
-					SFCTag tagRightBranchStart = new SFCTag(SFCTagType.BranchStart, tagBranchEnd, sfcElementRight);
+					SFCTag tagLeftBranchStart = new SFCTag(SFCTagType.BranchStart, guidLeftBranch, sfcElementLeft);
+					SFCTag tagRightBranchStart = new SFCTag(SFCTagType.BranchStart, guidRightBranch, sfcElementRight);
 					IDiffItem diffItemBranchStart = new SFCDiffItem(tagLeftBranchStart, tagRightBranchStart,
 					                                                diffItem.DiffState);
 
@@ -166,8 +166,8 @@ namespace PELTELOR.ElreVia.SFCEditor
 
 					for (int nSegmentIndex = 0; nSegmentIndex < nSegmentCount; nSegmentIndex++)
 					{
-						Guid tagBranchSegmentStart = Guid.NewGuid();
-						Guid tagBranchSegmentEnd = Guid.NewGuid();
+						Guid guidLeftSegment = Guid.NewGuid();
+						Guid guidRightSegment = Guid.NewGuid();
 
 						ISFCSegment sfcLeftBranchSegment = (nSegmentIndex >= nLeftSegmentCount)
 						                                   	? null
@@ -176,9 +176,9 @@ namespace PELTELOR.ElreVia.SFCEditor
 						                                    	? null
 						                                    	: (sfcElementRight as ISFCBranch).GetSegment(nSegmentIndex);
 
-						var tagLeftBranchSegmentStart = new SFCTag(SFCTagType.BranchSegmentStart, tagBranchSegmentStart,
+						var tagLeftBranchSegmentStart = new SFCTag(SFCTagType.BranchSegmentStart, guidLeftSegment,
 						                                                                   sfcLeftBranchSegment);
-						var tagRightBranchSegmentStart = new SFCTag(SFCTagType.BranchSegmentStart, tagBranchSegmentEnd,
+						var tagRightBranchSegmentStart = new SFCTag(SFCTagType.BranchSegmentStart, guidRightSegment,
 						                                                                    sfcRightBranchSegment);
 						// attention: look carefully which tag is index - it's the index of the segment in the branch.
 						// you can see index of the ISFCelements of the segment in the navigator for example!
@@ -208,9 +208,9 @@ namespace PELTELOR.ElreVia.SFCEditor
 
 						// segment-end-tag insertion:
 
-						var tagLeftBranchSegmentEnd = new SFCTag(SFCTagType.BranchSegmentEnd, tagBranchSegmentStart,
+						var tagLeftBranchSegmentEnd = new SFCTag(SFCTagType.BranchSegmentEnd, guidLeftSegment,
 						                                                                 sfcLeftBranchSegment);
-						var tagRightBranchSegmentEnd = new SFCTag(SFCTagType.BranchSegmentEnd, tagBranchSegmentEnd,
+						var tagRightBranchSegmentEnd = new SFCTag(SFCTagType.BranchSegmentEnd, guidRightSegment,
 						                                                                  sfcRightBranchSegment);
 
 						IDiffItem diffItemBranchSegmentEnd = new SFCDiffItem(tagLeftBranchSegmentEnd, tagRightBranchSegmentEnd,
@@ -222,8 +222,8 @@ namespace PELTELOR.ElreVia.SFCEditor
 					// tag.
 					nInsertPos++;
 
-					SFCTag tagLeftBranchEnd = new SFCTag(SFCTagType.BranchEnd, tagBranchStart, sfcElementLeft);
-					SFCTag tagRightBranchEnd = new SFCTag(SFCTagType.BranchEnd, tagBranchEnd, sfcElementRight);
+					SFCTag tagLeftBranchEnd = new SFCTag(SFCTagType.BranchEnd, guidLeftBranch, sfcElementLeft);
+					SFCTag tagRightBranchEnd = new SFCTag(SFCTagType.BranchEnd, guidRightBranch, sfcElementRight);
 					IDiffItem diffItemBranchEnd = new SFCDiffItem(tagLeftBranchEnd, tagRightBranchEnd, diffItem.DiffState);
 
 					// The outer loop will next visit the segment-start tags and nested items
@@ -247,11 +247,11 @@ namespace PELTELOR.ElreVia.SFCEditor
 					else
 						diffItems.RemoveAt(nInsertPos);
 
-					Guid guidBranchStart = Guid.NewGuid();
-					Guid guidBranchEnd = Guid.NewGuid();
+					Guid guidLeftBranch = Guid.NewGuid();
+					Guid guidRightBranch = Guid.NewGuid();
 
-					SFCTag tagLeftBranchStart = new SFCTag(SFCTagType.BranchStart, guidBranchStart, sfcElementLeft);
-					SFCTag tagRightBranchStart = new SFCTag(SFCTagType.BranchStart, guidBranchEnd, null);
+					SFCTag tagLeftBranchStart = new SFCTag(SFCTagType.BranchStart, guidLeftBranch, sfcElementLeft);
+					SFCTag tagRightBranchStart = new SFCTag(SFCTagType.BranchStart, guidRightBranch, null);
 					IDiffItem diffItemBranchStart = new SFCDiffItem(tagLeftBranchStart, tagRightBranchStart,
 					                                                DiffState.RightExclusive);
 
@@ -260,14 +260,14 @@ namespace PELTELOR.ElreVia.SFCEditor
 
 					for (int nSegmentIndex = 0; nSegmentIndex < ((sfcElementLeft as ISFCBranch).SegmentCount); nSegmentIndex++)
 					{
-						Guid guidSegmentStart = Guid.NewGuid();
-						Guid guidSegmentEnd = Guid.NewGuid();
+						Guid guidLeftSegment = Guid.NewGuid();
+						Guid guidRightSegment = Guid.NewGuid();
 						ISFCSegment sfcLeftSegmentNext = (sfcElementLeft as ISFCBranch).GetSegment(nSegmentIndex);
 						ISFCSegment sfcRightSegement = null;
 
-						var tagLeftBranchSegmentStart = new SFCTag(SFCTagType.BranchSegmentStart, guidSegmentStart,
+						var tagLeftBranchSegmentStart = new SFCTag(SFCTagType.BranchSegmentStart, guidLeftSegment,
 						                                                                   sfcLeftSegmentNext);
-						var tagRightBranchSegmentStart = new SFCTag(SFCTagType.BranchSegmentStart, guidSegmentEnd, null);
+						var tagRightBranchSegmentStart = new SFCTag(SFCTagType.BranchSegmentStart, guidRightSegment, null);
 
 						tagLeftBranchSegmentStart.Index = tagRightBranchSegmentStart.Index = nSegmentIndex;
 
@@ -282,8 +282,8 @@ namespace PELTELOR.ElreVia.SFCEditor
 						int nDiffNumber = CompareSegments(sfcLeftSegmentNext, sfcRightSegement, diffItems, nInsertPos);
 						nInsertPos += nDiffNumber;
 
-						var tagLeftBranchSegmentEnd = new SFCTag(SFCTagType.BranchSegmentEnd, guidSegmentStart, sfcLeftSegmentNext);
-						var tagRightBranchSegmentEnd = new SFCTag(SFCTagType.BranchSegmentEnd, guidSegmentEnd, null);
+						var tagLeftBranchSegmentEnd = new SFCTag(SFCTagType.BranchSegmentEnd, guidLeftSegment, sfcLeftSegmentNext);
+						var tagRightBranchSegmentEnd = new SFCTag(SFCTagType.BranchSegmentEnd, guidRightSegment, null);
 
 						IDiffItem diffItemBranchSegmentEnd = new SFCDiffItem(tagLeftBranchSegmentEnd, tagRightBranchSegmentEnd,
 						                                                     DiffState.RightExclusive);
@@ -293,8 +293,8 @@ namespace PELTELOR.ElreVia.SFCEditor
 						nInsertPos++;
 					}
 
-					SFCTag tagLeftBranchEnd = new SFCTag(SFCTagType.BranchEnd, guidBranchStart, sfcElementLeft);
-					SFCTag tagRightBranchEnd = new SFCTag(SFCTagType.BranchEnd, guidBranchEnd, null);
+					SFCTag tagLeftBranchEnd = new SFCTag(SFCTagType.BranchEnd, guidLeftBranch, sfcElementLeft);
+					SFCTag tagRightBranchEnd = new SFCTag(SFCTagType.BranchEnd, guidRightBranch, null);
 					IDiffItem diffItemBranchEnd = new SFCDiffItem(tagLeftBranchEnd, tagRightBranchEnd, DiffState.RightExclusive);
 
 					diffItems.Insert(nInsertPos, diffItemBranchEnd);
@@ -314,11 +314,11 @@ namespace PELTELOR.ElreVia.SFCEditor
 					else
 						diffItems.RemoveAt(nInsertPos);
 
-					Guid guidBranchStart = Guid.NewGuid();
-					Guid guidBranchEnd = Guid.NewGuid();
+					Guid guidLeftBranch = Guid.NewGuid();
+					Guid guidRightBranch = Guid.NewGuid();
 
-					SFCTag tagLeftBranchStart = new SFCTag(SFCTagType.BranchStart, guidBranchStart, null);
-					SFCTag tagRightBranchStart = new SFCTag(SFCTagType.BranchStart, guidBranchEnd, sfcElementRight);
+					SFCTag tagLeftBranchStart = new SFCTag(SFCTagType.BranchStart, guidLeftBranch, null);
+					SFCTag tagRightBranchStart = new SFCTag(SFCTagType.BranchStart, guidRightBranch, sfcElementRight);
 					IDiffItem diffItemBranchStart = new SFCDiffItem(tagLeftBranchStart, tagRightBranchStart,
 					                                                DiffState.LeftExclusive);
 
@@ -326,12 +326,12 @@ namespace PELTELOR.ElreVia.SFCEditor
 					nInsertPos++;
 					for (int nSegmentIndex = 0; nSegmentIndex < ((sfcElementRight as ISFCBranch).SegmentCount); nSegmentIndex++)
 					{
-						Guid guidSegmentStart = Guid.NewGuid();
-						Guid guidSegmentEnd = Guid.NewGuid();
+						Guid guidLeftSegment = Guid.NewGuid();
+						Guid guidRightSegment = Guid.NewGuid();
 						ISFCSegment sfcLeftSegement = null;
 						ISFCSegment sfcRightSegmentNext = (sfcElementRight as ISFCBranch).GetSegment(nSegmentIndex);
-						var tagLeftBranchSegmentStart = new SFCTag(SFCTagType.BranchSegmentStart, guidSegmentStart, null);
-						var tagRightBranchSegmentStart = new SFCTag(SFCTagType.BranchSegmentStart, guidSegmentEnd,
+						var tagLeftBranchSegmentStart = new SFCTag(SFCTagType.BranchSegmentStart, guidLeftSegment, null);
+						var tagRightBranchSegmentStart = new SFCTag(SFCTagType.BranchSegmentStart, guidRightSegment,
 						                                                                    sfcRightSegmentNext);
 
 						tagLeftBranchSegmentStart.Index = tagRightBranchSegmentStart.Index = nSegmentIndex;
@@ -344,8 +344,8 @@ namespace PELTELOR.ElreVia.SFCEditor
 						int nDiffNumber = CompareSegments(sfcLeftSegement, sfcRightSegmentNext, diffItems, nInsertPos);
 						nInsertPos += nDiffNumber;
 
-						var tagLeftBranchSegmentEnd = new SFCTag(SFCTagType.BranchSegmentEnd, guidSegmentStart, null);
-						var tagRightBranchSegmentEnd = new SFCTag(SFCTagType.BranchSegmentEnd, guidSegmentEnd,
+						var tagLeftBranchSegmentEnd = new SFCTag(SFCTagType.BranchSegmentEnd, guidLeftSegment, null);
+						var tagRightBranchSegmentEnd = new SFCTag(SFCTagType.BranchSegmentEnd, guidRightSegment,
 						                                                                  sfcRightSegmentNext);
 
 						IDiffItem diffItemBranchSegmentEnd = new SFCDiffItem(tagLeftBranchSegmentEnd, tagRightBranchSegmentEnd,
@@ -355,8 +355,8 @@ namespace PELTELOR.ElreVia.SFCEditor
 						nInsertPos++;
 					}
 					// add end tags
-					SFCTag tagLeftBranchEnd = new SFCTag(SFCTagType.BranchEnd, guidBranchStart, null);
-					SFCTag tagRightBranchEnd = new SFCTag(SFCTagType.BranchEnd, guidBranchEnd, sfcElementRight);
+					SFCTag tagLeftBranchEnd = new SFCTag(SFCTagType.BranchEnd, guidLeftBranch, null);
+					SFCTag tagRightBranchEnd = new SFCTag(SFCTagType.BranchEnd, guidRightBranch, sfcElementRight);
 					IDiffItem diffItemBranchEnd = new SFCDiffItem(tagLeftBranchEnd, tagRightBranchEnd, DiffState.LeftExclusive);
 
 					diffItems.Insert(nInsertPos, diffItemBranchEnd);
@@ -376,17 +376,17 @@ namespace PELTELOR.ElreVia.SFCEditor
 					else
 						diffItems.RemoveAt(nIndex);
 
-					Guid guidMacroStart = Guid.NewGuid();
-					Guid guidMacroEnd = Guid.NewGuid();
+					Guid guidLeftMacro = Guid.NewGuid();
+					Guid guidRightMacro = Guid.NewGuid();
 
-					SFCTag tagLeftMacroStart = new SFCTag(SFCTagType.MacroStart, guidMacroStart, sfcElementLeft);
-					SFCTag tagRightMacroStart = new SFCTag(SFCTagType.MacroStart, guidMacroEnd, null);
+					SFCTag tagLeftMacroStart = new SFCTag(SFCTagType.MacroStart, guidLeftMacro, sfcElementLeft);
+					SFCTag tagRightMacroStart = new SFCTag(SFCTagType.MacroStart, guidRightMacro, null);
 					IDiffItem diffItemMacroStart = new SFCDiffItem(tagLeftMacroStart, tagRightMacroStart, DiffState.RightExclusive);
 
 					diffItems.Insert(nIndex, diffItemMacroStart);
 
-					SFCTag tagLeftMacroEnd = new SFCTag(SFCTagType.MacroEnd, guidMacroStart, sfcElementLeft);
-					SFCTag tagRightMacroEnd = new SFCTag(SFCTagType.MacroEnd, guidMacroEnd, null);
+					SFCTag tagLeftMacroEnd = new SFCTag(SFCTagType.MacroEnd, guidLeftMacro, sfcElementLeft);
+					SFCTag tagRightMacroEnd = new SFCTag(SFCTagType.MacroEnd, guidRightMacro, null);
 					IDiffItem diffItemMacroEnd = new SFCDiffItem(tagLeftMacroEnd, tagRightMacroEnd, DiffState.RightExclusive);
 
 					// Start and end tags are placed adjacent first; the macro content is then
@@ -409,17 +409,17 @@ namespace PELTELOR.ElreVia.SFCEditor
 						diffItems.RemoveAt(nIndex);
 					}
 
-					Guid guidMacroStart = Guid.NewGuid();
-					Guid guidMacroEnd = Guid.NewGuid();
+					Guid guidLeftMacro = Guid.NewGuid();
+					Guid guidRightMacro = Guid.NewGuid();
 
-					SFCTag tagLeftMacroStart = new SFCTag(SFCTagType.MacroStart, guidMacroStart, null);
-					SFCTag tagRightMacroStart = new SFCTag(SFCTagType.MacroStart, guidMacroEnd, sfcElementRight);
+					SFCTag tagLeftMacroStart = new SFCTag(SFCTagType.MacroStart, guidLeftMacro, null);
+					SFCTag tagRightMacroStart = new SFCTag(SFCTagType.MacroStart, guidRightMacro, sfcElementRight);
 					IDiffItem diffItemMacroStart = new SFCDiffItem(tagLeftMacroStart, tagRightMacroStart, DiffState.LeftExclusive);
 
 					diffItems.Insert(nIndex, diffItemMacroStart);
 
-					SFCTag tagLeftMacroEnd = new SFCTag(SFCTagType.MacroEnd, guidMacroStart, null);
-					SFCTag tagRightMacroEnd = new SFCTag(SFCTagType.MacroEnd, guidMacroEnd, sfcElementRight);
+					SFCTag tagLeftMacroEnd = new SFCTag(SFCTagType.MacroEnd, guidLeftMacro, null);
+					SFCTag tagRightMacroEnd = new SFCTag(SFCTagType.MacroEnd, guidRightMacro, sfcElementRight);
 					IDiffItem diffItemMacroEnd = new SFCDiffItem(tagLeftMacroEnd, tagRightMacroEnd, DiffState.LeftExclusive);
 
 					diffItems.Insert(nIndex + 1, diffItemMacroEnd);
@@ -430,11 +430,11 @@ namespace PELTELOR.ElreVia.SFCEditor
 				else if (sfcElementLeft is ISFCMacro && sfcElementRight is ISFCMacro)
 				{
 					// add tags for macros
-					Guid guidMacroStart = Guid.NewGuid();
-					Guid guidMacroEnd = Guid.NewGuid();
+					Guid guidLeftMacro = Guid.NewGuid();
+					Guid guidRightMacro = Guid.NewGuid();
 
-					SFCTag tagLeftMacroStart = new SFCTag(SFCTagType.MacroStart, guidMacroStart, sfcElementLeft);
-					SFCTag tagRightMacroStart = new SFCTag(SFCTagType.MacroStart, guidMacroEnd, sfcElementRight);
+					SFCTag tagLeftMacroStart = new SFCTag(SFCTagType.MacroStart, guidLeftMacro, sfcElementLeft);
+					SFCTag tagRightMacroStart = new SFCTag(SFCTagType.MacroStart, guidRightMacro, sfcElementRight);
 					IDiffItem diffItemMacroStart = new SFCDiffItem(tagLeftMacroStart, tagRightMacroStart, diffItem.DiffState);
 
 					// The pair item is replaced by the macro-start tag; the end tag and the nested
@@ -442,8 +442,8 @@ namespace PELTELOR.ElreVia.SFCEditor
 					// branches and macros are expanded.
 					diffItems[nIndex] = diffItemMacroStart;
 
-					SFCTag tagLeftMacroEnd = new SFCTag(SFCTagType.MacroEnd, guidMacroStart, sfcElementLeft);
-					SFCTag tagRightMacroEnd = new SFCTag(SFCTagType.MacroEnd, guidMacroEnd, sfcElementRight);
+					SFCTag tagLeftMacroEnd = new SFCTag(SFCTagType.MacroEnd, guidLeftMacro, sfcElementLeft);
+					SFCTag tagRightMacroEnd = new SFCTag(SFCTagType.MacroEnd, guidRightMacro, sfcElementRight);
 
 					IDiffItem diffItemMacroEnd = new SFCDiffItem(tagLeftMacroEnd, tagRightMacroEnd, diffItem.DiffState);
 
