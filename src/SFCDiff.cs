@@ -466,14 +466,14 @@ namespace PELTELOR.ElreVia.SFCEditor
 			{
 				for (int i = 0; i < _diffItems.Length; i++)
 				{
-					var di = _diffItems[i];
-					SFCTag tagLeft = di.LeftItem as SFCTag;
+					var diffItem = _diffItems[i];
+					SFCTag tagLeft = diffItem.LeftItem as SFCTag;
 					// Tag lines are skipped when counting so a branch or macro is not counted once
 					// per tag; a macro-start tag is the exception and counts the macro as one
 					// difference. A null left tag covers real elements and right-only tags alike.
 					if (null == tagLeft || tagLeft.TagType == SFCTagType.MacroStart)
 					{
-						switch (di.DiffState)
+						switch (diffItem.DiffState)
 						{
 							// RightExclusive items hold only a left element and are counted as
 							// additions; LeftExclusive ones as deletions, matching the state names
