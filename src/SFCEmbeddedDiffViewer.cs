@@ -213,15 +213,15 @@ namespace PELTELOR.ElreVia.SFCEditor
         {
             // Both objects are opened only for reading here. Finish later reopens the left one for
             // modification, so the diff always writes into the left-hand object.
-            var metaObject1 = APEnvironment.ObjectMgr.GetObjectToRead(_nLeftProjectHandle, _leftObjectGuid);
-            var metaObject2 = APEnvironment.ObjectMgr.GetObjectToRead(_nRightProjectHandle, _rightObjectGuid);
-            ISFCImplementationObject sfcobj1 = this._implObjProvider.GetSFCImplementationObject(metaObject1.Object);
-            ISFCImplementationObject sfcobj2 = this._implObjProvider.GetSFCImplementationObject(metaObject2.Object);
+            var metaObjectLeft = APEnvironment.ObjectMgr.GetObjectToRead(_nLeftProjectHandle, _leftObjectGuid);
+            var metaObjectRight = APEnvironment.ObjectMgr.GetObjectToRead(_nRightProjectHandle, _rightObjectGuid);
+            ISFCImplementationObject sfcImplObjLeft = this._implObjProvider.GetSFCImplementationObject(metaObjectLeft.Object);
+            ISFCImplementationObject sfcImplObjRight = this._implObjProvider.GetSFCImplementationObject(metaObjectRight.Object);
 
             // A new diff replaces any earlier one, which drops all accept states set so far.
             // Calculate must run before CreateVirtualSFCImplObj, because the virtual objects are
             // built from its result.
-            this._sfcDiff = new SFCDiff(sfcobj1, sfcobj2, this._bIgnoreWhitespace, this._bIgnoreComments, true);
+            this._sfcDiff = new SFCDiff(sfcImplObjLeft, sfcImplObjRight, this._bIgnoreWhitespace, this._bIgnoreComments, true);
             this._sfcDiff.Calculate();
 
             // The viewers keep the real project handle and guid but display the virtual objects,
@@ -764,15 +764,15 @@ namespace PELTELOR.ElreVia.SFCEditor
             IDiffItem item = this._sfcDiff.GetDiffItem(nVirtualElement);
             if (item != null)
             {
-                ISFCElement e1 = item.LeftItem as ISFCElement;
-                ISFCElement e2 = item.RightItem as ISFCElement;
+                ISFCElement sfcElementLeft = item.LeftItem as ISFCElement;
+                ISFCElement sfcElementRight = item.RightItem as ISFCElement;
                 // Branch start and end tags wrap the real element. Both sides are unwrapped so
                 // that the type checks below see the branch itself.
-                if (e1 is SFCTag)
+                if (sfcElementLeft is SFCTag)
                 {
-                    Debug.Assert(e2 is SFCTag);
-                    e1 = (e1 as SFCTag).Element;
-                    e2 = (e2 as SFCTag).Element;
+                    Debug.Assert(sfcElementRight is SFCTag);
+                    sfcElementLeft = (sfcElementLeft as SFCTag).Element;
+                    sfcElementRight = (sfcElementRight as SFCTag).Element;
                 }
 
                 DiffState evState = item.DiffState;
@@ -786,17 +786,17 @@ namespace PELTELOR.ElreVia.SFCEditor
                 {
                     if (!bRecursive)
                     {
-                        if (e2 is ISFCBranch || e2 is ISFCMacro)
+                        if (sfcElementRight is ISFCBranch || sfcElementRight is ISFCMacro)
                         {
-                            this.ApplyAcceptForSubelements(e2, evState, acceptState);
+                            this.ApplyAcceptForSubelements(sfcElementRight, evState, acceptState);
                         }
                     }
-                    else if (e2 is ISFCMacro)
+                    else if (sfcElementRight is ISFCMacro)
                     {
                         // The merge opens the macro at its start row and closes it at its end row,
                         // so both take one state: accepted while any row inside is accepted.
                         int nEndIndex = nVirtualElement;
-                        while ((this._sfcDiff.GetDiffItem(++nEndIndex).RightItem as SFCTag)?.Element != e2)
+                        while ((this._sfcDiff.GetDiffItem(++nEndIndex).RightItem as SFCTag)?.Element != sfcElementRight)
                         {
                             if (this._sfcDiff.GetAcceptState(nEndIndex) == AcceptState.Accept)
                             {
@@ -806,7 +806,7 @@ namespace PELTELOR.ElreVia.SFCEditor
                         this._sfcDiff.SetAcceptState(nVirtualElement, acceptState);
                         this._sfcDiff.SetAcceptState(nEndIndex, acceptState);
                     }
-                    ISFCElement parent = rightViewerObj.GetElement(e2.IdParent);
+                    ISFCElement parent = rightViewerObj.GetElement(sfcElementRight.IdParent);
                     // A segment is not a diff item of its own. The walk continues with the element
                     // that owns it when that owner is a macro; otherwise the segment itself is
                     // used.
@@ -836,9 +836,9 @@ namespace PELTELOR.ElreVia.SFCEditor
                 {
                     if (!bRecursive)
                     {
-                        if (e1 is ISFCBranch || e1 is ISFCMacro)
+                        if (sfcElementLeft is ISFCBranch || sfcElementLeft is ISFCMacro)
                         {
-                            this.ApplyAcceptForSubelements(e1, evState, acceptState);
+                            this.ApplyAcceptForSubelements(sfcElementLeft, evState, acceptState);
                         }
                     }
                 }
@@ -1179,23 +1179,23 @@ namespace PELTELOR.ElreVia.SFCEditor
                 DiffState dfState = _sfcDiff.GetDiffState(i);
                 if (dfState != DiffState.Unknown)
                 {
-                    IDiffItem evElem = _sfcDiff.DiffItems[i];
+                    IDiffItem diffItem = _sfcDiff.DiffItems[i];
                     // End and segment tags have no cell of their own to select.
-                    if (evElem.LeftItem is SFCTag && ((SFCTag)evElem.LeftItem).TagType != SFCTagType.MacroStart
-                        && ((SFCTag)evElem.LeftItem).TagType != SFCTagType.BranchStart)
+                    if (diffItem.LeftItem is SFCTag && ((SFCTag)diffItem.LeftItem).TagType != SFCTagType.MacroStart
+                        && ((SFCTag)diffItem.LeftItem).TagType != SFCTagType.BranchStart)
                     {
                         return true;
                     }
                     if (dfState == DiffState.Changed &&
-                        evElem.LeftItem is SFCTag)
+                        diffItem.LeftItem is SFCTag)
                     {
-                        if (((SFCTag)evElem.LeftItem).TagType == SFCTagType.BranchStart
-                            || ((SFCTag)evElem.LeftItem).TagType == SFCTagType.BranchEnd)
+                        if (((SFCTag)diffItem.LeftItem).TagType == SFCTagType.BranchStart
+                            || ((SFCTag)diffItem.LeftItem).TagType == SFCTagType.BranchEnd)
                         {
-                            if (evElem.RightItem is SFCTag)
+                            if (diffItem.RightItem is SFCTag)
                             {
-                                if (((SFCTag)evElem.RightItem).TagType == SFCTagType.BranchStart
-                                    || ((SFCTag)evElem.RightItem).TagType == SFCTagType.BranchEnd)
+                                if (((SFCTag)diffItem.RightItem).TagType == SFCTagType.BranchStart
+                                    || ((SFCTag)diffItem.RightItem).TagType == SFCTagType.BranchEnd)
                                 {
                                     return true;
                                 }
