@@ -521,7 +521,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 				pointXNewTop = _curPos.X;
 				// Stays 0 for segments that end in a jump or are empty, so those never define
 				// where the lower branch line ends.
-				int nShorterXOffsetPattern = 0;	// Height of the segment for the short segment branch condition
+				int nSegmentHeight = 0;	// Height of the segment for the short segment branch condition
 
 				// If no jump is found in this segment, take its x-position and height for the lower branch line.
 				if ( sfcseg.ElementCount > 0 )
@@ -533,14 +533,14 @@ namespace PELTELOR.ElreVia.SFCEditor
 					if ( !finder.IsJump )
 					{
 						pointXNewLower = _curPos.X;
-						nShorterXOffsetPattern = _curPos.Y - pointOrig.Y - nYOffsetInitial + _rect.Height;
+						nSegmentHeight = _curPos.Y - pointOrig.Y - nYOffsetInitial + _rect.Height;
 					}
 				}
 
 				// Stored relative to the branch cell origin and pin offset, so the cell can draw
 				// each segment's connection line.
 				cell.AddSegmentPosition( _curPos.X - pointOrig.X + nUpperXOffset - nXOffsetInitial );
-				cell.AddSegmentHeight( nShorterXOffsetPattern );
+				cell.AddSegmentHeight( nSegmentHeight );
 
 				_curPos.X += _rect.Width + ( SegmentPaintOffset );
 
