@@ -1010,8 +1010,8 @@ namespace PELTELOR.ElreVia.SFCEditor
 
             // action y
             AdaptCurrentYPos(ActionSizeHeight);
-            int YOffset = 2;
-            int XOffset = 4;
+            int YOffset = TEXTOFFSET_Y;
+            int XOffset = TEXTOFFSET;
 
             cell.XOffset = QualifierSizeWidth;
             cell.Location    = new Point(_curPos.X, _curPos.Y);
