@@ -66,7 +66,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 			if (!(_parent is ISFCSegment))
 				return;
 			ISFCSegment segment = (ISFCSegment)_parent;
-			int iBranch = ((ISFCContainer)_parent).Find(sfcbranch);
+			int iBranch = _parent.Find(sfcbranch);
 			if (iBranch < 0)
 				return;
 			// Branches with two or more segments are kept; only zero or one segment triggers the
