@@ -9,14 +9,14 @@ namespace PELTELOR.ElreVia.SFCEditor
 		private SFCMacroCell _macroCell;
 		private string _stInstancePath;
 		private OnlineVarRefEventHandler _ehVarRef;
-		private SFCGfxAdapter _adapater;
+		private SFCGfxAdapter _adapter;
 
 		public SFCMacroOnlineVarRefCollector(SFCMacroCell macroCell, string stInstancePath, OnlineVarRefEventHandler ehVarRef, SFCGfxAdapter adapter)
 		{
 			_macroCell = macroCell;
 			_stInstancePath = stInstancePath;
 			_ehVarRef = ehVarRef;
-			_adapater = adapter;
+			_adapter = adapter;
 		}
 
 		/// <summary>
@@ -75,7 +75,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 		/// </summary>
 		public void VisitStep(ISFCStep sfcstep)
 		{
-			AddMonitoring(_macroCell, _adapater.GetNeutralString(sfcstep, sfcstep.VariableName) + "._x");
+			AddMonitoring(_macroCell, _adapter.GetNeutralString(sfcstep, sfcstep.VariableName) + "._x");
 		}
 
 		public void VisitActionAssociation(ISFCActionAssociation sfcaa)
