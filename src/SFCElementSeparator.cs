@@ -38,9 +38,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 		{
 			for (int i = 0; i < sfcsegment.ElementCount; i++)
 			{
-				// The cast throws InvalidCastException if the segment holds something that is not
-				// an ISFCElement.
-				ISFCElement element = (ISFCElement)sfcsegment.GetElement(i);
+				ISFCElement element = sfcsegment.GetElement(i);
 				element.Accept(this);
 			}
 		}
@@ -57,7 +55,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 			Process(sfcstep);
 			for (int i = 0; i < sfcstep.ActionCount; i++)
 			{
-				ISFCElement element = (ISFCElement)sfcstep.GetActionAssociation(i);
+				ISFCElement element = sfcstep.GetActionAssociation(i);
 				element.Accept(this);
 			}
 		}
