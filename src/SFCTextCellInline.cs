@@ -331,18 +331,18 @@ namespace PELTELOR.ElreVia.SFCEditor
                         catFilter = InputAssistantCategories;
                     }
                     bool bHasInputAssistants = (catFilter != null && catFilter.Length > 0);
-                    int nButtonHeight = 0;
+                    int nButtonWidth = 0;
                     // The 24 only widens the panel when assistants exist. The button's own width
                     // is computed again below from the measured "…".
                     if (bHasInputAssistants)
                     {
-                        nButtonHeight = 24;
+                        nButtonWidth = 24;
                     }
                     Rectangle rcControl = Control.RectangleToControl(AbsoluteBounds);
                     _panel = new Panel();
                     // The extra height of one pixel keeps the editor's bottom edge visible inside
                     // the panel.
-                    _panel.Bounds = new Rectangle(rcControl.X, rcControl.Y, rcControl.Width + nButtonHeight, rcControl.Height + 1);
+                    _panel.Bounds = new Rectangle(rcControl.X, rcControl.Y, rcControl.Width + nButtonWidth, rcControl.Height + 1);
                     _panel.GotFocus += OnPanelGotFocus;
                     Font font = Font;
                     // At a zoom other than 1 a scaled copy of the font is used, so the editor text
@@ -356,12 +356,12 @@ namespace PELTELOR.ElreVia.SFCEditor
                         int nWidthFromContents = (int)g.MeasureString("…", font).Width;
                         // Width of the "…" button: the text width plus 10 pixels, with that margin
                         // scaled down when zoomed out. At zoom 0.5 the margin is 5.
-                        nButtonHeight = nWidthFromContents + ((Control.ZoomFactor < 1) ? (int)(10 * Control.ZoomFactor) : 10);
+                        nButtonWidth = nWidthFromContents + ((Control.ZoomFactor < 1) ? (int)(10 * Control.ZoomFactor) : 10);
                     }
                     Button button = new Button();
                     button.FlatStyle = FlatStyle.Standard;
                     button.Text = "…";
-                    button.Size = new Size(nButtonHeight, _panel.Bounds.Height);
+                    button.Size = new Size(nButtonWidth, _panel.Bounds.Height);
                     button.Location = new Point(_panel.Bounds.Width - button.Size.Width, 0);
                     button.Font = font;
                     button.Click += OnButtonClick;
@@ -833,8 +833,8 @@ namespace PELTELOR.ElreVia.SFCEditor
             // measured in chunks of up to 32 characters. A 70 character text gives chunks of 32,
             // 32 and 6.
             IEnumerable<string> chunks = ChunkUpTo(this.Text, 32);
-            int lineNo = 0;
-            int lastCharRange = 0;
+            int chunkCount = 0;
+            int lastCharWidth = 0;
             foreach (string chunk in chunks)
             {
                 List<CharacterRange> charRanges = new List<CharacterRange>();
@@ -857,17 +857,17 @@ namespace PELTELOR.ElreVia.SFCEditor
                     else
                     {
                         measuredRect.Width += rect.Width;
-                        lastCharRange = rect.Width;
+                        lastCharWidth = rect.Width;
                     }
                 }
-                lineNo++;
+                chunkCount++;
             }
             // With more than three chunks (over 96 characters), three more widths of the last
             // measured character are added. A 100 character text gives 4 chunks and so gets this
             // extra width.
-            if (lineNo > 3)
+            if (chunkCount > 3)
             {
-                measuredRect.Width += 3 *lastCharRange;
+                measuredRect.Width += 3 *lastCharWidth;
             }
 
             if (measuredRect.IsEmpty)
@@ -1211,20 +1211,20 @@ namespace PELTELOR.ElreVia.SFCEditor
                         return Adapter.GetCell(association.Name.Id);
 				case GfxDirection.Top:
 					// Top goes to the qualifier cell, or to the parent with bAlternative.
-					ISFCActionAssociation association2 = Adapter.Implementation.GetElement(ItemId) as ISFCActionAssociation;
+					ISFCActionAssociation associationTop = Adapter.Implementation.GetElement(ItemId) as ISFCActionAssociation;
 					if (bAlternative)
-						return Adapter.GetCell(association2.IdParent);
+						return Adapter.GetCell(associationTop.IdParent);
 					else
-						return Adapter.GetCell(association2.Qualifier.Id);
+						return Adapter.GetCell(associationTop.Qualifier.Id);
 				case GfxDirection.Bottom:
-					bool b;
-					ISFCElement successor = FindSuccessor(Item, out b);
+					bool bSibling;
+					ISFCElement successor = FindSuccessor(Item, out bSibling);
 					if (successor != null)
 					{
 						// When the flag is set, the successor is another action association. Its
 						// name cell is used, or its own cell with bAlternative. Otherwise the
 						// successor cell is linked to directly.
-						if (b)
+						if (bSibling)
 						{
 							ISFCActionAssociation sfcActionAssociation = successor as ISFCActionAssociation;
 							if (sfcActionAssociation != null)
