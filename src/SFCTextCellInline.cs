@@ -728,10 +728,10 @@ namespace PELTELOR.ElreVia.SFCEditor
 			// which discards it.
 			switch ((int)c)
 			{
-				case (int)10:
+				case 10:
 					EndEdit(false);
 					return true;
-				case (int)27:
+				case 27:
 					EndEdit(true);
 					return true;
 				default:
