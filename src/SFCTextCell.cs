@@ -48,13 +48,13 @@ namespace PELTELOR.ElreVia.SFCEditor
 					if (bAlternativeForAction)
 					{
 						// succeeding is an action
-						ISFCActionAssociation a = succeeding as ISFCActionAssociation;
-						if (a != null)
+						ISFCActionAssociation actionAssociationRight = succeeding as ISFCActionAssociation;
+						if (actionAssociationRight != null)
 						{
 							if (bAlternative)
-								return Adapter.GetCell(a.Id);
+								return Adapter.GetCell(actionAssociationRight.Id);
 							else
-								return Adapter.GetCell(a.Qualifier.Id);
+								return Adapter.GetCell(actionAssociationRight.Qualifier.Id);
 						}
 					}
 					else
@@ -218,9 +218,9 @@ namespace PELTELOR.ElreVia.SFCEditor
 						child = predecessor;
 				}
 				// left parent -->id's of first child - prefer segments, then actions
-				ISFCElement tmpElement = FindSuccessor(child);
-				if (tmpElement != null)
-					return Adapter.GetCell(tmpElement.Id);
+				ISFCElement successor = FindSuccessor(child);
+				if (successor != null)
+					return Adapter.GetCell(successor.Id);
 				break;
 			case GfxDirection.Down:
 				if (bAlternative)	
@@ -231,9 +231,9 @@ namespace PELTELOR.ElreVia.SFCEditor
 				}
 				else
 				{	
-					ISFCElement tmpElment = FindPredecessor(Item);
-					if (tmpElment != null)
-						return Adapter.GetCell(tmpElment.Id);	
+					ISFCElement predecessor = FindPredecessor(Item);
+					if (predecessor != null)
+						return Adapter.GetCell(predecessor.Id);	
 				}
 				break;
 			}
@@ -335,8 +335,8 @@ namespace PELTELOR.ElreVia.SFCEditor
 			get
 			{
 				Rectangle rect = base.DebugRect;
-				int _yOffset = 0;
-				return new Rectangle(AbsoluteBounds.Right + _yOffset, AbsoluteBounds.Top, 0, 0);
+				int xOffset = 0;
+				return new Rectangle(AbsoluteBounds.Right + xOffset, AbsoluteBounds.Top, 0, 0);
 			}
 		}
 
@@ -545,22 +545,22 @@ namespace PELTELOR.ElreVia.SFCEditor
 			get
 			{
 				Rectangle rect = base.DebugRect;
-				int _yOffset = 0;
+				int xOffset = 0;
 				// The debug area starts after the first non-property child so it does not overlap
 				// the transition's label.
 				if (HasChildren && !(Cells[0] is SFCPropertyTextCell))
 				{
-					_yOffset = Cells[0].Size.Width;
+					xOffset = Cells[0].Size.Width;
 				}
 				if (Adapter.DebugMode)
 				{
 					// The debug area only takes space in debug mode. Otherwise it is an empty
 					// rectangle at the same anchor.
-					return new Rectangle(AbsoluteBounds.Right + _yOffset, AbsoluteBounds.Top, rect.Width, rect.Height);
+					return new Rectangle(AbsoluteBounds.Right + xOffset, AbsoluteBounds.Top, rect.Width, rect.Height);
 				}
 				else
 				{
-					return new Rectangle(AbsoluteBounds.Right + _yOffset, AbsoluteBounds.Top, 0, 0);
+					return new Rectangle(AbsoluteBounds.Right + xOffset, AbsoluteBounds.Top, 0, 0);
 				}
 			}
 		}
