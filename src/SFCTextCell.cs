@@ -755,7 +755,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 
 			// An active drag takes precedence. A hanging drop uses the current mouse position,
 			// converted to canvas coordinates, because no drop point is passed for it.
-			if ((Adapter.DraggedObject != null) )
+			if (Adapter.DraggedObject != null)
 			{
 				PaintDropPositions(e, Adapter.DraggedObject, Adapter.DropPoint);
 			}
