@@ -761,7 +761,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 			}
 			else if (Adapter.HangingDropStartCell != null)
 			{
-				Point point = ((Control)Adapter.Control).PointToClient(Control.MousePosition);
+				Point point = Adapter.Control.PointToClient(Control.MousePosition);
 				Point p = Adapter.Control.PointToCanvas(point);
 				PaintDropPositions(e, Adapter.HangingDropItem, p);
 			}
