@@ -150,13 +150,13 @@ namespace PELTELOR.ElreVia.SFCEditor
                 case GfxDirection.Left:
                     // Left leads back to the step that owns this action, which is found through
                     // the parent id.
-                    ISFCStep action = Adapter.Implementation.GetElement(Item.IdParent) as ISFCStep;
-                    return Adapter.GetCell(action.Id, 0);
+                    ISFCStep step = Adapter.Implementation.GetElement(Item.IdParent) as ISFCStep;
+                    return Adapter.GetCell(step.Id, 0);
                 case GfxDirection.Down:
                     // Down moves into the qualifier cell of the same action rather than to the
                     // next action.
-                    ISFCActionAssociation a = Adapter.Implementation.GetElement(ItemId) as ISFCActionAssociation;
-                    return Adapter.GetCell(a.Qualifier.Id, 0);
+                    ISFCActionAssociation association = Adapter.Implementation.GetElement(ItemId) as ISFCActionAssociation;
+                    return Adapter.GetCell(association.Qualifier.Id, 0);
 			}
 			return null;
 		}
