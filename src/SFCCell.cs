@@ -219,9 +219,9 @@ namespace PELTELOR.ElreVia.SFCEditor
 			if (Adapter.DebugMode)
 			{
 				string stText = DebugString;
-				using (Brush b = new SolidBrush(Color.Magenta))
+				using (Brush brush = new SolidBrush(Color.Magenta))
 				{
-					e.Graphics.DrawString(stText, this.Font, b, DebugRect);
+					e.Graphics.DrawString(stText, this.Font, brush, DebugRect);
 				}
 			}
 		}
@@ -315,7 +315,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 				Rectangle rect = new Rectangle(0, 0, 0, 0);
 				// The first visible child seeds the union, so an empty or all-hidden child list
 				// yields an empty rectangle at the origin rather than one stretched to include it.
-				bool b = true;
+				bool bFirst = true;
 				foreach (SFCCell cell in Cells)
 				{
 					if (cell.Visible)
@@ -324,10 +324,10 @@ namespace PELTELOR.ElreVia.SFCEditor
 						// Child display rectangles are relative to the child, so they are shifted
 						// by its location into this cell's coordinates.
 						Rectangle r = new Rectangle(cell.Location.X + cellRect.X, cell.Location.Y + cellRect.Y, cellRect.Width, cellRect.Height);
-						if (b)
+						if (bFirst)
 						{
 							rect = r;
-							b = false;
+							bFirst = false;
 						}
 						else
 						{
