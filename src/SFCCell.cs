@@ -179,9 +179,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 				{
 					using (Graphics graphics = Control.CreateGraphics())
 					{
-						string stText = DebugString;
-						SizeF size = graphics.MeasureString(stText, Font, -1);
-						Size sz = size.ToSize();
+						Size sz = graphics.MeasureString(DebugString, Font, -1).ToSize();
 						// Four extra pixels of width pad the measured debug text.
 						return new Rectangle(AbsoluteBounds.Right, AbsoluteBounds.Top, sz.Width + 4, sz.Height);
 					}
@@ -527,8 +525,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 					nOffset = (cell as SFCTransitionCell).YOffset - 4;
 				else if (cell is SFCMacroCell)
 				{
-					SFCMacroCell macro = cell as SFCMacroCell;
-					nOffset = macro.LowerPinHeight;
+					nOffset = (cell as SFCMacroCell).LowerPinHeight;
 				}
 				else if (cell is SFCJumpCell)
 					nOffset = (cell as SFCJumpCell).LineHeight -  (cell as SFCJumpCell).YOffset - 2;
