@@ -155,14 +155,14 @@ namespace PELTELOR.ElreVia.SFCEditor
 					}
 					else
 					{
-						bool bOut;
-						predecessor = FindPredecessor(this.Item, out bOut);
+						bool bSibling;
+						predecessor = FindPredecessor(this.Item, out bSibling);
 						if (predecessor == null)
 							goto default;
 
-						// bOut picks which of the predecessor's two cells gets focus: 1 when the
-						// link is an out-connection, otherwise 0.
-						return Adapter.GetCell(predecessor.Id, bOut ? 1 : 0);
+						// bSibling picks which of the predecessor's two cells gets focus: 1 when the
+						// predecessor is a sibling, otherwise 0.
+						return Adapter.GetCell(predecessor.Id, bSibling ? 1 : 0);
 					}
 				case GfxDirection.Right:
 					ISFCElement successor;
@@ -177,14 +177,14 @@ namespace PELTELOR.ElreVia.SFCEditor
 							itemFollow = predecessor;
 					}
 
-					bool bIn;
-					successor = FindSuccessor(itemFollow, out bIn);
+					bool bNextSibling;
+					successor = FindSuccessor(itemFollow, out bNextSibling);
 					if (successor == null)
 						goto default;
 
-					// The cell index is the reverse of the Left case: 0 when the link is an
-					// in-connection, otherwise 1.
-					return Adapter.GetCell(successor.Id, bIn ? 0 : 1);
+					// The cell index is the reverse of the Left case: 0 when the successor is a
+					// sibling, otherwise 1.
+					return Adapter.GetCell(successor.Id, bNextSibling ? 0 : 1);
 
 				case GfxDirection.Up:
 					if (bAlternative)
@@ -364,11 +364,11 @@ namespace PELTELOR.ElreVia.SFCEditor
 								return true;
 							if (pos == Pos.AfterElement)
 							{
-								bool bOut;
-								ISFCElement successor = this.FindSuccessor(this.Item, out bOut);
+								bool bSibling;
+								ISFCElement successor = this.FindSuccessor(this.Item, out bSibling);
 								// After is allowed only at the end of a chain or where the
-								// successor is not an out-connection.
-								if ((successor == null) || (!bOut))
+								// successor is not a sibling.
+								if ((successor == null) || (!bSibling))
 									return true;
 								// is alternative fall out, no drop possible with in line elements
 							}

@@ -133,10 +133,10 @@ namespace PELTELOR.ElreVia.SFCEditor
 					}
 					else
 					{
-						bool bAlternative2 = false;
-						ISFCElement predecessor = FindPredecessor(Item, out bAlternative2);
+						bool bSibling = false;
+						ISFCElement predecessor = FindPredecessor(Item, out bSibling);
 						if (predecessor != null)
-							return Adapter.GetCell(predecessor.Id, bAlternative2 ? 1 : 0);
+							return Adapter.GetCell(predecessor.Id, bSibling ? 1 : 0);
 					}
 				}
 				else if (direction == GfxDirection.Down)
@@ -351,9 +351,9 @@ namespace PELTELOR.ElreVia.SFCEditor
 						else if (pos == Pos.AfterElement)
 						{
 							// no more elements behind this & no NextTransition
-							bool bAlternative;
-							ISFCElement nextElement = FindSuccessor(this.Item, out bAlternative);
-							if (nextElement == null || !bAlternative)
+							bool bSibling;
+							ISFCElement nextElement = FindSuccessor(this.Item, out bSibling);
+							if (nextElement == null || !bSibling)
 								return true;
 						}
 					}

@@ -180,12 +180,12 @@ namespace PELTELOR.ElreVia.SFCEditor
 					}
 					else
 					{
-						bool bOut;
-						predecessor = FindPredecessor(this.Item, out bOut);
+						bool bSibling;
+						predecessor = FindPredecessor(this.Item, out bSibling);
 						if (predecessor == null)
 							goto default;
 
-						return Adapter.GetCell(predecessor.Id, bOut ? 1 : 0);
+						return Adapter.GetCell(predecessor.Id, bSibling ? 1 : 0);
 					}
 				case GfxDirection.Right:
 					// Right moves to the first action association; with no actions it falls
@@ -459,9 +459,9 @@ namespace PELTELOR.ElreVia.SFCEditor
 								return true;
 							if (pos == Pos.AfterElement)
 							{
-								bool bOut;
-								ISFCElement successor = this.FindSuccessor(this.Item, out bOut);
-								if ((successor == null) || (!bOut))
+								bool bSibling;
+								ISFCElement successor = this.FindSuccessor(this.Item, out bSibling);
+								if ((successor == null) || (!bSibling))
 									return true;
 								// is alternative fall out, no drop possible with in line elements
 							}
