@@ -124,9 +124,9 @@ namespace PELTELOR.ElreVia.SFCEditor
 		{
 			_listSegmentPos.Add(nPos);
 		}
-		public void AddSegmentHeight(int nPos)
+		public void AddSegmentHeight(int nHeight)
 		{
-			_listSegmentHeight.Add(nPos);
+			_listSegmentHeight.Add(nHeight);
 		}
 		public void ClearSegmentInfo()
 		{
@@ -185,10 +185,10 @@ namespace PELTELOR.ElreVia.SFCEditor
 				}
 				break;
 			case GfxDirection.Left:
-				ISFCElement element2 = Adapter.Implementation.GetElement(ItemId);
+				ISFCElement branchElement = Adapter.Implementation.GetElement(ItemId);
 				// Left moves to the element's name cell; this assumes GetElement returns an
 				// element for ItemId.
-				return Adapter.GetCell(element2.Name.Id, 0);
+				return Adapter.GetCell(branchElement.Name.Id, 0);
 			}
 			return null;
 		}
@@ -327,11 +327,11 @@ namespace PELTELOR.ElreVia.SFCEditor
 					int xSegment = xLeft + _listSegmentPos[i];
 					// A positive segment height is relative to the cell top and becomes absolute
 					// here; zero or less means the segment runs down to the lower line.
-					int yBottomSegment2 = _listSegmentHeight[i];
-					if (yBottomSegment2 > 0)
-						yBottomSegment2 += AbsoluteBounds.Top;
+					int ySegmentEnd = _listSegmentHeight[i];
+					if (ySegmentEnd > 0)
+						ySegmentEnd += AbsoluteBounds.Top;
 					else
-						yBottomSegment2 = yBottomLower;
+						ySegmentEnd = yBottomLower;
 
 					// The last segment's upper pin uses PinLenLast instead of PinLen, so it can be
 					// longer or shorter than the others.
@@ -342,7 +342,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 					// Segments to the right of the lower line's end get no lower pin, because the
 					// lower line does not reach them.
 					if (xSegment <= xLower)
-						e.Graphics.DrawLine(penContact, new Point(xSegment, yBottomSegment2), new Point(xSegment, yBottomLower));
+						e.Graphics.DrawLine(penContact, new Point(xSegment, ySegmentEnd), new Point(xSegment, yBottomLower));
 				}
 			}
 		}

@@ -47,10 +47,10 @@ namespace PELTELOR.ElreVia.SFCEditor
 		{
 			get
 			{
-				Rectangle debugEx = DisplayRectangleChildren;
+				Rectangle rectChildren = DisplayRectangleChildren;
 				// The debug area sits to the right of the cell, so its width is added to the cell
 				// width; the union also keeps any child cells inside the repaint area.
-				return Rectangle.Union(new Rectangle(0, 0, this.Width + this.DebugRect.Width, this.Height), debugEx);
+				return Rectangle.Union(new Rectangle(0, 0, this.Width + this.DebugRect.Width, this.Height), rectChildren);
 			}
 		}
 
@@ -190,11 +190,11 @@ namespace PELTELOR.ElreVia.SFCEditor
 					if (bAlternative)
 						goto default;
 
-					ISFCElement pred = Adapter.Implementation.GetElement(this.ItemId);
+					ISFCElement element = Adapter.Implementation.GetElement(this.ItemId);
 
 					// Up moves to the element's name cell; GetElement is assumed to return an
 					// element for this ItemId.
-					return Adapter.GetCell(pred.Name.Id);
+					return Adapter.GetCell(element.Name.Id);
 				default:
 					return null;
 

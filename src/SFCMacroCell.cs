@@ -179,11 +179,11 @@ namespace PELTELOR.ElreVia.SFCEditor
 
 			// upper and lower pin
 			Rectangle rectFace = AbsoluteMacroRect;
-			using (Pen scratch = new Pen(Color.Black))
+			using (Pen penPin = new Pen(Color.Black))
 			{
-				e.Graphics.DrawLine(scratch, new Point(xLeft, rectFace.Top - YOffset),
+				e.Graphics.DrawLine(penPin, new Point(xLeft, rectFace.Top - YOffset),
 					new Point(xLeft, rectFace.Top));
-				e.Graphics.DrawLine(scratch, new Point(xLeft, rectFace.Bottom),
+				e.Graphics.DrawLine(penPin, new Point(xLeft, rectFace.Bottom),
 					new Point(xLeft, rectFace.Bottom + LowerPinHeight));
 			}
 
@@ -233,9 +233,9 @@ namespace PELTELOR.ElreVia.SFCEditor
 			{
 				using (Pen penMarking = new Pen(colMarking, 3))
 				{
-					Rectangle rectFace2 = rectFace;
-					rectFace2.Inflate(1, 1);
-					e.Graphics.DrawRectangle(penMarking, rectFace2);
+					Rectangle rectMarking = rectFace;
+					rectMarking.Inflate(1, 1);
+					e.Graphics.DrawRectangle(penMarking, rectMarking);
 				}
 			}
 		}

@@ -254,11 +254,11 @@ namespace PELTELOR.ElreVia.SFCEditor
 			int widthExtIS = -2 * Adapter.PixelSize;
 			// A selected step gets a 4-pixel border, which is why the focus rectangle below is
 			// inset further when the step is selected.
-			float dd = this.Selected ? 4 : 1;
+			float penWidth = this.Selected ? 4 : 1;
 
 			using (Brush brFrame = new SolidBrush(frameColor))
 			{
-				using (Pen penDark = new Pen(darkColor, dd))
+				using (Pen penDark = new Pen(darkColor, penWidth))
 				{
 					e.Graphics.FillRectangle(brFrame, rectStep);
 					e.Graphics.DrawRectangle(penDark, rectStep);
@@ -635,8 +635,8 @@ namespace PELTELOR.ElreVia.SFCEditor
 
 					break;
 				case Pos.AfterElement:
-					Rectangle parentBounds = base.AbsoluteBounds;
-					r.Location = new Point(parentBounds.Location.X + this.LineX - Adapter.GridSize / 2, parentBounds.Bottom);
+					Rectangle cellBounds = base.AbsoluteBounds;
+					r.Location = new Point(cellBounds.Location.X + this.LineX - Adapter.GridSize / 2, cellBounds.Bottom);
 					// The height is one less than the grid, so the target ends just before the
 					// next grid line.
 					r.Height = Adapter.GridSize - 1;
