@@ -507,7 +507,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 				r.Location = new Point(rect.Location.X - Adapter.GridSize / 2, rect.Location.Y);
 				// Height is PinLen less one PinPixelSize, so the target stops above the doubled
 				// upper line of a parallel branch.
-				r.Height = this.PinLen - (int)ParallelYOffset;		// the free space around the drag cell should always be size of gridsize/2
+				r.Height = this.PinLen - ParallelYOffset;		// the free space around the drag cell should always be size of gridsize/2
 				r.Width = Adapter.GridSize;
 				r = ExtentToPredecesssor(r);
 				break;

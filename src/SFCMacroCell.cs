@@ -148,7 +148,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 						{
 							// Alternative Down leaves the enclosing element and moves to its
 							// successor; plain Down moves to the name cell.
-							ISFCElement Succ = FindSuccessor((ISFCItem)parent);
+							ISFCElement Succ = FindSuccessor(parent);
 							if (Succ != null)
 								return Adapter.GetCell(Succ.Id, 0);
 						}
@@ -429,7 +429,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 			case Pos.BeforeElement:
 				//If the display of macro can be changed, the drag area should be changed too, e.g. margin or two lines.
 				r.Location = new Point(rect.Location.X + LineX - Adapter.GridSize / 2, rect.Location.Y - YOffset);
-				r.Height = (int)YOffset;
+				r.Height = YOffset;
 				r.Width = Adapter.GridSize;
 				r = ExtentToPredecesssor(r);
 				// When the predecessor extension leaves no height, the target is given GridSize/2;
