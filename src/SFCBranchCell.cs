@@ -408,8 +408,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 				AbstractSFCToolBoxItem item = o as AbstractSFCToolBoxItem;
 				if (item != null)
 				{
-					KindOfToolBoxItem kind = item.KindOf;
-					switch (kind)
+					switch (item.KindOf)
 					{
 					case KindOfToolBoxItem.Step:
 					case KindOfToolBoxItem.Transition:
