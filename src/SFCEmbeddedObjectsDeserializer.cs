@@ -114,25 +114,25 @@ namespace PELTELOR.ElreVia.SFCEditor
             }
         }
 
-        public void VisitStep(ISFCStep sfcstep1)
+        public void VisitStep(ISFCStep sfcstep)
         {
-            ISFCStep2 sfcstep = sfcstep1 as ISFCStep2;
+            ISFCStep2 sfcstep2 = sfcstep as ISFCStep2;
             // Only steps of the newer interface carry embedded actions.
-            if (sfcstep != null)    // may be null in case of whole SFC editor <-> Annotation
+            if (sfcstep2 != null)    // may be null in case of whole SFC editor <-> Annotation
             {
-                ProcessStepAction(sfcstep.EmbeddedMainAction, sfcstep.EmbeddedMainActionProperties, sfcstep, sfcstep.MainAction);
+                ProcessStepAction(sfcstep2.EmbeddedMainAction, sfcstep2.EmbeddedMainActionProperties, sfcstep2, sfcstep2.MainAction);
                 // Cleared even when there was no embedded action, so the step always ends with
                 // nothing embedded.
-                sfcstep.EmbeddedMainAction = null;
-                sfcstep.EmbeddedMainActionProperties.Clear();
+                sfcstep2.EmbeddedMainAction = null;
+                sfcstep2.EmbeddedMainActionProperties.Clear();
 
-                ProcessStepAction(sfcstep.EmbeddedEntryAction, sfcstep.EmbeddedEntryActionProperties, sfcstep, sfcstep.EntryAction);
-                sfcstep.EmbeddedEntryAction = null;
-                sfcstep.EmbeddedEntryActionProperties.Clear();
+                ProcessStepAction(sfcstep2.EmbeddedEntryAction, sfcstep2.EmbeddedEntryActionProperties, sfcstep2, sfcstep2.EntryAction);
+                sfcstep2.EmbeddedEntryAction = null;
+                sfcstep2.EmbeddedEntryActionProperties.Clear();
 
-                ProcessStepAction(sfcstep.EmbeddedExitAction, sfcstep.EmbeddedExitActionProperties, sfcstep, sfcstep.ExitAction);
-                sfcstep.EmbeddedExitAction = null;
-                sfcstep.EmbeddedExitActionProperties.Clear();
+                ProcessStepAction(sfcstep2.EmbeddedExitAction, sfcstep2.EmbeddedExitActionProperties, sfcstep2, sfcstep2.ExitAction);
+                sfcstep2.EmbeddedExitAction = null;
+                sfcstep2.EmbeddedExitActionProperties.Clear();
             }
 
         }
