@@ -100,8 +100,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 
 			// References are made distinct by a guid comparer, so an object referenced more than
 			// once is cloned and attached once only.
-			IEnumerable<ISFCObjectReference> col = emc.References.ToHashSet (new RefGuidComparer ());
-			foreach (ISFCObjectReference embedded in col)
+			foreach (ISFCObjectReference embedded in emc.References.ToHashSet (new RefGuidComparer ()))
 			{
 				// The embedded object is read from the project and cloned onto the element, so the
 				// clipboard copy carries its action code and properties instead of only a

@@ -48,8 +48,7 @@ namespace PELTELOR.ElreVia.SFCEditor
         {
             for(int i=0; i<sfcsegment.ElementCount; ++i)
             {
-                ISFCElement element = sfcsegment.GetElement(i);
-                element.Accept(this);
+                sfcsegment.GetElement(i).Accept(this);
             }
         }
 
@@ -141,8 +140,7 @@ namespace PELTELOR.ElreVia.SFCEditor
         {
             for (int i = 0; i < sfcbranch.SegmentCount; ++i)
             {
-                ISFCElement element = sfcbranch.GetSegment(i);
-                element.Accept(this);
+                sfcbranch.GetSegment(i).Accept(this);
             }
         }
 
@@ -156,8 +154,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 
         public void VisitMacro(ISFCMacro sfcmacro)
         {
-            ISFCElement element = sfcmacro.GetSegment();
-            element.Accept(this);
+            sfcmacro.GetSegment().Accept(this);
         }
 
         /// <summary>
