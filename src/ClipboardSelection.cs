@@ -94,13 +94,13 @@ namespace PELTELOR.ElreVia.SFCEditor
 			if (!typeof (ISFCActionAssociation).IsAssignableFrom (element.GetType ()))
 				_bActionsOnly = false;
 
-			IEmbeddedObjectsReferenceCollector emc = APEnvironment.CreateSFCEmbeddedObjectsReferenceCollector ();
-			emc.Initialize (_nProjectHandle, _guidObject, ObjectsCollectorModes.All, true);
-			element.Accept (emc);
+			IEmbeddedObjectsReferenceCollector collector = APEnvironment.CreateSFCEmbeddedObjectsReferenceCollector ();
+			collector.Initialize (_nProjectHandle, _guidObject, ObjectsCollectorModes.All, true);
+			element.Accept (collector);
 
 			// References are made distinct by a guid comparer, so an object referenced more than
 			// once is cloned and attached once only.
-			foreach (ISFCObjectReference embedded in emc.References.ToHashSet (new RefGuidComparer ()))
+			foreach (ISFCObjectReference embedded in collector.References.ToHashSet (new RefGuidComparer ()))
 			{
 				// The embedded object is read from the project and cloned onto the element, so the
 				// clipboard copy carries its action code and properties instead of only a
