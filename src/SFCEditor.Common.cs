@@ -201,11 +201,11 @@ namespace PELTELOR.ElreVia.SFCEditor
 			}
             // The Var flag is tested before Signature, so an identifier carrying both gets a
             // variable icon.
-            if (((iii.Flags & PELTELOR.ElreVia.Core.LanguageModel.IdentifierInfoFlags.Var) != 0))
+            if ((iii.Flags & PELTELOR.ElreVia.Core.LanguageModel.IdentifierInfoFlags.Var) != 0)
             {
                 return Common.GetIcon(iii.Variable);
             }
-            else if (((iii.Flags & PELTELOR.ElreVia.Core.LanguageModel.IdentifierInfoFlags.Signature) != 0))
+            else if ((iii.Flags & PELTELOR.ElreVia.Core.LanguageModel.IdentifierInfoFlags.Signature) != 0)
             {
                 return Common.GetIcon(iii.Signature);
             }
@@ -286,33 +286,33 @@ namespace PELTELOR.ElreVia.SFCEditor
 
             // The first matching flag wins in this order: input, output, in/out, static, temp,
             // enum; a variable with several flags gets the icon of the earliest one.
-            if ((variable.GetFlag(PELTELOR.ElreVia.Core.LanguageModel.VarFlag.Input)))
+            if (variable.GetFlag(PELTELOR.ElreVia.Core.LanguageModel.VarFlag.Input))
             {
                 return APEnvironment.Engine.ResourceManager.GetIcon(typeof(Common), "PELTELOR.ElreVia.SFCEditor.Resources.VarInputSmall.ico");
             }
-            else if ((variable.GetFlag(PELTELOR.ElreVia.Core.LanguageModel.VarFlag.Output)))
+            else if (variable.GetFlag(PELTELOR.ElreVia.Core.LanguageModel.VarFlag.Output))
             {
                 return APEnvironment.Engine.ResourceManager.GetIcon(typeof(Common), "PELTELOR.ElreVia.SFCEditor.Resources.VarOutputSmall.ico");
             }
-            else if ((variable.GetFlag(PELTELOR.ElreVia.Core.LanguageModel.VarFlag.InOut)))
+            else if (variable.GetFlag(PELTELOR.ElreVia.Core.LanguageModel.VarFlag.InOut))
             {
                 return APEnvironment.Engine.ResourceManager.GetIcon(typeof(Common), "PELTELOR.ElreVia.SFCEditor.Resources.VarInOutSmall.ico");
             }
-            else if ((variable.GetFlag(PELTELOR.ElreVia.Core.LanguageModel.VarFlag.Static)))
+            else if (variable.GetFlag(PELTELOR.ElreVia.Core.LanguageModel.VarFlag.Static))
             {
                 return APEnvironment.Engine.ResourceManager.GetIcon(typeof(Common), "PELTELOR.ElreVia.SFCEditor.Resources.VarStatSmall.ico");
             }
-            else if ((variable.GetFlag(PELTELOR.ElreVia.Core.LanguageModel.VarFlag.Temp)))
+            else if (variable.GetFlag(PELTELOR.ElreVia.Core.LanguageModel.VarFlag.Temp))
             {
                 return APEnvironment.Engine.ResourceManager.GetIcon(typeof(Common), "PELTELOR.ElreVia.SFCEditor.Resources.VarTempSmall.ico");
             }
-            else if ((variable.GetFlag(PELTELOR.ElreVia.Core.LanguageModel.VarFlag.Enum)))
+            else if (variable.GetFlag(PELTELOR.ElreVia.Core.LanguageModel.VarFlag.Enum))
             {
                 return APEnvironment.Engine.ResourceManager.GetIcon(typeof(Common), "PELTELOR.ElreVia.SFCEditor.Resources.EnumSmall.ico");
             }
-            else if ((variable.HasAttribute(PELTELOR.ElreVia.Core.LanguageModel.CompileAttributes.ATTRIBUTE_PROPERTY)))
+            else if (variable.HasAttribute(PELTELOR.ElreVia.Core.LanguageModel.CompileAttributes.ATTRIBUTE_PROPERTY))
             {
-                if ((variable.HasAttribute(PELTELOR.ElreVia.Core.LanguageModel.CompileAttributes.ATTRIBUTE_TRANSITION)))
+                if (variable.HasAttribute(PELTELOR.ElreVia.Core.LanguageModel.CompileAttributes.ATTRIBUTE_TRANSITION))
                 {
                     return APEnvironment.Engine.ResourceManager.GetIcon(typeof(Common), "PELTELOR.ElreVia.SFCEditor.Resources.TransitionSmall.ico");
                 }
