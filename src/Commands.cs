@@ -487,7 +487,7 @@ namespace PELTELOR.ElreVia.SFCEditor
             // answers Yes. The prompt defaults to No, so dismissing it changes nothing. The key
             // "SetDuplication" identifies this prompt to the keyed message service. Unlike the
             // other batch commands, this one checks neither the frame nor the arguments.
-            if (editor != null && editor.OnlineState.InstancePath == null && ((IMessageServiceWithKeys)APEnvironment.MessageService).Prompt(Strings.GetString("Message.AskSetDuplication"), PromptChoice.YES_NO, PromptResult.No, "SetDuplication") == PromptResult.Yes)
+            if (editor != null && editor.OnlineState.InstancePath == null && APEnvironment.MessageService.Prompt(Strings.GetString("Message.AskSetDuplication"), PromptChoice.YES_NO, PromptResult.No, "SetDuplication") == PromptResult.Yes)
 				editor.ChangeObjectDuplicationMode(true);
 		}
 
@@ -572,7 +572,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 			SFCEditor editor = Common.FocusedSFCEditor;
             // Same conditions as setting duplication: offline editor only and an explicit Yes,
             // with No as the default answer. The key "RemoveDuplication" identifies this prompt.
-            if (editor != null && editor.OnlineState.InstancePath == null && ((IMessageServiceWithKeys)APEnvironment.MessageService).Prompt(Strings.GetString("Message.AskRemoveDuplication"), PromptChoice.YES_NO, PromptResult.No, "RemoveDuplication") == PromptResult.Yes)
+            if (editor != null && editor.OnlineState.InstancePath == null && APEnvironment.MessageService.Prompt(Strings.GetString("Message.AskRemoveDuplication"), PromptChoice.YES_NO, PromptResult.No, "RemoveDuplication") == PromptResult.Yes)
 				editor.ChangeObjectDuplicationMode(false);
 		}
 

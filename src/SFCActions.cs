@@ -73,7 +73,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 		/// </summary>
 		public virtual ISFCItem GetItem(long id, bool bWriteAccess)
 		{
-			ISFCImplementationObject sfcImpl = _editor.GetImplementationObject(bWriteAccess) as ISFCImplementationObject;
+			ISFCImplementationObject sfcImpl = _editor.GetImplementationObject(bWriteAccess);
 			return sfcImpl != null ? sfcImpl.FindItem(id) : null;		
 		}
 
@@ -84,7 +84,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 
 		public virtual ISFCElement GetElement(long id, bool bWriteAccess)
 		{
-			ISFCImplementationObject sfcImpl = _editor.GetImplementationObject(bWriteAccess) as ISFCImplementationObject;
+			ISFCImplementationObject sfcImpl = _editor.GetImplementationObject(bWriteAccess);
 			return sfcImpl != null ? sfcImpl.GetElement(id) : null;
 		}
 	}
