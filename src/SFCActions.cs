@@ -308,8 +308,7 @@ namespace PELTELOR.ElreVia.SFCEditor
         {
             // Reads the SFC implementation through an action-object provider, so the owner is
             // expected to be an action object.
-            SFCActionImplementationObjectProvider prov = new SFCActionImplementationObjectProvider();
-            ISFCImplementationObject sfcImpl = prov.GetSFCImplementationObject(meta.Object);
+            ISFCImplementationObject sfcImpl = new SFCActionImplementationObjectProvider().GetSFCImplementationObject(meta.Object);
             return (sfcImpl != null) ? sfcImpl.FindItem(id) as ISFCAttribute : null;
         }
 
