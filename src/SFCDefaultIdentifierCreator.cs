@@ -121,10 +121,10 @@ namespace PELTELOR.ElreVia.SFCEditor
 					
 					// Only digits get here, but a run of digits too long for an int, or of
 					// non-ASCII digits, is no number of ours and is skipped.
-					int k;
+					int iNumber;
 					// ...one of the numbered
-					if (int.TryParse(stSuffix, NumberStyles.None, CultureInfo.InvariantCulture, out k) && k >= _iIdentifierNumber)
-						_iIdentifierNumber = k + 1;
+					if (int.TryParse(stSuffix, NumberStyles.None, CultureInfo.InvariantCulture, out iNumber) && iNumber >= _iIdentifierNumber)
+						_iIdentifierNumber = iNumber + 1;
 				}
 			}
 		}
