@@ -16,7 +16,7 @@ namespace PELTELOR.ElreVia.SFCEditor
       {
          // Column 2 cannot be edited while column 1 is unchecked, matching the disabled look drawn
          // by the renderer.
-         if(nColumnIndex == 2 && !(node.CellValues[1] as MyCheckBoxTreeTableViewCellData).Checked)
+         if(nColumnIndex == ShowPropertiesTreeModel.COLIDX_SHOWNAME && !(node.CellValues[ShowPropertiesTreeModel.COLIDX_SHOWVALUE] as MyCheckBoxTreeTableViewCellData).Checked)
             return null;
          
          MyCheckBoxTreeTableViewCellData data = node.CellValues[nColumnIndex] as MyCheckBoxTreeTableViewCellData;

@@ -36,11 +36,11 @@ namespace PELTELOR.ElreVia.SFCEditor
 				if(!data.Hidden)
 				{
 					Image image = null;
-               if (nColumnIndex == 2)
+               if (nColumnIndex == ShowPropertiesTreeModel.COLIDX_SHOWNAME)
                {
                   // Column 2 is drawn with the disabled bitmaps while column 1 is unchecked. This
                   // needs column 1 to hold checkbox data, or it throws.
-                  if ((node.CellValues[1] as MyCheckBoxTreeTableViewCellData).Checked)
+                  if ((node.CellValues[ShowPropertiesTreeModel.COLIDX_SHOWVALUE] as MyCheckBoxTreeTableViewCellData).Checked)
                      image = data.Checked ? s_checkedImage : s_uncheckedImage;
                   else
                      image = data.Checked ? s_checkedDisabledImage : s_uncheckedDisabledImage;

@@ -115,13 +115,13 @@ namespace PELTELOR.ElreVia.SFCEditor
       {
          switch (nColumnIndex)
          {
-            case 0:
+            case ShowPropertiesTreeModel.COLIDX_NAME:
                return new MyIconLabelTreeTableViewCellData(null, this._stDisplayName,this.IsCategory);
-            case 1:
+            case ShowPropertiesTreeModel.COLIDX_SHOWVALUE:
                // Nodes that are not attributes return hidden, unchecked boxes, so nothing is drawn
                // in columns 1 and 2.
                return new MyCheckBoxTreeTableViewCellData(false, true, this.IsCategory);
-            case 2:
+            case ShowPropertiesTreeModel.COLIDX_SHOWNAME:
                return new MyCheckBoxTreeTableViewCellData(false, true, this.IsCategory);
             default:
                return string.Empty;
@@ -165,7 +165,7 @@ namespace PELTELOR.ElreVia.SFCEditor
       }
       public override object GetValue(int nColumnIndex)
       {
-         if (nColumnIndex == 0)
+         if (nColumnIndex == ShowPropertiesTreeModel.COLIDX_NAME)
             return new MyIconLabelTreeTableViewCellData(this._image, this._stDisplayName, this.IsCategory);
          else
             return base.GetValue(nColumnIndex);
@@ -209,8 +209,8 @@ namespace PELTELOR.ElreVia.SFCEditor
          {
          switch (nColumnIndex)
             {
-            case 1:
-            case 2:
+            case ShowPropertiesTreeModel.COLIDX_SHOWVALUE:
+            case ShowPropertiesTreeModel.COLIDX_SHOWNAME:
                return true;
             default:
                return false;
@@ -247,8 +247,8 @@ namespace PELTELOR.ElreVia.SFCEditor
          {
          // Column 1 is ShowValue and column 2 is ShowName, the reverse of the order the fields are
          // declared in.
-         case 1: return new MyCheckBoxTreeTableViewCellData(this.ShowValue, false, this.IsCategory);
-         case 2: return new MyCheckBoxTreeTableViewCellData(this.ShowName, false, this.IsCategory);
+         case ShowPropertiesTreeModel.COLIDX_SHOWVALUE: return new MyCheckBoxTreeTableViewCellData(this.ShowValue, false, this.IsCategory);
+         case ShowPropertiesTreeModel.COLIDX_SHOWNAME: return new MyCheckBoxTreeTableViewCellData(this.ShowName, false, this.IsCategory);
          default: return base.GetValue(nColumnIndex);
          }
       }
@@ -259,10 +259,10 @@ namespace PELTELOR.ElreVia.SFCEditor
          switch (nColumnIndex)
          {
             // The value must be checkbox cell data, or this throws.
-            case 1: this.ShowValue = (value as MyCheckBoxTreeTableViewCellData).Checked;
+            case ShowPropertiesTreeModel.COLIDX_SHOWVALUE: this.ShowValue = (value as MyCheckBoxTreeTableViewCellData).Checked;
                bChanged = true;
                break;
-            case 2: this.ShowName = (value as MyCheckBoxTreeTableViewCellData).Checked;
+            case ShowPropertiesTreeModel.COLIDX_SHOWNAME: this.ShowName = (value as MyCheckBoxTreeTableViewCellData).Checked;
                bChanged = true;
                break;
             default:
