@@ -82,7 +82,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 
 			// This is the current value of the property; it is converted to text only when no
 			// immediate character starts the edit.
-			object cEdit = nodeDescription.Value;
+			object currentValue = nodeDescription.Value;
 			Panel pan = new Panel();
 
 			pan.Bounds = nodeDescription.Bounds;
@@ -134,7 +134,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 			// An immediate character replaces the whole value, so a keystroke that opens the
 			// editor starts new text instead of appending to the old value. Without one, a null
 			// value becomes an empty string.
-			s_editor.Text = (cImmediate == 0) ? cEdit?.ToString() ?? string.Empty : cImmediate.ToString();
+			s_editor.Text = (cImmediate == 0) ? currentValue?.ToString() ?? string.Empty : cImmediate.ToString();
 			s_editor.SetIntelliSenseItemsCallback(new IntelliSenseItemsCallback(EditorIntelliSenseItemsCallback));
 
 			// The read-only flag and the IntelliSense options are set only where the created

@@ -65,13 +65,13 @@ namespace PELTELOR.ElreVia.SFCEditor
       /// </summary>
       public int CompareTo(object obj)
       {
-         object oLabel1 = _bChecked;
-         object oLabel2 = ((MyCheckBoxTreeTableViewCellData)obj)._bChecked;
+         object oChecked1 = _bChecked;
+         object oChecked2 = ((MyCheckBoxTreeTableViewCellData)obj)._bChecked;
 
-         if (oLabel1 is IComparable && oLabel2 is IComparable)
-            return (((IComparable)oLabel1).CompareTo(oLabel2));
+         if (oChecked1 is IComparable && oChecked2 is IComparable)
+            return (((IComparable)oChecked1).CompareTo(oChecked2));
          else
-            return oLabel1.ToString().CompareTo(oLabel2.ToString());
+            return oChecked1.ToString().CompareTo(oChecked2.ToString());
       }
 
       #endregion

@@ -50,9 +50,9 @@ namespace PELTELOR.ElreVia.SFCEditor
 			GetOptionKeyObjectGuid(stGuid)[ZOOM_FACTOR] = fZoomFactor;
 		}
 
-		public static void RemoveObject(Guid stGuid)
+		public static void RemoveObject(Guid guid)
 		{
-			OptionKey.DeleteSubKey(stGuid.ToString());
+			OptionKey.DeleteSubKey(guid.ToString());
 		}
 
 		public static Guid[] GetAllEditorViews
