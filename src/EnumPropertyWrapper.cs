@@ -43,12 +43,12 @@ namespace PELTELOR.ElreVia.SFCEditor
         public object ConvertToStandardObject(ArrayList arrayObject)
         {
             // Only the first entry of the list is read; an empty list throws.
-            object obj = arrayObject[0];
-            if (obj.GetType() == typeof(string))
+            object selectedElement = arrayObject[0];
+            if (selectedElement.GetType() == typeof(string))
             {
                 for (int i = 0; i < _objectList.Count; i++)
                 {
-                    if (_objectList[i].ToString().Equals(obj.ToString()))
+                    if (_objectList[i].ToString().Equals(selectedElement.ToString()))
                     {
                         return i;
                     }

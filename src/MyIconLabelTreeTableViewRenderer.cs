@@ -79,12 +79,12 @@ namespace PELTELOR.ElreVia.SFCEditor
 				// data.
 				if(stringRepresentation != null)
 				{
-					StringFormat f = GetStringFormat(treeTableView, nColumnIndex);
+					StringFormat stringFormat = GetStringFormat(treeTableView, nColumnIndex);
 					using(Brush brush = GetBackColorBrush(node, nColumnIndex))
 						g.FillRectangle(brush, editableArea);
 					using(Brush brush = GetForeColorBrush(node, nColumnIndex))
 					using(Font font = new Font(treeTableView.Font, GetFontStyle(node, nColumnIndex)))
-						g.DrawString(stringRepresentation, font, brush, editableArea, f);
+						g.DrawString(stringRepresentation, font, brush, editableArea, stringFormat);
 				}
 			}
 		}
