@@ -97,9 +97,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 
         public int GetPreferredWidth(IPropertyViewNodeDescription nodeDescription, int nColumnIndex, Graphics g)
         {
-            int nPreferredWidth = nodeDescription.Bounds.Width;
-
-            return nPreferredWidth;
+            return nodeDescription.Bounds.Width;
         }
 
         /// <summary>

@@ -20,8 +20,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 
 		private static IOptionKey GetOptionKeyObjectGuid(string stGuid)
 		{
-			IOptionKey objectKey = OptionKey.CreateSubKey(stGuid);
-			return objectKey;
+			return OptionKey.CreateSubKey(stGuid);
 		}
 
 		#region ZoomFactor
