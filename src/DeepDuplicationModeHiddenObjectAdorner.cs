@@ -132,22 +132,22 @@ namespace PELTELOR.ElreVia.SFCEditor
                         context = (ObjectHiderContext)prop.GetValue(oContext);
                         break;
                     case "Object":
-                        IObject obj2 = prop.GetValue(oContext) as IObject;
-                        if (obj2 == null)
+                        IObject objValue = prop.GetValue(oContext) as IObject;
+                        if (objValue == null)
                         {
                             // Inside a switch, continue moves to the next property of the foreach
                             // loop.
                             continue;
                         }
-                        obj = obj2;
+                        obj = objValue;
                         break;
                     case "MetaObjectStub":
-                        IMetaObjectStub mos2 = prop.GetValue(oContext) as IMetaObjectStub;
-                        if (mos2 == null)
+                        IMetaObjectStub mosValue = prop.GetValue(oContext) as IMetaObjectStub;
+                        if (mosValue == null)
                         {
                             continue;
                         }
-                        mos = mos2;
+                        mos = mosValue;
                         break;
                     case "ProjectHandle":
                         {
@@ -156,8 +156,7 @@ namespace PELTELOR.ElreVia.SFCEditor
                             {
                                 continue;
                             }
-                            int projectHandle2 = (int)val;
-                            projectHandle = projectHandle2;
+                            projectHandle = (int)val;
                             break;
                         }
                     case "ObjectGuid":
@@ -167,8 +166,7 @@ namespace PELTELOR.ElreVia.SFCEditor
                             {
                                 continue;
                             }
-                            Guid objectGuid2 = (Guid)val;
-                            objectGuid = objectGuid2;
+                            objectGuid = (Guid)val;
                             break;
                         }
 
@@ -205,10 +203,10 @@ namespace PELTELOR.ElreVia.SFCEditor
                         }
                         else if (projectHandle >= 0 && objectGuid != Guid.Empty)
                         {
-                            IMetaObjectStub mos2 = APEnvironment.ObjectMgr.GetMetaObjectStub(projectHandle, objectGuid);
-                            if (mos2 != null)
+                            IMetaObjectStub mosFromGuid = APEnvironment.ObjectMgr.GetMetaObjectStub(projectHandle, objectGuid);
+                            if (mosFromGuid != null)
                             {
-                                if (IsHideableActionTransitionObject(mos2))
+                                if (IsHideableActionTransitionObject(mosFromGuid))
                                 {
                                     return true;
                                 }
@@ -237,8 +235,8 @@ namespace PELTELOR.ElreVia.SFCEditor
                     }
                     else if (projectHandle >= 0 && objectGuid != Guid.Empty)
                     {
-                        IMetaObjectStub mos2 = APEnvironment.ObjectMgr.GetMetaObjectStub(projectHandle, objectGuid);
-                        if (mos2 != null)
+                        IMetaObjectStub mosFromGuid = APEnvironment.ObjectMgr.GetMetaObjectStub(projectHandle, objectGuid);
+                        if (mosFromGuid != null)
                         {
                             return ShouldBeHidden(projectHandle, objectGuid);
                         }
