@@ -15,8 +15,7 @@ namespace PELTELOR.ElreVia.SFCEditor
             InitializeComponent();
             // The panel holds exactly this one wizard page. CreateBatchArguments reads it back as
             // Controls[0].
-            Control page = new EmbeddedActionWizard(bTransition);
-            _panelPage.Controls.Add(page);
+            _panelPage.Controls.Add(new EmbeddedActionWizard(bTransition));
         }
 
         /// <summary>
@@ -31,7 +30,7 @@ namespace PELTELOR.ElreVia.SFCEditor
             {
                 // The single batch argument is the TypeGuid of the selected language's factory
                 // type. Attributes inherited from a base class are not considered.
-                object[] attrs = (wiz.ImplementationObjectFactory as object).GetType().GetCustomAttributes(typeof(PELTELOR.ElreVia.Core.Components.TypeGuidAttribute), false);
+                object[] attrs = wiz.ImplementationObjectFactory.GetType().GetCustomAttributes(typeof(PELTELOR.ElreVia.Core.Components.TypeGuidAttribute), false);
                 if (attrs.Length == 0)
                 {
                     throw new ArgumentException("obj is no public type because there is no typeguid attribute", "obj");
