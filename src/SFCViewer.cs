@@ -3,8 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-#region type aliasing
-
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Engine;
@@ -19,8 +17,6 @@ using PELTELOR.ElreVia.ToolBox;
 using PELTELOR.ElreVia.SFCObject;
 using PELTELOR.ElreVia.SFCEditor;
 using PELTELOR.ElreVia.ProjectCompare;
-
-#endregion
 
 
 namespace PELTELOR.ElreVia.SFCEditor
