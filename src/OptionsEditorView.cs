@@ -44,7 +44,6 @@ namespace PELTELOR.ElreVia.SFCEditor
 		public static void SetZoomFactor(Guid guid, float fZoomFactor)
 		{
 			string stGuid = guid.ToString(); 
-			fZoomFactor.ToString();
 			// Stores the factor as a float, which is the type the getter checks for.
 			GetOptionKeyObjectGuid(stGuid)[ZOOM_FACTOR] = fZoomFactor;
 		}

@@ -420,7 +420,6 @@ namespace PELTELOR.ElreVia.SFCEditor
 
 		public bool Contains(Pos position, Point p, out Rectangle r)
 		{
-			ISFCElement element = Item as ISFCElement;
 			r = new Rectangle();
 			Rectangle rect = AbsoluteBounds;
 			int x, y;

@@ -334,7 +334,6 @@ namespace PELTELOR.ElreVia.SFCEditor
 		{
 			get
 			{
-				Rectangle rect = base.DebugRect;
 				int xOffset = 0;
 				return new Rectangle(AbsoluteBounds.Right + xOffset, AbsoluteBounds.Top, 0, 0);
 			}
@@ -919,7 +918,6 @@ namespace PELTELOR.ElreVia.SFCEditor
 
 		public bool Contains(Pos position, Point p, out Rectangle r)
 		{
-			ISFCItem item = Item; 
 			r = new Rectangle();
 			Rectangle absRect = AbsoluteBounds;
 			switch (position)

@@ -623,7 +623,6 @@ namespace PELTELOR.ElreVia.SFCEditor
 		void OnButtonClick(object sender, EventArgs e)
 		{
 			ISingleLineIECTextEditor ctrl = (sender as Control).Tag as ISingleLineIECTextEditor;
-			ISFCImplementation sfc = Adapter.Implementation;
 			if (ctrl == null)
 			{
 				return;
