@@ -98,7 +98,8 @@ namespace PELTELOR.ElreVia.SFCEditor
 		/// <summary>
 		/// Writes the value entered for an attribute (a text, or the index of an enumerated value)
 		/// as an undoable change: through the attribute's text cell where the chart shows one, else
-		/// through a <see cref="ChangeAttributeAction"/>; an unchanged value is left alone.
+		/// as Set initial step where it makes a step initial, else through a
+		/// <see cref="ChangeAttributeAction"/>; an unchanged value is left alone.
 		/// </summary>
 		public void SetPropertyValue(IPropertyViewNodeItem node, object value)
 		{
@@ -125,6 +126,11 @@ namespace PELTELOR.ElreVia.SFCEditor
 				// As an edit in place of the text: a step's new name also renames the actions
 				// named after the step.
 				textCell.Text = stText;
+			}
+			else if (attribute.AttributeId == Common.GUID_ATTRIBUTE_INITSTEP && stText == "TRUE")
+			{
+				// As SFC > Set initial step: every other step becomes a plain one in the same undo step.
+				SetInitStep();
 			}
 			else
 			{

@@ -103,6 +103,23 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 				Assert.True(step.InitStep);
 				Assert.Equal("T#0s", Row(form, "Minimal time").CellValues[1]);
 				Assert.Equal("Init", editor.GfxEdControl.GetCellByTag(step.Name.Id, 0).Text);
+
+				// TRUE for Initial step on another step leaves that one the only initial step, in one undo step.
+				Rectangle rect;
+				((ISFCDropCell)Select<SFCTransitionCell>(editor)).Contains(Pos.BeforeElement, Point.Empty, out rect);
+				Point ptScreen = editor.GfxEdControl.PointToScreen(editor.GfxEdControl.RectangleToControl(new Rectangle(rect.Location + new Size(rect.Width / 2, rect.Height / 2), new Size(1, 1))).Location);
+				TestEnvironment.Raise(editor.GfxEdControl, "OnDragDrop", new DragEventArgs(new DataObject(editor.ToolBoxItems.Single(i => i.Name == "Step")), 0, ptScreen.X, ptScreen.Y, DragDropEffects.Copy, DragDropEffects.Copy));
+				SFCStepCell other = editor.GfxEdControl.Cells.OfType<SFCStepCell>().Single(c => (long)c.Tag != step.Id);
+				editor.GfxEdControl.DeselectAll();
+				other.Selected = true;
+				Enter(Row(form, "Initial step"), c => ((ComboBox)c).SelectedItem = "TRUE");
+				ISFCImplementationObject chart = editor.GetImplementationObject(false);
+				Assert.True(((ISFCStep)chart.GetElement((long)other.Tag)).InitStep);
+				Assert.False(((ISFCStep)chart.GetElement(step.Id)).InitStep);
+				editor.ExecuteEditCommand(EditCommand.Undo);
+				chart = editor.GetImplementationObject(false);
+				Assert.False(((ISFCStep)chart.GetElement((long)other.Tag)).InitStep);
+				Assert.True(((ISFCStep)chart.GetElement(step.Id)).InitStep);
 			}
 		}
 
