@@ -144,23 +144,6 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 		}
 
 		/// <summary>
-		/// Drags the item over the place of the cell and drops it there, as the control gets them.
-		/// </summary>
-		private static void Drop(Frame frame, IToolBoxItem item, GfxCell cell, Pos pos)
-		{
-			Rectangle rect;
-			((ISFCDropCell)cell).Contains(pos, Point.Empty, out rect);
-			Point ptCanvas = new Point(rect.Left + rect.Width / 2, rect.Top + rect.Height / 2);
-			Assert.Equal(pos, ((ISFCDropCell)cell).GetDropPosition(item, ptCanvas));
-			Point ptScreen = frame.Gfx.PointToScreen(frame.Gfx.RectangleToControl(new Rectangle(ptCanvas, new Size(1, 1))).Location);
-			DragEventArgs e = new DragEventArgs(new DataObject(item), 0, ptScreen.X, ptScreen.Y, DragDropEffects.Copy, DragDropEffects.None);
-			TestEnvironment.Raise(frame.Gfx, "OnDragOver", e);
-			Assert.Equal(DragDropEffects.Copy, e.Effect);
-			TestEnvironment.Raise(frame.Gfx, "OnDragDrop", e);
-			Application.DoEvents();
-		}
-
-		/// <summary>
 		/// The text box of the text edited in place.
 		/// </summary>
 		private static TextBox InlineTextBox(Frame frame)
@@ -181,14 +164,14 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 				Assert.Equal(new[] { "Step", "Transition", "Action", "Macro", "Jump", "Branch" }, category.Nodes.Cast<TreeNode>().Select(n => n.Text));
 				Func<string, IToolBoxItem> item = stName => (IToolBoxItem)category.Nodes.Cast<TreeNode>().Single(n => n.Text == stName).Tag;
 
-				Drop(frame, item("Step"), frame.Cell("TRUE"), Pos.BeforeElement);
+				TestEnvironment.Drop(frame.Gfx, item("Step"), frame.Cell("TRUE"), Pos.BeforeElement);
 				Assert.Equal("[*Init Trans0 Step0 TRUE ->Init]", Dump(frame.Chart));
-				Drop(frame, item("Transition"), frame.Gfx.GetCellByTag(frame.Chart.Root.GetElement(4).Id, 0), Pos.BeforeElement);
-				Drop(frame, item("Macro"), frame.Cell("Step1"), Pos.BeforeElement);
-				Drop(frame, item("Branch"), frame.Cell("Step0"), Pos.BeforeElement);
-				Drop(frame, item("Jump"), frame.Cell("Step3"), Pos.AfterElement);
-				Drop(frame, item("Action"), frame.Cell("Init"), Pos.StepEmptyActionBlock);
-				Drop(frame, item("Action"), frame.Cell("Step0"), Pos.StepEntry);
+				TestEnvironment.Drop(frame.Gfx, item("Transition"), frame.Gfx.GetCellByTag(frame.Chart.Root.GetElement(4).Id, 0), Pos.BeforeElement);
+				TestEnvironment.Drop(frame.Gfx, item("Macro"), frame.Cell("Step1"), Pos.BeforeElement);
+				TestEnvironment.Drop(frame.Gfx, item("Branch"), frame.Cell("Step0"), Pos.BeforeElement);
+				TestEnvironment.Drop(frame.Gfx, item("Jump"), frame.Cell("Step3"), Pos.AfterElement);
+				TestEnvironment.Drop(frame.Gfx, item("Action"), frame.Cell("Init"), Pos.StepEmptyActionBlock);
+				TestEnvironment.Drop(frame.Gfx, item("Action"), frame.Cell("Step0"), Pos.StepEntry);
 
 				string stExpected = "[*Init(N ACT_Count) Trans0 PBranch0{[Step3 Trans4 ->Init]|[Step4]} Trans3 Step0 E=ACT_Count TRUE Macro0[Step2] Trans2 Step1 Trans1 ->Init]";
 				Assert.Equal(stExpected, Dump(frame.Chart));
@@ -264,7 +247,7 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 			{
 				Assert.False(frame.Form.CanExecuteEditCommand(EditCommand.Undo));
 				IToolBoxItem step = frame.Form.EditorViewInFront.ToolBoxItems.Single(i => i.Name == "Step");
-				Drop(frame, step, frame.Cell("TRUE"), Pos.BeforeElement);
+				TestEnvironment.Drop(frame.Gfx, step, frame.Cell("TRUE"), Pos.BeforeElement);
 				frame.Gfx.GetCellByTag(frame.Element("Step0").Name.Id, 0).Text = "Fill";
 				Select(frame, frame.Cell("Trans0"), frame.Cell("Fill"));
 				Assert.True(frame.Form.CanExecuteEditCommand(EditCommand.Delete));
@@ -328,8 +311,8 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 			using (Frame frame = Open())
 			{
 				IToolBoxItem step = frame.Editor.ToolBoxItems.Single(i => i.Name == "Step");
-				Drop(frame, step, frame.Cell("TRUE"), Pos.BeforeElement);
-				Drop(frame, step, frame.Cell("TRUE"), Pos.BeforeElement);
+				TestEnvironment.Drop(frame.Gfx, step, frame.Cell("TRUE"), Pos.BeforeElement);
+				TestEnvironment.Drop(frame.Gfx, step, frame.Cell("TRUE"), Pos.BeforeElement);
 				// Two initial steps to begin with: afterwards only the chosen one is.
 				frame.Editor.PerformAction(new ChangeAttributeAction(frame.Editor, ((ISFCStep)frame.Element("Step1")).GetAttribute(Common.GUID_ATTRIBUTE_INITSTEP).Id, "TRUE", false));
 				Assert.Equal("[*Init Trans0 Step0 Trans1 *Step1 TRUE ->Init]", frame.Stored);
@@ -378,8 +361,8 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 		{
 			using (Frame frame = Open())
 			{
-				Drop(frame, frame.Editor.ToolBoxItems.Single(i => i.Name == "Step"), frame.Cell("TRUE"), Pos.BeforeElement);
-				Drop(frame, frame.Editor.ToolBoxItems.Single(i => i.Name == "Branch"), frame.Cell("Step0"), Pos.BeforeElement);
+				TestEnvironment.Drop(frame.Gfx, frame.Editor.ToolBoxItems.Single(i => i.Name == "Step"), frame.Cell("TRUE"), Pos.BeforeElement);
+				TestEnvironment.Drop(frame.Gfx, frame.Editor.ToolBoxItems.Single(i => i.Name == "Branch"), frame.Cell("Step0"), Pos.BeforeElement);
 				Assert.Equal("[*Init Trans0 PBranch0{[Step1]|[Step2]} Trans1 Step0 TRUE ->Init]", frame.Stored);
 
 				long idBranch = frame.Element("Branch0").Id;

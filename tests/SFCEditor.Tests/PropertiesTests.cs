@@ -105,10 +105,7 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 				Assert.Equal("Init", editor.GfxEdControl.GetCellByTag(step.Name.Id, 0).Text);
 
 				// TRUE for Initial step on another step leaves that one the only initial step, in one undo step.
-				Rectangle rect;
-				((ISFCDropCell)Select<SFCTransitionCell>(editor)).Contains(Pos.BeforeElement, Point.Empty, out rect);
-				Point ptScreen = editor.GfxEdControl.PointToScreen(editor.GfxEdControl.RectangleToControl(new Rectangle(rect.Location + new Size(rect.Width / 2, rect.Height / 2), new Size(1, 1))).Location);
-				TestEnvironment.Raise(editor.GfxEdControl, "OnDragDrop", new DragEventArgs(new DataObject(editor.ToolBoxItems.Single(i => i.Name == "Step")), 0, ptScreen.X, ptScreen.Y, DragDropEffects.Copy, DragDropEffects.Copy));
+				TestEnvironment.Drop(editor.GfxEdControl, editor.ToolBoxItems.Single(i => i.Name == "Step"), Select<SFCTransitionCell>(editor), Pos.BeforeElement);
 				SFCStepCell other = editor.GfxEdControl.Cells.OfType<SFCStepCell>().Single(c => (long)c.Tag != step.Id);
 				editor.GfxEdControl.DeselectAll();
 				other.Selected = true;

@@ -1,9 +1,13 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Frame;
+using PELTELOR.ElreVia.ToolBox;
+using Xunit;
 
 namespace PELTELOR.ElreVia.SFCEditor.Tests
 {
@@ -67,6 +71,23 @@ namespace PELTELOR.ElreVia.SFCEditor.Tests
 		public static void Raise(Control control, string stMethod, EventArgs e)
 		{
 			typeof(Control).GetMethod(stMethod, BindingFlags.Instance | BindingFlags.NonPublic, null, new Type[] { e.GetType() }, null).Invoke(control, new object[] { e });
+		}
+
+		/// <summary>
+		/// Drags the item over the place of the cell and drops it there, as the control gets them.
+		/// </summary>
+		public static void Drop(GfxEdControl gfx, IToolBoxItem item, GfxCell cell, Pos pos)
+		{
+			Rectangle rect;
+			((ISFCDropCell)cell).Contains(pos, Point.Empty, out rect);
+			Point ptCanvas = new Point(rect.Left + rect.Width / 2, rect.Top + rect.Height / 2);
+			Assert.Equal(pos, ((ISFCDropCell)cell).GetDropPosition(item, ptCanvas));
+			Point ptScreen = gfx.PointToScreen(gfx.RectangleToControl(new Rectangle(ptCanvas, new Size(1, 1))).Location);
+			DragEventArgs e = new DragEventArgs(new DataObject(item), 0, ptScreen.X, ptScreen.Y, DragDropEffects.Copy, DragDropEffects.None);
+			Raise(gfx, "OnDragOver", e);
+			Assert.Equal(DragDropEffects.Copy, e.Effect);
+			Raise(gfx, "OnDragDrop", e);
+			Application.DoEvents();
 		}
 	}
 }
